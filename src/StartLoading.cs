@@ -1,0 +1,10 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public class StartLoading : MonoBehaviour
+{
+    private void Start()
+    {
+        SceneManager.LoadScene("scDino");
+    }
+}
