@@ -166,7 +166,7 @@ public class BabyManager : MonoBehaviour
 		}
 		else if (m_iActionIndex.Equals(GameManager.ACTION_IDX.MOVE))
 		{
-			if (m_Animator.GetInteger(GameManager.m_AnimHashes[(int)GameManager.ANIM_IDX.MOVEINDEX]).Equals(0))
+			if (m_Animator.GetInteger(GameManager.m_AnimHashes[GameManager.ANIM_IDX.MOVEINDEX]).Equals(0))
 			{
 				Do_Move(m_fWalkSpeed);
 			}
@@ -254,7 +254,7 @@ public class BabyManager : MonoBehaviour
 			}
 			m_vTargetPosition.y = TerrainManager.get_MyHeight(m_vTargetPosition) + m_fOffsetY;
 
-			if (m_Animator.GetInteger(GameManager.m_AnimHashes[(int)GameManager.ANIM_IDX.BITEINDEX]).Equals(6))
+			if (m_Animator.GetInteger(GameManager.m_AnimHashes[GameManager.ANIM_IDX.BITEINDEX]).Equals(6))
 			{
 				myTransform.position = Vector3.Lerp(myTransform.position, m_vTargetPosition, m_fRunSpeed * GameManager.m_fDeltaTime);
 			}
@@ -411,26 +411,26 @@ public class BabyManager : MonoBehaviour
 		myTransform.rotation = Quaternion.Slerp(myTransform.rotation, Quaternion.Euler(0f, m_fTargetAngle, 0f), 2f * GameManager.m_fDeltaTime);
 
 		float compareAngle = (myTransform.eulerAngles.y + 360f - m_fTargetAngle) % 360f;
-		int indexMove = m_Animator.GetInteger(GameManager.m_AnimHashes[(int)GameManager.ANIM_IDX.MOVEINDEX]);
+		int indexMove = m_Animator.GetInteger(GameManager.m_AnimHashes[GameManager.ANIM_IDX.MOVEINDEX]);
 		m_vTargetPosition = myTransform.position + myTransform.forward;
 		if (compareAngle > 30f && compareAngle <= 180f)
 		{
 			if (!indexMove.Equals(2))
 			{
-				m_Animator.SetInteger(GameManager.m_AnimHashes[(int)GameManager.ANIM_IDX.MOVEINDEX], 2);
+				m_Animator.SetInteger(GameManager.m_AnimHashes[GameManager.ANIM_IDX.MOVEINDEX], 2);
 			}
 		}
 		else if (compareAngle > 180f && compareAngle < 330f)
 		{
 			if (!indexMove.Equals(3))
 			{
-				m_Animator.SetInteger(GameManager.m_AnimHashes[(int)GameManager.ANIM_IDX.MOVEINDEX], 3);
+				m_Animator.SetInteger(GameManager.m_AnimHashes[GameManager.ANIM_IDX.MOVEINDEX], 3);
 			}
 			m_vTargetPosition += myTransform.right * 0.2f;
 		}
 		else
 		{
-			m_Animator.SetInteger(GameManager.m_AnimHashes[(int)GameManager.ANIM_IDX.MOVEINDEX], 1);
+			m_Animator.SetInteger(GameManager.m_AnimHashes[GameManager.ANIM_IDX.MOVEINDEX], 1);
 			m_vTargetPosition -= myTransform.right * 0.2f;
 		}
 
@@ -446,40 +446,40 @@ public class BabyManager : MonoBehaviour
 		{
 			case GameManager.ACTION_IDX.IDLE:
 				m_fHeadAngle = 0f;
-				m_Animator.SetBool(GameManager.m_AnimHashes[(int)GameManager.ANIM_IDX.DIE], false);
-				m_Animator.SetBool(GameManager.m_AnimHashes[(int)GameManager.ANIM_IDX.MOVE], false);
-				m_Animator.SetBool(GameManager.m_AnimHashes[(int)GameManager.ANIM_IDX.BITE], false);
-				m_Animator.SetBool(GameManager.m_AnimHashes[(int)GameManager.ANIM_IDX.HIT], false);
-				m_Animator.SetInteger(GameManager.m_AnimHashes[(int)GameManager.ANIM_IDX.BITEINDEX], 0);
-				m_Animator.SetInteger(GameManager.m_AnimHashes[(int)GameManager.ANIM_IDX.MOVEINDEX], 0);
+				m_Animator.SetBool(GameManager.m_AnimHashes[GameManager.ANIM_IDX.DIE], false);
+				m_Animator.SetBool(GameManager.m_AnimHashes[GameManager.ANIM_IDX.MOVE], false);
+				m_Animator.SetBool(GameManager.m_AnimHashes[GameManager.ANIM_IDX.BITE], false);
+				m_Animator.SetBool(GameManager.m_AnimHashes[GameManager.ANIM_IDX.HIT], false);
+				m_Animator.SetInteger(GameManager.m_AnimHashes[GameManager.ANIM_IDX.BITEINDEX], 0);
+				m_Animator.SetInteger(GameManager.m_AnimHashes[GameManager.ANIM_IDX.MOVEINDEX], 0);
 				break;
 
 			case GameManager.ACTION_IDX.MOVE:
 				m_fHeadAngle = 0f;
-				m_Animator.SetBool(GameManager.m_AnimHashes[(int)GameManager.ANIM_IDX.MOVE], true);
-				m_Animator.SetInteger(GameManager.m_AnimHashes[(int)GameManager.ANIM_IDX.MOVEINDEX], 1);
-				m_Animator.SetBool(GameManager.m_AnimHashes[(int)GameManager.ANIM_IDX.BITE], false);
+				m_Animator.SetBool(GameManager.m_AnimHashes[GameManager.ANIM_IDX.MOVE], true);
+				m_Animator.SetInteger(GameManager.m_AnimHashes[GameManager.ANIM_IDX.MOVEINDEX], 1);
+				m_Animator.SetBool(GameManager.m_AnimHashes[GameManager.ANIM_IDX.BITE], false);
 				break;
 
 			case GameManager.ACTION_IDX.BITE:
 				isBitten = false;
-				m_Animator.SetBool(GameManager.m_AnimHashes[(int)GameManager.ANIM_IDX.MOVE], false);
-				m_Animator.SetBool(GameManager.m_AnimHashes[(int)GameManager.ANIM_IDX.BITE], true);
+				m_Animator.SetBool(GameManager.m_AnimHashes[GameManager.ANIM_IDX.MOVE], false);
+				m_Animator.SetBool(GameManager.m_AnimHashes[GameManager.ANIM_IDX.BITE], true);
 				Set_ActionAttack();
 				break;
 
 			case GameManager.ACTION_IDX.HIT:
 				m_fHeadAngle = 0f;
-				m_Animator.SetBool(GameManager.m_AnimHashes[(int)GameManager.ANIM_IDX.HIT], true);
-				m_Animator.SetBool(GameManager.m_AnimHashes[(int)GameManager.ANIM_IDX.BITE], false);
+				m_Animator.SetBool(GameManager.m_AnimHashes[GameManager.ANIM_IDX.HIT], true);
+				m_Animator.SetBool(GameManager.m_AnimHashes[GameManager.ANIM_IDX.BITE], false);
 				action_Attack.isAttack = false;
 				break;
 
 			case GameManager.ACTION_IDX.DIE:
-				m_Animator.SetBool(GameManager.m_AnimHashes[(int)GameManager.ANIM_IDX.MOVE], false);
-				m_Animator.SetBool(GameManager.m_AnimHashes[(int)GameManager.ANIM_IDX.BITE], false);
-				m_Animator.SetBool(GameManager.m_AnimHashes[(int)GameManager.ANIM_IDX.DIE], true);
-				m_Animator.SetBool(GameManager.m_AnimHashes[(int)GameManager.ANIM_IDX.HIT], false);
+				m_Animator.SetBool(GameManager.m_AnimHashes[GameManager.ANIM_IDX.MOVE], false);
+				m_Animator.SetBool(GameManager.m_AnimHashes[GameManager.ANIM_IDX.BITE], false);
+				m_Animator.SetBool(GameManager.m_AnimHashes[GameManager.ANIM_IDX.DIE], true);
+				m_Animator.SetBool(GameManager.m_AnimHashes[GameManager.ANIM_IDX.HIT], false);
 
 				if (sr_Mark.enabled)
 				{
@@ -586,8 +586,8 @@ public class BabyManager : MonoBehaviour
 			//if target is falled
 			if (trans_HoldedOne.position.y + dinoHandler.m_vAlarmPos.y > myJawTransform.position.y)
 			{
-				m_Animator.SetBool(GameManager.m_AnimHashes[(int)GameManager.ANIM_IDX.BITE], true);
-				m_Animator.SetInteger(GameManager.m_AnimHashes[(int)GameManager.ANIM_IDX.BITEINDEX], 3);
+				m_Animator.SetBool(GameManager.m_AnimHashes[GameManager.ANIM_IDX.BITE], true);
+				m_Animator.SetInteger(GameManager.m_AnimHashes[GameManager.ANIM_IDX.BITEINDEX], 3);
 				return;
 			}
 		}
@@ -613,7 +613,7 @@ public class BabyManager : MonoBehaviour
 					indexAttack = 1;
 				}
 			}
-			m_Animator.SetInteger(GameManager.m_AnimHashes[(int)GameManager.ANIM_IDX.BITEINDEX], indexAttack);
+			m_Animator.SetInteger(GameManager.m_AnimHashes[GameManager.ANIM_IDX.BITEINDEX], indexAttack);
 		}
 
 	}

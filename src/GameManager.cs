@@ -167,6 +167,7 @@ public class GameManager : MonoBehaviour
 
     public Font[] m_Fonts;
     public static string[] tagStrings = { "TREX", "BABY", "DINO", "OBSTACLE" };
+    public enum TAG : int { PLAYER = 0, BABY, DINO, OBSTACLE }
     public static Font[] myFonts;
 
     int m_iCountPlay;

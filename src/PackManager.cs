@@ -127,12 +127,12 @@ public class PackManager : MonoBehaviour
                         if (m_Members[m_iLeaderIndex].dinoHandler.myDistance > 120f * 120f)
                         {
                             m_vMoveDirection = PlayerManager.pData.myPosition - myTransform.position;
-                            m_Members[m_iLeaderIndex].dinoHandler.Set_MoveDirection(m_vMoveDirection, false);
+                            m_Members[m_iLeaderIndex].dinoHandler.Set_MoveDirection(new Vector2(m_vMoveDirection.x, m_vMoveDirection.z), false);
                         }
                         else if (m_Members[m_iLeaderIndex].dinoHandler.myDistance < 96f * 96f) {
 
                             Get_RandomDirection();
-                            m_Members[m_iLeaderIndex].dinoHandler.Set_MoveDirection(m_vMoveDirection, false);
+                            m_Members[m_iLeaderIndex].dinoHandler.Set_MoveDirection(new Vector2(m_vMoveDirection.x, m_vMoveDirection.z), false);
                         }
                         else if (!m_Members[m_iLeaderIndex].dinoHandler.m_iActionIdx.Equals(0))
                             m_Members[m_iLeaderIndex].dinoHandler.Set_ThisAction(0, false);                        

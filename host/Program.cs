@@ -1,0 +1,217 @@
+// The engine's part: the host program. Sets up the engine stand-in from the command line, loads the bootstrap scene,
+// then runs frames at a fixed step as told by commands on standard input (one a line; see README.md "Playing").
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+
+static class Program
+{
+    static bool stickDown, quit;
+
+    static int Main(string[] args)
+    {
+        CultureInfo.DefaultThreadCurrentCulture = CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+        for (int i = 0; i < args.Length; i++)
+        {
+            string next = i + 1 < args.Length ? args[i + 1] : null;
+            switch (args[i])
+            {
+                case "--data": EngineHost.DataPath = next; i++; break;
+                case "--seed": EngineHost.SetSeed(int.Parse(next)); i++; break;
+                case "--step": EngineHost.FrameTime = float.Parse(next); i++; break;
+                case "--offline": EngineHost.InternetReachability = NetworkReachability.NotReachable; break;
+                case "--lang":
+                    EngineHost.SystemLanguage = (SystemLanguage)Enum.Parse(typeof(SystemLanguage), next, true); i++; break;
+                default:
+                    Console.Error.WriteLine("usage: host [--data DIR] [--seed N] [--lang english|chinese|korean] [--offline] [--step SECONDS]");
+                    return 2;
+            }
+        }
+
+        SceneBuilder.Register();
+        EngineHost.LoadScene(SceneBuilder.BootScene);
+
+        string line;
+        while (!quit && (line = Console.In.ReadLine()) != null)
+        {
+            line = line.Trim();
+            if (line.Length == 0 || line.StartsWith("#")) continue;
+            Console.WriteLine("> " + line);
+            try { Run(line); }
+            catch (Exception e) { Console.WriteLine("error: " + e.Message); }
+        }
+        return 0;
+    }
+
+    static void Frames(int n)
+    {
+        for (int i = 0; i < n && !quit; i++)
+        {
+            EngineHost.RunFrame();
+            if (EngineHost.QuitRequested) { quit = true; Console.WriteLine("quit"); }
+        }
+    }
+
+    static void Run(string line)
+    {
+        string[] w = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        string rest = line.Substring(w[0].Length).Trim();
+        switch (w[0])
+        {
+            case "frames": Frames(int.Parse(w[1])); break;
+            case "seconds": Frames((int)Math.Round(float.Parse(w[1]) / EngineHost.FrameTime)); break;
+            case "call": Call(w); break;
+            case "stick": Stick(new Vector2(float.Parse(w[1]), float.Parse(w[2]))); break;
+            case "release":
+                if (stickDown) EngineHost.SendPointerUp(MoveStick(), stickPos);
+                stickDown = false;
+                Frames(1);
+                break;
+            case "drag": Drag(float.Parse(w[1])); break;
+            case "key":
+                EngineHost.SetButton(w[1], true); Frames(1);
+                EngineHost.SetButton(w[1], false); Frames(1);
+                break;
+            case "show": Show(rest.Length > 0 ? rest : "UI Canvas"); break;
+            case "state": State(); break;
+            case "dinos": Dinos(); break;
+            case "quit": quit = true; break;
+            default: Console.WriteLine("error: unknown command " + w[0]); break;
+        }
+    }
+
+    // call PATH Component.Method [ARG]: the path may hold spaces ("UI Canvas/..."); Component.Method is the token after it.
+    static void Call(string[] w)
+    {
+        int m = Array.FindLastIndex(w, t => t.Contains('.') && char.IsLetter(t[0]) && !t.Contains('/'));
+        if (m < 2) { Console.WriteLine("error: call PATH Component.Method [ARG]"); return; }
+        string path = string.Join(" ", w, 1, m - 1);
+        string[] cm = w[m].Split('.');
+        string arg = m + 1 < w.Length ? string.Join(" ", w, m + 1, w.Length - m - 1) : null;
+
+        GameObject go = EngineHost.FindAny(path);
+        if (go == null) { Console.WriteLine("error: no object " + path); return; }
+        Component comp = go.GetComponents<Component>().FirstOrDefault(c => c != null && c.GetType().Name == cm[0]);
+        if (comp == null) { Console.WriteLine("error: no component " + cm[0] + " on " + path); return; }
+        MethodInfo method = comp.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
+            .FirstOrDefault(x => x.Name == cm[1] && x.GetParameters().Length == (arg == null ? 0 : 1));
+        if (method == null) { Console.WriteLine("error: no public method " + cm[0] + "." + cm[1] + (arg == null ? "()" : "(ARG)")); return; }
+        object[] args = new object[0];
+        if (arg != null)
+        {
+            Type t = method.GetParameters()[0].ParameterType;
+            args = new[] { t.IsEnum ? Enum.Parse(t, arg, true) : Convert.ChangeType(arg, t, CultureInfo.InvariantCulture) };
+        }
+        try { method.Invoke(comp, args); }
+        catch (TargetInvocationException e) { Console.WriteLine("error: " + e.InnerException); }
+        Frames(1);
+    }
+
+    static GameObject MoveStick() { return EngineHost.FindAny("UI Canvas/Page_InGame/Panel_Buttons/Img_MoveStick"); }
+    static Vector2 stickPos;
+
+    static void Stick(Vector2 offset)
+    {
+        GameObject s = MoveStick();
+        Vector3 p = s.transform.position;
+        stickPos = new Vector2(p.x + offset.x, p.y + offset.y);
+        if (!stickDown) EngineHost.SendPointerDown(s, stickPos);
+        else EngineHost.SendDrag(s, stickPos);
+        stickDown = true;
+        Frames(1);
+    }
+
+    // Turn the camera: hold Fire1 at the screen centre, move the mouse by dx over 4 frames, release.
+    static void Drag(float dx)
+    {
+        Vector3 centre = new Vector3(EngineHost.ScreenWidth / 2f, EngineHost.ScreenHeight / 2f, 0f);
+        EngineHost.SetPointerOverUI(false);
+        EngineHost.SetMousePosition(centre);
+        EngineHost.SetButton("Fire1", true);
+        Frames(1);
+        for (int i = 1; i <= 4; i++)
+        {
+            EngineHost.SetMousePosition(centre + new Vector3(dx * i / 4f, 0f, 0f));
+            Frames(1);
+        }
+        EngineHost.SetButton("Fire1", false);
+        Frames(1);
+    }
+
+    static string PathOf(Transform t) { return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name; }
+
+    static void Show(string path)
+    {
+        GameObject root = EngineHost.FindAny(path);
+        if (root == null) { Console.WriteLine("error: no object " + path); return; }
+        if (!root.activeInHierarchy) { Console.WriteLine(path + ": (inactive)"); return; }
+        ShowTexts(root.transform);
+    }
+    static void ShowTexts(Transform t)
+    {
+        if (!t.gameObject.activeInHierarchy) return;
+        foreach (Text x in t.gameObject.GetComponents<Text>())
+            if (x.enabled && !string.IsNullOrEmpty(x.text)) Console.WriteLine(PathOf(t) + ": " + x.text.Replace("\n", "\\n"));
+        foreach (TMPro.TextMeshPro x in t.gameObject.GetComponents<TMPro.TextMeshPro>())
+            if (x.enabled && !string.IsNullOrEmpty(x.text)) Console.WriteLine(PathOf(t) + ": " + x.text.Replace("\n", "\\n"));
+        for (int i = 0; i < t.childCount; i++) ShowTexts(t.GetChild(i));
+    }
+
+    static string V(Vector3 v) { return string.Format("({0:0.0}, {1:0.0}, {2:0.0})", v.x, v.y, v.z); }
+
+    // A private value read by name from an object (the player's HP is not public).
+    static object Field(object o, params string[] names)
+    {
+        if (o == null) return null;
+        foreach (string n in names)
+        {
+            FieldInfo f = o.GetType().GetField(n, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static);
+            if (f != null) return f.GetValue(o);
+            PropertyInfo p = o.GetType().GetProperty(n, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static);
+            if (p != null) return p.GetValue(o);
+        }
+        return null;
+    }
+
+    static void State()
+    {
+        Console.WriteLine("state: " + GameManager.m_iGameState);
+        Console.WriteLine("popup: " + GameManager.m_iPopupIndex);
+        GameObject player = GameObject.Find("Player");
+        PlayerManager pm = player == null ? null : player.GetComponent<PlayerManager>();
+        if (pm != null)
+        {
+            Console.WriteLine("position: " + V(player.transform.position));
+            Console.WriteLine("hp: " + Field(pm, PlayerHP));
+        }
+        GameManager.GameData s = GameManager.savedGame;
+        if (s == null) return;
+        Console.WriteLine("level: " + s.Level);
+        Console.WriteLine("experience: " + s.Experience);
+        Console.WriteLine("coin: " + s.Coin);
+        Console.WriteLine("jewel: " + s.Jewel);
+        if (GameManager.gData != null) Console.WriteLine("score: " + GameManager.gData.m_iCurrentScore);
+        if (GameManager.gData != null) Console.WriteLine("camera: " + GameManager.gData.m_vCameraAngle.y.ToString("0.0"));
+        Console.WriteLine("kills: " + s.Kill);
+        Console.WriteLine("playtime: " + s.PlayTime.ToString("0.0"));
+    }
+    static readonly string[] PlayerHP = { "m_fHP", "m_fHealth" };
+
+    static void Dinos()
+    {
+        GameObject player = GameObject.Find("Player");
+        Vector3 pp = player == null ? Vector3.zero : player.transform.position;
+        List<GameObject> dinos = EngineHost.SceneRoots.Where(g => g.activeInHierarchy && g.CompareTag("DINO")).ToList();
+        foreach (GameObject go in dinos.OrderBy(g => (g.transform.position - pp).sqrMagnitude))
+        {
+            DinoHandler h = go.GetComponent<DinoHandler>();
+            Vector3 p = go.transform.position;
+            Console.WriteLine(string.Format("{0} at {1} dist {2:0.0} hp {3:0.0}", go.name, V(p), Math.Sqrt((p - pp).sqrMagnitude), h == null ? 0f : h.m_fHP));
+        }
+        Console.WriteLine("dinos: " + dinos.Count);
+    }
+}

@@ -1,0 +1,52 @@
+// Stand-in for the Google Play Games plug-in (GooglePlayGames.PlayGamesPlatform and
+// GooglePlayGames.BasicApi.PlayGamesClientConfiguration): keeps settings, shows recorded scores and progress on the
+// console. Written for this project; no rendering/audio/physics engine and no network.
+using System;
+using UnityEngine;
+using UnityEngine.SocialPlatforms;
+using GooglePlayGames.BasicApi;
+
+namespace GooglePlayGames.BasicApi
+{
+    public struct PlayGamesClientConfiguration
+    {
+        public bool EnableSavedGames, RequestEmail, RequestServerAuthCode, ForceRefresh, RequestIdToken;
+
+        public class Builder
+        {
+            PlayGamesClientConfiguration m_Config;
+            public Builder EnableSavedGames() { m_Config.EnableSavedGames = true; return this; }
+            public Builder RequestEmail() { m_Config.RequestEmail = true; return this; }
+            public Builder RequestServerAuthCode(bool forceRefresh) { m_Config.RequestServerAuthCode = true; m_Config.ForceRefresh = forceRefresh; return this; }
+            public Builder RequestIdToken() { m_Config.RequestIdToken = true; return this; }
+            public PlayGamesClientConfiguration Build() => m_Config;
+        }
+    }
+}
+
+namespace GooglePlayGames
+{
+    public class PlayGamesPlatform : ISocialPlatform
+    {
+        public static PlayGamesClientConfiguration Configuration { get; private set; }
+        public static bool DebugLogEnabled { get; set; }
+        public static PlayGamesPlatform Instance { get; } = new PlayGamesPlatform();
+        public static void InitializeInstance(PlayGamesClientConfiguration configuration) => Configuration = configuration;
+        public static PlayGamesPlatform Activate() { Social.Active = Instance; return Instance; }
+
+        public ILocalUser localUser => Social.s_User;
+        public void ReportScore(long score, string board, Action<bool> callback) => Social.Record(score, board, callback);
+        public void ReportProgress(string achievementID, double progress, Action<bool> callback) => Social.Record(achievementID, progress, callback);
+        public void ShowLeaderboardUI(string leaderboardId)
+        {
+            Debug.Log("Leaderboard " + leaderboardId + ":");
+            foreach (var (board, score) in Social.ReportedScores) if (board == leaderboardId) Debug.Log("  " + score);
+        }
+        public void ShowAchievementsUI()
+        {
+            Debug.Log("Achievements:");
+            foreach (var (id, progress) in Social.ReportedProgress) Debug.Log("  " + id + " " + progress + "%");
+        }
+        public void SignOut() { Social.SignedIn = false; Debug.Log("Social: signed out"); }
+    }
+}
