@@ -104,7 +104,7 @@ public class DamageDigitCtrl : MonoBehaviour
 
 		if (digit < 0)
         {
-			this.damageDigits[_idx].DamageText.text = "+" + digit;
+			this.damageDigits[_idx].DamageText.text = "+" + (-digit);
 		}
         else
         {
