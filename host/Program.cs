@@ -187,6 +187,7 @@ static class Program
         {
             Console.WriteLine("position: " + V(player.transform.position));
             Console.WriteLine("hp: " + Field(pm, PlayerHP));
+            foreach (GameObject b in pm.obj_Babies) if (b.activeInHierarchy) Console.WriteLine(b.name + ": " + V(b.transform.position));
         }
         GameManager.GameData s = GameManager.savedGame;
         if (s == null) return;
@@ -198,6 +199,22 @@ static class Program
         if (GameManager.gData != null) Console.WriteLine("camera: " + GameManager.gData.m_vCameraAngle.y.ToString("0.0"));
         Console.WriteLine("kills: " + s.Kill);
         Console.WriteLine("playtime: " + s.PlayTime.ToString("0.0"));
+        // what the player hears and sees beyond the texts: the music, the camera's distance, the turn speed, the quality,
+        // the lobby's turning dinosaur, the item shop panel's x
+        Camera cam = Camera.main;
+        AudioSource bgm = cam == null ? null : cam.GetComponent<AudioSource>();
+        Console.WriteLine("music: " + (bgm != null && bgm.isPlaying ? bgm.clip.name : "off"));
+        if (cam != null && PlayerManager.pData != null)
+        {
+            Vector3 d = cam.transform.position - PlayerManager.pData.myTransJaw.position;
+            Console.WriteLine("camera distance: " + Math.Sqrt(d.x * d.x + d.z * d.z).ToString("0.0"));
+            Console.WriteLine("turn speed: " + PlayerManager.pData.m_fTurnSpeed);
+        }
+        Console.WriteLine("quality: " + QualitySettings.GetQualityLevel());
+        GameObject spinner = GameObject.Find("Lobby_Dino");
+        if (spinner != null) Console.WriteLine("lobby dino: " + spinner.transform.eulerAngles.y.ToString("0.0"));
+        GameObject shop = EngineHost.FindAny("UI Canvas/Page_Start/Panel_Items");
+        if (shop != null) Console.WriteLine("shop: " + ((RectTransform)shop.transform).anchoredPosition.x.ToString("0"));
     }
     static readonly string[] PlayerHP = { "m_fHP", "m_fHealth" };
 

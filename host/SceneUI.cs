@@ -27,6 +27,7 @@ static partial class SceneBuilder
         Transform dino = UI("Panel_Dino", start, typeof(UIDinoManager)).transform;
         foreach (string n in new[] { "Level", "Health", "Damage", "Speed" }) UIs(dino, "Txt_" + n, "Num_" + n); // UIDinoManager.Set_Language
         GameObject items = UI("Panel_Items", start, typeof(UIItemShopCtrl), typeof(UIItemManager));
+        items.transform.localPosition = new Vector3(540f, 0f, 0f); // the shop waits off screen; UIItemShopCtrl slides its tab in to 490
         UIItemShopCtrl shop = C<UIItemShopCtrl>(items);
         shop.btn_Arrow = C<Button>(UI("Btn_Arrow", items.transform));
         UIs(items.transform, "Btn_BuyBaby/Txt_BuyBaby", "Btn_BuyBaby/Txt_Price"); // UIItemManager.Set_Language

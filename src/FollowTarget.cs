@@ -123,7 +123,7 @@ public class FollowTarget : MonoBehaviour
 
         m_iBGMtoPlay = BGM_IDX.INTRO;
 
-        Play_BGM(m_iBGMtoPlay);
+        if (PlayerPrefs.GetInt("isPlayBGM").Equals(1)) Play_BGM(m_iBGMtoPlay);
 
         cameraInfo = new CameraInfo();
 

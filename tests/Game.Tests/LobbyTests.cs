@@ -1,0 +1,441 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Runtime.Serialization.Formatters.Binary;
+using System.Text.Json.Nodes;
+using Xunit;
+
+namespace Game.Tests
+{
+    // The lobby's jobs played through the host: first run, save, options, coins, item shop and babies, dino panel,
+    // quit, Google Play and the decorations.
+    public class LobbyTests
+    {
+        const string Options = "UI Canvas/Pop_Options", BuyCoin = "UI Canvas/Pop_BuyCoin", Items = "UI Canvas/Page_Start/Panel_Items";
+        const string OpenOptions = "call " + Options + " UIOptions.Open_Popup", CloseOptions = "call " + Options + " ClosePopup.Pop_Disappear";
+        const string StartGame = "call UI Canvas/Page_Start StartManager.Button_Start", QuitGame = "call UI Manager UIManager.Quit_Game";
+        const string Leaderboard = "call GameManager GPG.ShowScoreLeaderboard", Achievements = "call GameManager GPG.ShowAchievments";
+
+        // A data folder from a first run whose PlayerPrefs "VersionString" is then made older, as after an update.
+        static string OlderVersion()
+        {
+            string data = HostSession.NewDataPath();
+            using (var first = new HostSession(data)) first.ToLobby();
+            SetVersion(data, "0.0.9");
+            return data;
+        }
+
+        // Writes the version string into the data folder's PlayerPrefs; returns the one it held.
+        static string SetVersion(string data, string version)
+        {
+            string file = Path.Combine(data, "playerprefs.json");
+            JsonNode prefs = JsonNode.Parse(File.ReadAllText(file));
+            string old = (string)prefs["Strings"]["VersionString"];
+            prefs["Strings"]["VersionString"] = version;
+            File.WriteAllText(file, prefs.ToJsonString());
+            return old;
+        }
+
+        // Plays the data folder's next run to the lobby; its state and the update notice as shown.
+        static string Notice(HostSession game, string popup, string jewels)
+        {
+            game.ToLobby();
+            string output = game.Send("state", "show UI Canvas/Pop_Event");
+            Assert.Equal(popup, HostSession.Value(output, "popup"));
+            Assert.Equal(jewels, HostSession.Value(output, "jewel"));
+            return output;
+        }
+
+        // The lobby after an update: the notice's 100 jewels taken and the notice closed.
+        static HostSession RichLobby()
+        {
+            var game = new HostSession(OlderVersion());
+            game.ToLobby();
+            game.Send("call GameManager GameManager.Close_PopEvent", "seconds 1");
+            return game;
+        }
+
+        static string BuyCoins(HostSession game, int index)
+        {
+            return game.Send("call UI Manager UIManager.Open_PopBuyCoin", "call " + BuyCoin + " UIBuyCoin.Open_BuyConfirm " + index,
+                "call " + BuyCoin + " UIBuyCoin.Confirm_BuyCoin", "seconds 1", "state");
+        }
+
+        static double Num(string output, string key)
+        {
+            return double.Parse(HostSession.Value(output, key), CultureInfo.InvariantCulture);
+        }
+
+        static double Distance(string a, string b)
+        {
+            Func<string, double[]> p = s => Array.ConvertAll(s.Trim('(', ')').Split(", "), x => double.Parse(x, CultureInfo.InvariantCulture));
+            double[] u = p(a), v = p(b);
+            return Math.Sqrt((u[0] - v[0]) * (u[0] - v[0]) + (u[2] - v[2]) * (u[2] - v[2]));
+        }
+
+        // ---- 1. first run and update notice
+
+        [Fact]
+        public void AFirstRunShowsNoNoticeANewVersionGivesTheJewelsOnce()
+        {
+            string data = HostSession.NewDataPath();
+            using (var first = new HostSession(data)) Assert.Contains("error: no object", Notice(first, "NONE", "0"));
+            Assert.Equal("0.1.0", SetVersion(data, "0.0.9"));
+
+            using (var updated = new HostSession(data))
+            {
+                Assert.DoesNotContain("inactive", Notice(updated, "EVENT", "100"));
+                Assert.Contains("Txt_Jewel: 0", updated.Send("show UI Canvas/Page_Start/Panel_Currency"));
+
+                updated.Send("call GameManager GameManager.Close_PopEvent");
+                Assert.Equal("NONE", updated.State("popup"));
+                Assert.Contains("Txt_Jewel: 100", updated.Send("show UI Canvas/Page_Start/Panel_Currency"));
+                Assert.Contains("(inactive)", updated.Send("show UI Canvas/Pop_Event"));
+            }
+            using (var again = new HostSession(data)) Assert.Contains("error: no object", Notice(again, "NONE", "100"));
+        }
+
+        // ---- 1 and 6. the loading tip and the lobby's dino panel in the system language of a first run
+
+        [Theory]
+        [InlineData("korean", @"\p{IsHangulSyllables}", "레벨:", "공격력:")]
+        [InlineData("english", @"\p{IsCJKUnifiedIdeographs}", "等级:", "攻击:")]
+        public void TheLoadingTipAndTheDinoPanelSpeakTheLanguageOfAFirstRun(string lang, string script, string level, string damage)
+        {
+            using (var game = new HostSession(null, 1, "--lang", lang))
+            {
+                string loading = game.Send("seconds 1", "show UI Canvas/Panel_Loading");
+                Assert.Matches(@"Txt_Loading: [1-9]\d*", loading);
+                Assert.Matches("Txt_Tip: .*" + script, loading);
+
+                game.ToLobby();
+                string panel = game.Send("show UI Canvas/Page_Start/Panel_Dino");
+                Assert.Contains("Txt_Level: " + level, panel);
+                Assert.Contains("Num_Level: " + game.State("level"), panel);
+                Assert.Contains("Txt_Damage: " + damage, panel);
+                Assert.Contains("Num_Health: 200.00", panel);
+                Assert.Contains("Num_Damage: 20.00", panel);
+                Assert.Contains("Num_Speed: 20.00", panel);
+            }
+        }
+
+        // ---- 2. save and load
+
+        [Fact]
+        public void ProgressAndSettingsSurviveARestart()
+        {
+            string data;
+            using (var game = RichLobby())
+            {
+                data = game.DataPath;
+                game.Send(OpenOptions, "call " + Options + " UIOptions.Button_Music 0", "call " + Options + " UIOptions.Button_Camera 1",
+                    "call " + Options + " UIOptions.Button_FollowCam 1", "call " + Options + " UIOptions.Button_Quality 1",
+                    "call " + Options + " UIOptions.Button_Language 1", CloseOptions, "seconds 1");
+                string bought = BuyCoins(game, 0);
+                Assert.Equal("1000", HostSession.Value(bought, "coin"));
+            }
+            using (var game = new HostSession(data))
+            {
+                game.ToLobby();
+                string state = game.Send("seconds 3", "state");
+                Assert.Equal("NONE", HostSession.Value(state, "popup"));
+                Assert.Equal("1000", HostSession.Value(state, "coin"));
+                Assert.Equal("99", HostSession.Value(state, "jewel"));
+                Assert.Equal("off", HostSession.Value(state, "music"));
+                Assert.Equal("1", HostSession.Value(state, "turn speed"));
+                Assert.Equal("3", HostSession.Value(state, "quality"));
+                Assert.InRange(Num(state, "camera distance"), 20, 25);
+                string lobby = game.Send("show UI Canvas/Page_Start");
+                Assert.Contains("Txt_Level: 레벨:", lobby);
+                Assert.Contains("Txt_Coin: 1,000", lobby);
+            }
+        }
+
+        // A save file of a type the game does not know, though it has the same fields as the game's own.
+        [Serializable]
+        public class GameData { public int Level = 99; public long Coin = 999999, Jewel = 999999; }
+
+        [Fact]
+        public void ASaveFileOfAForeignTypeIsRefusedAndNotLoaded()
+        {
+            string data = HostSession.NewDataPath(), save = Path.Combine(data, "savedGame.gd");
+            using (FileStream file = File.Create(save)) new BinaryFormatter().Serialize(file, new GameData());
+            byte[] bytes = File.ReadAllBytes(save);
+
+            using (var game = new HostSession(data))
+            {
+                string output = game.Send("seconds 8", "state");
+                Assert.Contains("SerializationException: Unexpected type in save file: Game.Tests.LobbyTests+GameData", output);
+                // GameManager.Awake stops there (the engine logs it and goes on): the game stays on the loading screen
+                Assert.Equal("OPENING", HostSession.Value(output, "state"));
+                Assert.Equal("1", HostSession.Value(output, "level"));
+                Assert.Equal("0", HostSession.Value(output, "coin"));
+                Assert.Equal("0", HostSession.Value(output, "jewel"));
+                Assert.Contains("(inactive)", game.Send("show UI Canvas/Page_Start"));
+            }
+            Assert.Equal(bytes, File.ReadAllBytes(save));
+        }
+
+        // ---- 3. options
+
+        [Fact]
+        public void OptionsSetMusicCameraFollowCamQualityAndLanguageInTheLobby()
+        {
+            using (var game = new HostSession())
+            {
+                game.ToLobby();
+                string state = game.Send("seconds 3", OpenOptions, "state");
+                Assert.Equal("OPTIONS", HostSession.Value(state, "popup"));
+                Assert.Equal("BGM_DRUM", HostSession.Value(state, "music"));
+                Assert.InRange(Num(state, "camera distance"), 13, 17);
+                Assert.Contains("Txt_Title: 选项", game.Send("show " + Options));
+
+                Assert.Equal("off", HostSession.Value(game.Send("call " + Options + " UIOptions.Button_Music 0", "state"), "music"));
+                Assert.Equal("BGM_DRUM", HostSession.Value(game.Send("call " + Options + " UIOptions.Button_Music 1", "state"), "music"));
+                Assert.InRange(Num(game.Send("call " + Options + " UIOptions.Button_Camera 2", "seconds 3", "state"), "camera distance"), 28, 32);
+                Assert.Equal("1", HostSession.Value(game.Send("call " + Options + " UIOptions.Button_FollowCam 1", "state"), "turn speed"));
+                Assert.Equal("2", HostSession.Value(game.Send("call " + Options + " UIOptions.Button_FollowCam 0", "state"), "turn speed"));
+                Assert.Equal("2", HostSession.Value(game.Send("call " + Options + " UIOptions.Button_Quality 0", "state"), "quality"));
+
+                game.Send("call " + Options + " UIOptions.Button_Language 1");
+                Assert.Contains("Txt_Title: 설정", game.Send("show " + Options));
+                string lobby = game.Send("show UI Canvas/Page_Start");
+                Assert.Contains("Txt_Level: 레벨:", lobby);
+                Assert.Contains("Txt_BuyBaby: 새끼 공룡", lobby);
+
+                state = game.Send(CloseOptions, "seconds 1", "state");
+                Assert.Equal("NONE", HostSession.Value(state, "popup"));
+                Assert.Contains("(inactive)", game.Send("show " + Options));
+            }
+        }
+
+        // In game the options pause the play and re-text the quest window; on the result page they re-text it.
+        [Fact]
+        public void OptionsPauseTheGameAndReTextTheQuestWindowAndTheResultPage()
+        {
+            using (var game = new HostSession())
+            {
+                game.ToLobby();
+                game.Send(StartGame, "seconds 4");
+                Assert.Equal("PLAY", game.State("state"));
+                Assert.Contains("Txt_Quest: 狩猎", game.Send("show UI Canvas/Page_InGame/Panel_Quest"));
+
+                string paused = game.Send(OpenOptions, "state");
+                Assert.Equal(HostSession.Value(paused, "playtime"), HostSession.Value(game.Send("seconds 2", "state"), "playtime"));
+                string quest = game.Send("call " + Options + " UIOptions.Button_Language 1", "show UI Canvas/Page_InGame/Panel_Quest");
+                Assert.Contains("Txt_Quest: 마이아사우라 10마리를 사냥하세요.", quest);
+                Assert.Contains("Txt_Title: 목표", quest);
+
+                // quitting during play ends the game instead of the program
+                string over = game.Send(CloseOptions, "seconds 1", QuitGame, "seconds 7", "state");
+                Assert.DoesNotContain("quit", over);
+                Assert.Equal("RESULT", HostSession.Value(over, "state"));
+                Assert.Contains("Txt_Title: 생존 기록", game.Send("show UI Canvas/Page_Result/Panel_Title"));
+                game.Send(OpenOptions, "call " + Options + " UIOptions.Button_Language 0");
+                Assert.Contains("Txt_Title: 您的生存记录", game.Send("show UI Canvas/Page_Result/Panel_Title"));
+            }
+        }
+
+        // ---- 4. buy coins with jewels
+
+        [Fact]
+        public void BuyingCoinsSpendsJewelsRedrawsTheLobbyAndSaves()
+        {
+            using (var game = RichLobby())
+            {
+                string save = Path.Combine(game.DataPath, "savedGame.gd");
+                byte[] before = File.ReadAllBytes(save);
+                string confirm = game.Send("call UI Manager UIManager.Open_PopBuyCoin", "call " + BuyCoin + " UIBuyCoin.Open_BuyConfirm 3",
+                    "show " + BuyCoin, "state");
+                Assert.Equal("BUYCOIN", HostSession.Value(confirm, "popup"));
+                Assert.Contains("Btn_Buy_3/Txt_Amount: x60,000", confirm);
+                Assert.Contains("50钻石购买60,000金币", confirm);
+
+                string bought = game.Send("call " + BuyCoin + " UIBuyCoin.Confirm_BuyCoin", "seconds 1", "state", "show UI Canvas/Page_Start/Panel_Currency");
+                Assert.Equal("60000", HostSession.Value(bought, "coin"));
+                Assert.Equal("50", HostSession.Value(bought, "jewel"));
+                Assert.Contains("Txt_Coin: 60,000", bought);
+                Assert.Contains("Txt_Jewel: 50", bought);
+                Assert.NotEqual(before, File.ReadAllBytes(save));
+
+                // 100 jewels for 130,000 coins: not enough, the buy-jewel popup opens instead
+                string poor = game.Send("call " + BuyCoin + " UIBuyCoin.Open_BuyConfirm 4", "show " + BuyCoin + "/Pop_BuyCoinConfirm");
+                Assert.Contains("没有足够的宝石", poor);
+                poor = game.Send("call " + BuyCoin + " UIBuyCoin.Confirm_BuyCoin", "seconds 1", "state", "show " + BuyCoin);
+                Assert.Equal("BUYJEWEL", HostSession.Value(poor, "popup"));
+                Assert.Equal("60000", HostSession.Value(poor, "coin"));
+                Assert.Equal("50", HostSession.Value(poor, "jewel"));
+                Assert.Contains("(inactive)", poor);
+            }
+        }
+
+        // ---- 5. item shop and babies
+
+        [Fact]
+        public void TheItemShopOpensAndClosesAndABoughtBabyFollowsInTheNextGame()
+        {
+            using (var game = RichLobby())
+            {
+                BuyCoins(game, 4);
+                game.Send("call " + BuyCoin + " UIBuyCoin.Close_Popup", "seconds 1");
+                Assert.Equal("490", game.State("shop"));
+
+                string open = game.Send("call " + Items + " UIItemShopCtrl.Pop_ItemShop", "seconds 1", "state", "show UI Canvas/Page_Start/Panel_Tips");
+                Assert.Equal("0", HostSession.Value(open, "shop"));
+                Assert.Contains("(inactive)", open);
+
+                string bought = game.Send("call " + Items + " UIItemManager.Button_BuyBaby", "seconds 1", "state", "show " + Items);
+                Assert.Equal("120000", HostSession.Value(bought, "coin"));
+                Assert.NotNull(HostSession.Value(bought, "Baby_Tyranno_0"));
+                Assert.Contains("Txt_Price: x20,000", bought);
+                Assert.Equal("490", HostSession.Value(game.Send("call " + Items + " UIItemShopCtrl.Pop_ItemShop", "seconds 1", "state"), "shop"));
+
+                game.Send(StartGame, "seconds 4", "stick 0 60", "seconds 4", "release", "seconds 2");
+                string play = game.Send("state");
+                Assert.Equal("PLAY", HostSession.Value(play, "state"));
+                string player = HostSession.Value(play, "position"), baby = HostSession.Value(play, "Baby_Tyranno_0");
+                Assert.True(Distance(player, "(64.0, 0.0, 64.0)") > 30, player);
+                Assert.True(Distance(player, baby) < 12, player + " / " + baby);
+            }
+        }
+
+        // A baby costs 10,000 coins more than the last; without the coins the buy-coin popup opens; four at most.
+        [Fact]
+        public void BabiesCostCoinsAndStopAtFour()
+        {
+            using (var game = RichLobby())
+            {
+                string poor = game.Send("call " + Items + " UIItemManager.Button_BuyBaby", "seconds 1", "state");
+                Assert.Equal("BUYCOIN", HostSession.Value(poor, "popup"));
+                Assert.Null(HostSession.Value(poor, "Baby_Tyranno_0"));
+                Assert.DoesNotContain("inactive", game.Send("show " + BuyCoin));
+
+                BuyCoins(game, 4);
+                Assert.Equal("130000", HostSession.Value(game.Send("call " + Items + " UIItemManager.Button_BuyBaby", "state"), "coin"));
+                game.Send("call " + BuyCoin + " UIBuyCoin.Close_Popup", "seconds 1");
+                for (int i = 0; i < 4; i++) game.Send("call " + Items + " UIItemManager.Button_BuyBaby");
+                string four = game.Send("call " + Items + " UIItemManager.Button_BuyBaby", "seconds 1", "state", "show " + Items);
+                Assert.Equal("30000", HostSession.Value(four, "coin"));
+                Assert.NotNull(HostSession.Value(four, "Baby_Tyranno_3"));
+                Assert.Contains("Txt_Price: 最大", four);
+                Assert.Equal("NONE", HostSession.Value(four, "popup"));
+            }
+        }
+
+        // ---- 7. quit
+
+        [Fact]
+        public void BackAsksToQuitNoAndBackCloseItYesQuits()
+        {
+            using (var game = new HostSession())
+            {
+                game.ToLobby();
+                string ask = game.Send("key Cancel", "state", "show UI Canvas/Pop_AskQuit");
+                Assert.Equal("ASKQUIT", HostSession.Value(ask, "popup"));
+                Assert.Contains("Txt_AskQuit: 你想退出吗?", ask);
+                // no other popup over it
+                Assert.Contains("(inactive)", game.Send(OpenOptions, "show " + Options));
+
+                Assert.Equal("NONE", HostSession.Value(game.Send("key Cancel", "seconds 1", "state"), "popup"));
+                Assert.Contains("(inactive)", game.Send("show UI Canvas/Pop_AskQuit"));
+                game.Send("key Cancel");
+                Assert.Equal("NONE", HostSession.Value(game.Send("call UI Canvas/Pop_AskQuit ClosePopup.Pop_Disappear", "seconds 1", "state"), "popup"));
+
+                string options = game.Send(OpenOptions, "seconds 1", "key Cancel", "seconds 1", "state", "show " + Options);
+                Assert.Equal("NONE", HostSession.Value(options, "popup"));
+                Assert.Contains("(inactive)", options);
+
+                Assert.Equal("ASKQUIT", HostSession.Value(game.Send("key Cancel", "state"), "popup"));
+                Assert.Contains("quit", game.Send(QuitGame));
+            }
+        }
+
+        // ---- 8. Google Play
+
+        [Fact]
+        public void GooglePlayAsksToSignInThenShowsTheRecordedHighScore()
+        {
+            using (var game = new HostSession())
+            {
+                game.ToLobby();
+                string ask = game.Send(Leaderboard, "state", "show UI Canvas/Pop_AskSignIn");
+                Assert.Equal("ASKSIGNINGPG", HostSession.Value(ask, "popup"));
+                Assert.Contains("Txt_Ask: 登录后", ask);
+
+                string signed = game.Send("call GameManager GPG.GPGSignIn", "seconds 1", "state", "show UI Canvas/Pop_AskSignIn");
+                Assert.Contains("Successfully logged in.", signed);
+                Assert.Equal("NONE", HostSession.Value(signed, "popup"));
+                Assert.Contains("(inactive)", signed);
+                Assert.Contains("Achievements:", game.Send(Achievements));
+
+                string result = game.Send(StartGame, "seconds 4", QuitGame, "seconds 7", "state");
+                Assert.Equal("RESULT", HostSession.Value(result, "state"));
+                string score = HostSession.Value(result, "score");
+                Assert.NotEqual("0", score);
+                Assert.Matches(@"Leaderboard YOUR_LEADERBOARD_ID:\s+" + score + @"\s", game.Send(Leaderboard));
+                Assert.Contains("Social: signed out", game.Send("call GameManager GPG.GPGSignOut"));
+            }
+        }
+
+        // The sign-in is saved: the next run signs in without asking, until the player says he does not want to.
+        [Fact]
+        public void TheSignInIsSavedUntilThePlayerDeclinesIt()
+        {
+            string data;
+            using (var game = new HostSession())
+            {
+                data = game.DataPath;
+                game.ToLobby();
+                Assert.Equal("ASKSIGNINGPG", HostSession.Value(game.Send(Achievements, "state"), "popup"));
+                game.Send("call GameManager GPG.GPGSignIn", "seconds 1");
+            }
+            using (var game = new HostSession(data))
+            {
+                game.ToLobby();
+                string again = game.Send(Leaderboard, "seconds 1", "state");
+                Assert.Contains("Successfully logged in.", again);
+                Assert.Equal("NONE", HostSession.Value(again, "popup"));
+                game.Send("call GameManager GameManager.Button_DontWantToSignIn");
+            }
+            using (var game = new HostSession(data))
+            {
+                game.ToLobby();
+                string asked = game.Send(Leaderboard, "state");
+                Assert.DoesNotContain("logged in", asked);
+                Assert.Equal("ASKSIGNINGPG", HostSession.Value(asked, "popup"));
+            }
+        }
+
+        [Fact]
+        public void OfflineGooglePlayOpensTheFailedConnectPopup()
+        {
+            using (var game = new HostSession(null, 1, "--offline"))
+            {
+                game.ToLobby();
+                string failed = game.Send(Leaderboard, "state", "show UI Canvas/Pop_FailedConnect");
+                Assert.Equal("FAILEDCONNECT", HostSession.Value(failed, "popup"));
+                Assert.Contains("Txt_Failed: 无法连接到", failed);
+                Assert.Equal("NONE", HostSession.Value(game.Send("key Cancel", "seconds 1", "state"), "popup"));
+                Assert.Equal("FAILEDCONNECT", HostSession.Value(game.Send(Achievements, "state"), "popup"));
+                Assert.Contains("Log in failed...", game.Send("call GameManager GPG.GPGSignIn"));
+            }
+        }
+
+        // ---- 9. decorations
+
+        [Fact]
+        public void TheFrameCounterTheSpinningDinosaurAndTheOpeningEffect()
+        {
+            using (var game = new HostSession())
+            {
+                string early = game.Send("frames 15", "state", "show Eff_Opening");
+                Assert.DoesNotContain("error", early);
+                double angle = Num(early, "lobby dino");
+                string later = game.Send("frames 30", "state", "show UI Canvas/Txt_FrameCount");
+                Assert.Equal((angle + 30) % 360, Num(later, "lobby dino"), 1);
+                Assert.Contains("Txt_FrameCount: 30", later);
+                Assert.Contains("error: no object", game.Send("seconds 3", "show Eff_Opening"));
+            }
+        }
+    }
+}
