@@ -608,7 +608,7 @@ public class FollowTarget : MonoBehaviour
                 isFadingIn = true;
 
                 m_AudioSource.clip = audioClips[(int)m_iBGMtoPlay];
-                m_AudioSource.Play();
+                if (PlayerPrefs.GetInt("isPlayBGM").Equals(1)) m_AudioSource.Play();
 
                 Timing.RunCoroutine(Do_FadeInBGM());
             }

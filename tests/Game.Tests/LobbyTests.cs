@@ -184,14 +184,16 @@ namespace Game.Tests
             using (var game = new HostSession())
             {
                 game.ToLobby();
-                string state = game.Send("seconds 3", OpenOptions, "state");
+                string state = game.Send(OpenOptions, "state");
                 Assert.Equal("OPTIONS", HostSession.Value(state, "popup"));
-                Assert.Equal("BGM_DRUM", HostSession.Value(state, "music"));
-                Assert.InRange(Num(state, "camera distance"), 13, 17);
                 Assert.Contains("Txt_Title: 选项", game.Send("show " + Options));
 
+                // off while the lobby's tune is still fading in: it stays off
                 Assert.Equal("off", HostSession.Value(game.Send("call " + Options + " UIOptions.Button_Music 0", "state"), "music"));
-                Assert.Equal("BGM_DRUM", HostSession.Value(game.Send("call " + Options + " UIOptions.Button_Music 1", "state"), "music"));
+                Assert.Equal("off", HostSession.Value(game.Send("seconds 3", "state"), "music"));
+                state = game.Send("call " + Options + " UIOptions.Button_Music 1", "state");
+                Assert.Equal("BGM_DRUM", HostSession.Value(state, "music"));
+                Assert.InRange(Num(state, "camera distance"), 13, 17);
                 Assert.InRange(Num(game.Send("call " + Options + " UIOptions.Button_Camera 2", "seconds 3", "state"), "camera distance"), 28, 32);
                 Assert.Equal("1", HostSession.Value(game.Send("call " + Options + " UIOptions.Button_FollowCam 1", "state"), "turn speed"));
                 Assert.Equal("2", HostSession.Value(game.Send("call " + Options + " UIOptions.Button_FollowCam 0", "state"), "turn speed"));
