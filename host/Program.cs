@@ -158,6 +158,7 @@ static class Program
             if (x.enabled && !string.IsNullOrEmpty(x.text)) Console.WriteLine(PathOf(t) + ": " + x.text.Replace("\n", "\\n"));
         foreach (TMPro.TextMeshPro x in t.gameObject.GetComponents<TMPro.TextMeshPro>())
             if (x.enabled && !string.IsNullOrEmpty(x.text)) Console.WriteLine(PathOf(t) + ": " + x.text.Replace("\n", "\\n"));
+        foreach (Button b in t.gameObject.GetComponents<Button>()) if (!b.interactable) Console.WriteLine(PathOf(t) + ": (off)");
         for (int i = 0; i < t.childCount; i++) ShowTexts(t.GetChild(i));
     }
 
@@ -198,6 +199,7 @@ static class Program
         if (GameManager.gData != null) Console.WriteLine("camera: " + GameManager.gData.m_vCameraAngle.y.ToString("0.0"));
         Console.WriteLine("kills: " + s.Kill);
         Console.WriteLine("playtime: " + s.PlayTime.ToString("0.0"));
+        Console.WriteLine("babies: " + string.Join(" ", s.babyInfo.Where(b => b.isActive).Select(b => b.Level + "/" + b.Experience)));
     }
     static readonly string[] PlayerHP = { "m_fHP", "m_fHealth" };
 

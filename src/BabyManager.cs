@@ -921,6 +921,7 @@ public class BabyManager : MonoBehaviour
 	public void Set_BabyResult()
 	{
 		int _exp = (int)m_fTime_Play;
+		m_fTime_Play = 0f;
 		if (Check_BabyLevelUp(_exp))
 		{
 			Debug.Log("Baby #" + m_iBabyIndex + " leveled up: " + GameManager.savedGame.babyInfo[m_iBabyIndex].Level);

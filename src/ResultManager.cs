@@ -127,6 +127,7 @@ public class ResultManager : MonoBehaviour
                 }
             }
 
+            txt_Result[3].text = PlayerManager.pData.m_iExpCurrent > 0 ? PlayerManager.pData.m_iExpCurrent.ToString("#,#,#") : "0";
             if (PlayerManager.pData.m_iExpCurrent > 0)
             {
                 isResultOn = true;
@@ -148,7 +149,6 @@ public class ResultManager : MonoBehaviour
             txt_Result[0].text = GameManager.savedGame.Kill.ToString();
             txt_Result[1].text = ((int)GameManager.savedGame.PlayTime / 60).ToString("00") + "' " + ((int)GameManager.savedGame.PlayTime % 60).ToString("00") + "\"";
             txt_Result[2].text = GameManager.gData.m_iCurrentScore > 0 ? GameManager.gData.m_iCurrentScore.ToString("#,#,#") : "0";
-            txt_Result[3].text = PlayerManager.pData.m_iExpCurrent > 0 ? PlayerManager.pData.m_iExpCurrent.ToString("#,#,#") : "0";
             txt_Result[4].text = GameManager.gData.m_iCurrentCoin > 0 ? GameManager.gData.m_iCurrentCoin.ToString("#,#,#") : "0";
 
             img_ExpBar.fillAmount = (float)GameManager.savedGame.Experience / (float)(GameManager.savedGame.Level * 1000);
@@ -232,6 +232,7 @@ public class ResultManager : MonoBehaviour
         else
         {
             m_iAchievedList = null;
+            GameManager.SaveGame();
             pop_Achievement.GetComponent<ClosePopup>().Pop_Disappear();
         }
     }
