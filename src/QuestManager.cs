@@ -308,7 +308,6 @@ public class QuestManager : MonoBehaviour
         }
         else if(m_iRewardType[m_iQuestIndex].Equals(1))
         {
-            GameManager.savedGame.Coin += m_iRewardQuantity[m_iQuestIndex];
             set_Coin(m_iRewardQuantity[m_iQuestIndex]);
         }        
 
