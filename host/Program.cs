@@ -79,6 +79,8 @@ static class Program
             case "show": Show(rest.Length > 0 ? rest : "UI Canvas"); break;
             case "state": State(); break;
             case "dinos": Dinos(); break;
+            case "items": Items(); break;
+            case "look": Look(rest); break;
             case "quit": quit = true; break;
             default: Console.WriteLine("error: unknown command " + w[0]); break;
         }
@@ -205,13 +207,55 @@ static class Program
     {
         GameObject player = GameObject.Find("Player");
         Vector3 pp = player == null ? Vector3.zero : player.transform.position;
-        List<GameObject> dinos = EngineHost.SceneRoots.Where(g => g.activeInHierarchy && g.CompareTag("DINO")).ToList();
+        // Roots, and the one held in the player's jaw.
+        List<GameObject> dinos = EngineHost.SceneRoots.Where(g => g.activeInHierarchy)
+            .SelectMany(g => g.CompareTag("DINO") ? new[] { g } : g.GetComponentsInChildren<DinoHandler>().Select(h => h.gameObject).Where(d => d.CompareTag("DINO")).ToArray()).ToList();
         foreach (GameObject go in dinos.OrderBy(g => (g.transform.position - pp).sqrMagnitude))
         {
             DinoHandler h = go.GetComponent<DinoHandler>();
             Vector3 p = go.transform.position;
-            Console.WriteLine(string.Format("{0} at {1} dist {2:0.0} hp {3:0.0}", go.name, V(p), Math.Sqrt((p - pp).sqrMagnitude), h == null ? 0f : h.m_fHP));
+            Transform mark = go.transform.Find("Mark_Alarm");
+            SpriteRenderer alarm = mark == null ? null : mark.GetComponent<SpriteRenderer>();
+            Console.WriteLine(string.Format("{0} at {1} dist {2:0.0} hp {3:0.0}", go.name, V(p), Math.Sqrt((p - pp).sqrMagnitude), h == null ? 0f : h.m_fHP)
+                + (alarm != null && alarm.enabled && alarm.sprite != null ? " " + alarm.sprite.name : "") + (h != null && h.isCaught ? " caught" : ""));
         }
         Console.WriteLine("dinos: " + dinos.Count);
+    }
+
+    // The ground items and the jewel (parented to the terrain tiles), nearest first.
+    static void Items()
+    {
+        GameObject player = GameObject.Find("Player");
+        Vector3 pp = player == null ? Vector3.zero : player.transform.position;
+        var items = new List<Transform>();
+        foreach (GameObject r in EngineHost.SceneRoots)
+            if (r.activeInHierarchy)
+                foreach (MonoBehaviour c in r.GetComponentsInChildren<MonoBehaviour>())
+                    if (c is ItemCtrl || c is JewelSpinner) items.Add(c.transform);
+        foreach (Transform t in items.OrderBy(t => (t.position - pp).sqrMagnitude))
+        {
+            Renderer r = t.GetComponent<ItemCtrl>() != null ? t.GetChild(0).GetComponent<Renderer>() : null;
+            Console.WriteLine(string.Format("{0} at {1} dist {2:0.0}", t.name, V(t.position), Math.Sqrt((t.position - pp).sqrMagnitude))
+                + (r == null ? "" : string.Format(" alpha {0:0.00}", r.material.color.a)));
+        }
+        Console.WriteLine("items: " + items.Count);
+    }
+
+    // What the player sees of one object: shown or not, where, and its image's fill and colour.
+    static void Look(string path)
+    {
+        GameObject go = EngineHost.FindAny(path);
+        if (go == null) { Console.WriteLine("error: no object " + path); return; }
+        Console.WriteLine("active: " + go.activeInHierarchy);
+        Console.WriteLine("position: " + V(go.transform.position));
+        Console.WriteLine("rotation: " + V(go.transform.rotation.eulerAngles));
+        int shown = 0;
+        for (int i = 0; i < go.transform.childCount; i++) if (go.transform.GetChild(i).gameObject.activeSelf) shown++;
+        Console.WriteLine("children: " + shown + " shown of " + go.transform.childCount);
+        if (go.transform is RectTransform rt) Console.WriteLine(string.Format("anchored: ({0:0.0}, {1:0.0})", rt.anchoredPosition.x, rt.anchoredPosition.y));
+        Image img = go.GetComponent<Image>();
+        SpriteRenderer sr = go.GetComponent<SpriteRenderer>();
+        if (sr != null) Console.WriteLine("sprite: " + (sr.sprite == null ? "none" : sr.sprite.name) + (sr.enabled ? "" : " (hidden)"));
+        if (img != null) Console.WriteLine(string.Format("fill: {0:0.00}\ncolor: ({1:0.00}, {2:0.00}, {3:0.00}, {4:0.00})", img.fillAmount, img.color.r, img.color.g, img.color.b, img.color.a));
     }
 }

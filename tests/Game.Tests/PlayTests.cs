@@ -76,7 +76,7 @@ namespace Game.Tests
         }
 
         // Chases the nearest wanted live dinosaur and stands to bite it; stops when done says so or the game leaves play.
-        static string Hunt(HostSession g, Func<Dino, bool> want, Func<string, bool> done, int steps = 3000, float near = 3f)
+        static string Hunt(HostSession g, Func<Dino, bool> want, Func<string, bool> done, int steps = 3000, float near = 3f, Func<List<Dino>, Dino> pick = null)
         {
             string state = "";
             for (int i = 0; i < steps; i++)
@@ -84,7 +84,8 @@ namespace Game.Tests
                 string o = g.Send("state", "dinos");
                 state = o;
                 if (done(o) || !Is(o, "state", "PLAY") || !Is(o, "popup", "NONE")) break;
-                Dino d = Dinos(o).FirstOrDefault(x => x.Hp > 0 && want(x));
+                List<Dino> live = Dinos(o).Where(x => x.Hp > 0 && want(x)).ToList();
+                Dino d = pick != null && live.Count > 0 ? pick(live) : live.FirstOrDefault();
                 if (d == null) g.Send("release", "seconds 1");
                 else if (d.Dist < near) g.Send("release", "frames 5");
                 else { Steer(g, o, d.X, d.Z); g.Send("frames 5"); }
@@ -222,6 +223,253 @@ namespace Game.Tests
                 string before = g.State("camera");
                 g.Send("stick 60 0", "seconds 1", "release");
                 Assert.NotEqual(before, g.State("camera"));
+            }
+        }
+
+        // Job 3: bite, fight back, kill and its rewards, a new dinosaur.
+        [Fact]
+        public void BitingAFighterKillsItForScoreCoinsAndExperienceAndNewOnesCome()
+        {
+            using (var g = Play())
+            {
+                bool digits = false, hurt = false;
+                string end = Hunt(g, d => d.Species == "TYRANNOSAURUS", o =>
+                {
+                    digits |= Regex.IsMatch(g.Send("show TYRANNOSAURUS"), @"DamageDigits: -\d+");
+                    float hp = F(HostSession.Value(o, "hp"));
+                    if (hp < 200 && !hurt)
+                    {
+                        hurt = true;
+                        Assert.Equal(hp / 200f, Fill(g, InGame + "/Panel_GameInfo/Img_HealthBar"), 2);
+                    }
+                    return !Dinos(o).Any(d => d.Species == "TYRANNOSAURUS" && d.Hp > 0);
+                });
+                Assert.True(digits, "damage digits over the bitten dinosaur");
+                Assert.True(hurt, "it fought back");
+                Assert.Equal("True", Look(g, "Eff_BloodSplash/Blood_Splash02_0", "active"));
+                Assert.Equal("2", HostSession.Value(end, "kills"));
+                g.Send("seconds 3");
+                Assert.True(int.Parse(g.State("score")) > 0);
+                Assert.Matches(@"Txt_CoinCurrent: [1-9]", g.Send("show " + InGame + "/Panel_GameInfo"));
+                Assert.True(Fill(g, InGame + "/Panel_GameInfo/Img_ExpBar") > 0f);
+                Assert.Contains(Dinos(g.Send("dinos")), d => d.Species == "CARNOTAURUS");
+            }
+        }
+
+        // Job 3: the quest species, a pack wiped out, the completed quest's popup and reward.
+        [Fact]
+        public void HuntingTheQuestSpeciesCompletesTheQuestWithItsPopupAndReward()
+        {
+            using (var g = Play())
+            {
+                bool extinct = false;
+                var seen = new HashSet<string>();
+                Hunt(g, d => QuestGroup.Contains(d.Species), o =>
+                {
+                    foreach (Dino d in Dinos(o)) seen.Add(d.Species);
+                    extinct |= g.Send("show " + InGame + "/Eff_Extinction").Contains("Txt_Bonus: ");
+                    return false;
+                });
+                Assert.True(extinct, "wiping out a pack shows the extinction effect");
+                Assert.Contains("EDMONTONIA", seen);
+                Assert.Contains("MAIASAURA", seen);
+                string s = g.Send("state");
+                Assert.Equal("QUESTCOMPLETE", HostSession.Value(s, "popup"));
+                Assert.Contains("Num_Quest: (10/10)", g.Send("show " + Quest));
+                string pop = g.Send("show UI Canvas/Pop_QuestComplete");
+                Assert.Contains("Txt_Title: 任务完成 !!", pop);
+                Assert.Contains("Txt_Quantity: 1", pop);
+                g.Send("seconds 2");
+                Assert.Equal(HostSession.Value(s, "playtime"), g.State("playtime"));
+
+                long jewels = long.Parse(HostSession.Value(s, "jewel"));
+                TakeQuestReward(g);
+                s = g.Send("state");
+                Assert.Equal("NONE", HostSession.Value(s, "popup"));
+                Assert.Equal(jewels + 1, long.Parse(HostSession.Value(s, "jewel")));
+                string q = g.Send("show " + Quest);
+                Assert.Contains("Txt_Quest: 狩猎 10 副栉龙.", q);
+                Assert.Contains("Num_Quest: (0/10)", q);
+                Assert.Equal("(0.0, 0.0)", Look(g, Quest, "anchored"));
+            }
+        }
+
+        static Vec Nearest(HostSession g, string item)
+        {
+            Match m = Regex.Match(g.Send("items"), "^" + item + @"\S* at (\([^)]*\))", RegexOptions.Multiline);
+            return V(m.Groups[1].Value);
+        }
+
+        static bool Near(string state, Vec p, float d) { return Dist(V(HostSession.Value(state, "position")), p) < d; }
+
+        // Job 4
+        [Fact]
+        public void ItemsHealMakeInvincibleAndAddAJewelThenComeBackElsewhere()
+        {
+            using (var g = Play())
+            {
+                Vec jewel = Nearest(g, "Jewel");
+                GoTo(g, jewel.X, jewel.Z, o => HostSession.Value(o, "jewel") == "1");
+                Assert.Equal("1", g.State("jewel"));
+                Assert.Contains("Txt_JewelCurrent: 1", g.Send("show " + InGame + "/Panel_GameInfo"));
+                Assert.Equal(-10f, Nearest(g, "Jewel").Y);
+
+                Vec mushroom = Nearest(g, "Item_Mushroom");
+                GoTo(g, mushroom.X, mushroom.Z, o => g.Send("look " + InGame + "/Panel_Invincible").Contains("active: True"));
+                Assert.Contains("Txt_Effect: 无敌了 !!!", g.Send("show " + InGame + "/Eff_TextEffect"));
+                g.Send("seconds 1");
+                float[] purple = Color(g, InGame);
+                Assert.True(purple[0] == 1f && purple[1] == 0f && purple[2] == 1f && purple[3] > 0f, "the purple flash");
+                Assert.True(Fill(g, InGame + "/Panel_Invincible/Img_Timer") < 1f);
+                Assert.DoesNotContain(g.Send("items"), "(" + mushroom.X.ToString("0.0", CultureInfo.InvariantCulture) + ", 0.0, " + mushroom.Z.ToString("0.0", CultureInfo.InvariantCulture) + ")");
+                Assert.True(Until(g, o => g.Send("look " + InGame + "/Panel_Invincible").Contains("active: False"), "seconds 1", 12));
+                Assert.Equal(0f, Color(g, InGame)[3]);
+
+                // Bitten by a fighter, then an egg.
+                Hunt(g, d => Fighters.Contains(d.Species), o => F(HostSession.Value(o, "hp")) < 170);
+                float hp = F(g.State("hp"));
+                Vec egg = Nearest(g, "Item_Eggs");
+                GoTo(g, egg.X, egg.Z, o => F(HostSession.Value(o, "hp")) != hp);
+                Assert.Equal(Math.Min(200f, hp + 40f), F(g.State("hp")), 1);
+                Assert.Contains("Txt_Effect: 好吃  !!!", g.Send("show " + InGame + "/Eff_TextEffect"));
+                g.Send("frames 45");
+                Assert.Matches(@"alpha 0\.[0-9]", g.Send("items"));
+                g.Send("seconds 3");
+                Assert.True(Dist(Nearest(g, "Item_Eggs"), egg) > 1f, "the egg came back elsewhere");
+            }
+        }
+
+        // Job 5
+        [Fact]
+        public void RoarPanicsShockwaveHitsAndAWeakDinosaurIsCaughtAndAwardedOnce()
+        {
+            using (var g = Play())
+            {
+                Hunt(g, d => true, o => Dinos(o)[0].Dist < 15, near: 0f);
+                g.Send("call Player PlayerManager.Button_Cry", "seconds 0.7");
+                Assert.Equal("True", Look(g, "Player/Model/Effect16_Explosion", "active"));
+                List<Dino> dinos = Dinos(g.Send("dinos"));
+                Assert.All(dinos.Where(d => d.Dist < 25), d => Assert.Contains("Panic", d.Marks));
+                Assert.All(dinos.Where(d => d.Dist > 35), d => Assert.DoesNotContain("Panic", d.Marks));
+
+                g.Send("seconds 5");
+                float hp = Dinos(g.Send("dinos"))[0].Hp;
+                g.Send("call Player PlayerManager.Button_Shock", "frames 10");
+                Assert.True(V(g.State("position")).Y > 1f, "the jump");
+                Vec cam = V(Look(g, "Main Camera", "position"));
+                g.Send("frames 16");
+                Assert.Equal(0f, V(g.State("position")).Y);
+                Assert.NotEqual(cam.Y, V(Look(g, "Main Camera", "position")).Y);
+                g.Send("seconds 1");
+                List<Dino> after = Dinos(g.Send("dinos"));
+                Assert.True(after[0].Hp < hp, "the shockwave hit the dinosaur within 30");
+                Assert.All(after.Where(d => d.Dist > 35), d => Assert.Equal(105f, d.Hp));
+
+                long kills = 0;
+                string end = Hunt(g, d => Fighters.Contains(d.Species), o => o.Contains(" caught"));
+                Assert.Contains(" caught", end);
+                kills = long.Parse(HostSession.Value(end, "kills"));
+                g.Send("seconds 2.2");
+                Assert.Equal(kills + 1, long.Parse(g.State("kills")));
+                Assert.Equal("0 shown of 0", Look(g, "Player/Model/Jaw", "children"));
+                g.Send("seconds 2");
+                Assert.Equal(kills + 1, long.Parse(g.State("kills")));
+            }
+        }
+
+        // Job 6
+        [Fact]
+        public void OwnedBabyFollowsFightsTakesDamageAndDies()
+        {
+            using (var g = Play(4, CopyOfBabySave()))
+            {
+                Vec p = V(g.State("position"));
+                Assert.True(Dist(V(Look(g, "Baby_Tyranno_0", "position")), p) < 6, "the baby beside the player");
+                Assert.Equal("True", Look(g, InGame + "/Panel_Health/Panel_Baby_0", "active"));
+                Assert.Equal("False", Look(g, InGame + "/Panel_Health/Panel_Baby_1", "active"));
+                Assert.Equal(1f, Fill(g, Baby0Bar));
+
+                // Stand beside a raptor pack; the player may die meanwhile and continue (the ad's two free continues).
+                float low = 1f;
+                bool followed = false;
+                for (int round = 0; round < 3 && low > 0f; round++)
+                {
+                    Hunt(g, d => d.Species == "VELOCIRAPTOR" || d.Species == "OVIRAPTOR" || d.Species == "COMPSOGNATHUS", o =>
+                    {
+                        Vec at = V(HostSession.Value(o, "position"));
+                        followed |= Dist(at, p) > 20 && Dist(V(Look(g, "Baby_Tyranno_0", "position")), at) < 10;
+                        low = Math.Min(low, Fill(g, Baby0Bar));
+                        return low == 0f;
+                    }, 1500, 12f);
+                    if (g.State("state") == "CONTINUE") g.Send("seconds 1", "call UI Canvas/Pop_AskContinue UIAskContinue.Watching_Ad", "seconds 4");
+                }
+                Assert.True(followed, "the baby followed the player");
+                Assert.Equal(0f, low);
+                Assert.True(long.Parse(g.State("kills")) > 0);
+                Vec dead = V(Look(g, "Baby_Tyranno_0", "position"));
+                g.Send("stick 0 60", "seconds 2", "release");
+                Assert.Equal(dead.X, V(Look(g, "Baby_Tyranno_0", "position")).X);
+            }
+        }
+
+        // Job 7
+        [Fact]
+        public void InfoQuestAndSensorPanelsToggleAndTheSensorTurnsWithTheCamera()
+        {
+            using (var g = Play())
+            {
+                string info = InGame + "/Panel_GameInfo", sensor = InGame + "/Panel_DinoSensor";
+                g.Send("seconds 1", "call " + info + " UIInfoCtrl.Set_Disable", "seconds 1");
+                Assert.Equal("(0.0, 60.0)", Look(g, info, "anchored"));
+                Assert.Equal("True", Look(g, InGame + "/Btn_Info", "active"));
+                g.Send("call " + info + " UIInfoCtrl.Set_Enable", "seconds 1");
+                Assert.Equal("(0.0, 0.0)", Look(g, info, "anchored"));
+                Assert.Equal("False", Look(g, InGame + "/Btn_Info", "active"));
+
+                g.Send("call " + Quest + " QuestManager.Open_Quest", "seconds 1");
+                Assert.Equal("(0.0, 0.0)", Look(g, Quest, "anchored"));
+                g.Send("call " + Quest + " QuestManager.Open_Quest", "seconds 1");
+                Assert.Equal("(230.0, 0.0)", Look(g, Quest, "anchored"));
+
+                int near = Dinos(g.Send("dinos")).Count(d => d.Dist < 90);
+                int icons = int.Parse(Regex.Match(Look(g, sensor, "children"), @"^\d+").Value) - 1;
+                Assert.True(near > 0 && icons >= near && icons < 26, icons + " icons for " + near + " near dinosaurs");
+                Assert.Equal(225f, V(Look(g, sensor, "rotation")).Z, 1);
+                g.Send("drag 300", "seconds 1");
+                Assert.Equal(255f, V(Look(g, sensor, "rotation")).Z, 1);
+                g.Send("call " + sensor + " UIDinoSensor.Button_Sensor", "seconds 1");
+                Assert.Equal("(-90.0, 90.0)", Look(g, sensor, "anchored"));
+                g.Send("call " + sensor + " UIDinoSensor.Button_Sensor", "seconds 1");
+                Assert.Equal("(0.0, 0.0)", Look(g, sensor, "anchored"));
+            }
+        }
+
+        // Job 8
+        [Fact]
+        public void OptionsAndAskQuitPopupsPauseTheGame()
+        {
+            using (var g = Play())
+            {
+                g.Send("seconds 20");
+                string s = g.Send("call UI Canvas/Pop_Options UIOptions.Open_Popup", "state", "dinos");
+                Assert.Equal("OPTIONS", HostSession.Value(s, "popup"));
+                string d = g.Send("seconds 3", "dinos");
+                Assert.Equal(HostSession.Value(s, "playtime"), g.State("playtime"));
+                Assert.Equal(Dinos(s).Select(x => x.X + x.Z), Dinos(d).Select(x => x.X + x.Z));
+                g.Send("key Cancel", "seconds 1");
+                Assert.Equal("NONE", g.State("popup"));
+                float t = F(g.State("playtime"));
+                g.Send("seconds 1");
+                Assert.True(F(g.State("playtime")) > t + 0.9f);
+
+                s = g.Send("key Cancel", "state");
+                Assert.Equal("ASKQUIT", HostSession.Value(s, "popup"));
+                g.Send("seconds 2");
+                Assert.Equal(HostSession.Value(s, "playtime"), g.State("playtime"));
+                g.Send("call UI Canvas/Pop_AskQuit ClosePopup.Pop_Disappear", "seconds 1");
+                t = F(g.State("playtime"));
+                g.Send("seconds 1");
+                Assert.True(F(g.State("playtime")) > t + 0.9f);
             }
         }
     }
