@@ -76,7 +76,7 @@ namespace Game.Tests
         }
 
         // Chases the nearest wanted live dinosaur and stands to bite it; stops when done says so or the game leaves play.
-        static string Hunt(HostSession g, Func<Dino, bool> want, Func<string, bool> done, int steps = 3000, float near = 3f, Func<List<Dino>, Dino> pick = null)
+        static string Hunt(HostSession g, Func<Dino, bool> want, Func<string, bool> done, int steps = 3000, float near = 3f, Func<List<Dino>, Dino> pick = null, int frames = 5)
         {
             string state = "";
             for (int i = 0; i < steps; i++)
@@ -87,8 +87,8 @@ namespace Game.Tests
                 List<Dino> live = Dinos(o).Where(x => x.Hp > 0 && want(x)).ToList();
                 Dino d = pick != null && live.Count > 0 ? pick(live) : live.FirstOrDefault();
                 if (d == null) g.Send("release", "seconds 1");
-                else if (d.Dist < near) g.Send("release", "frames 5");
-                else { Steer(g, o, d.X, d.Z); g.Send("frames 5"); }
+                else if (d.Dist < near) g.Send("release", "frames " + frames);
+                else { Steer(g, o, d.X, d.Z); g.Send("frames " + frames); }
             }
             g.Send("release");
             return state;
@@ -115,7 +115,7 @@ namespace Game.Tests
         }
 
         // A save with one baby, bought honestly: two quests (a jewel, then 10,000 coins) in one game, the result page, the lobby's buy button.
-        sealed class BabySave { public string Path, Gold, Coin, NextQuest; }
+        sealed class BabySave { public string Path, Gold, Coin; }
         static readonly Lazy<BabySave> babySave = new Lazy<BabySave>(() =>
         {
             var r = new BabySave();
@@ -135,7 +135,6 @@ namespace Game.Tests
                 g.Send("call UI Canvas/Page_Result ResultManager.Button_Next");
                 Assert.True(Until(g, s => Is(s, "state", "READY"), "seconds 1", 10));
                 g.Send("call UI Canvas/Page_Start/Panel_Items UIItemManager.Button_BuyBaby", "frames 2");
-                r.NextQuest = HostSession.Value(g.Send("show " + Quest), Quest + "/Txt_Quest");
                 r.Path = g.DataPath;
             }
             return r;
@@ -470,6 +469,129 @@ namespace Game.Tests
                 t = F(g.State("playtime"));
                 g.Send("seconds 1");
                 Assert.True(F(g.State("playtime")) > t + 0.9f);
+            }
+        }
+
+        static bool InBands(float drop, params float[] bands)
+        {
+            for (int i = 0; i < bands.Length; i += 2) if (drop >= bands[i] - 0.05f && drop <= bands[i + 1] + 0.05f) return true;
+            return false;
+        }
+
+        // Falloff, 20% criticals and misses, both ways: the player's bites (attack 20) and the dinosaurs' (10.5 at level 1);
+        // the health bar, and the red flash below 25.
+        [Fact]
+        public void BitesFollowTheFalloffAndCriticalBandsAndLowHealthFlashesRed()
+        {
+            using (var g = Play())
+            {
+                var dinoHp = new Dictionary<string, float>();
+                var ours = new List<float>();
+                var theirs = new List<float>();
+                float hp = 200f;
+                bool red = false;
+                for (int life = 0; life < 3 && !red; life++)
+                {
+                    hp = 200f;
+                    Hunt(g, d => d.Species == "TYRANNOSAURUS" || d.Species == "ANKYLOSAURUS" || d.Species == "CARNOTAURUS" || d.Species == "TRICERATOPS", o =>
+                {
+                    foreach (Dino d in Dinos(o).Where(d => d.Dist < 12))
+                    {
+                        string key = d.Name + (int)d.X;
+                        if (dinoHp.TryGetValue(key, out float was) && d.Hp < was && d.Hp > 0 && !d.Marks.Contains("caught")) ours.Add(was - d.Hp);
+                        dinoHp[key] = d.Hp;
+                    }
+                    float now = F(HostSession.Value(o, "hp"));
+                    if (now < hp && now > 0) theirs.Add(hp - now);
+                    hp = now;
+                    if (now < 25 && now > 0)
+                    {
+                        Assert.Equal(now / 200f, Fill(g, InGame + "/Panel_GameInfo/Img_HealthBar"), 2);
+                        float[] c = Color(g, InGame);
+                        red |= c[0] == 1f && c[1] == 0f && c[2] == 0f && c[3] > 0f;
+                    }
+                    return now <= 0;
+                }, 4000, 2.5f, null, 2);
+                    if (g.State("state") == "CONTINUE") g.Send("seconds 1", "call UI Canvas/Pop_AskContinue UIAskContinue.Watching_Ad", "seconds 4");
+                }
+                Assert.True(red, "the red flash below 25");
+                Assert.True(ours.Count > 5 && theirs.Count > 5);
+                // ours: far 10-14, mid 15-19, near 27.6-34, critical 40-44 (a dino heals 1 point now and then)
+                Assert.All(ours, d => Assert.True(InBands(d, 9f, 14f, 14f, 19f, 26.6f, 34f, 39f, 44f), "our bite " + d));
+                Assert.Contains(ours, d => d >= 39f);
+                Assert.Contains(ours, d => d < 35f);
+                // theirs: far 5.25-7.35, mid 7.9-9.95, near 14.5-17.85, critical 21-23.1
+                Assert.All(theirs.Where(d => d < 24f), d => Assert.True(InBands(d, 5.2f, 7.4f, 7.8f, 10f, 14.4f, 17.9f, 21f, 23.2f), "their bite " + d));
+                Assert.Contains(theirs, d => d >= 21f);
+            }
+        }
+
+        // The mushroom's 10 seconds run in play time only; meanwhile no bite hurts.
+        [Fact]
+        public void InvincibilityLastsTenSecondsOfPlayAndBlocksBites()
+        {
+            using (var g = Play())
+            {
+                Vec mushroom = Nearest(g, "Item_Mushroom");
+                GoTo(g, mushroom.X, mushroom.Z, o => g.Send("look " + InGame + "/Panel_Invincible").Contains("active: True"));
+                float hp = F(g.State("hp"));
+                g.Send("call UI Canvas/Pop_Options UIOptions.Open_Popup", "seconds 5", "key Cancel", "seconds 1");
+                Hunt(g, d => Fighters.Contains(d.Species), o => false, 40);
+                Assert.Equal(hp, F(g.State("hp")));
+                Assert.Equal("True", Look(g, InGame + "/Panel_Invincible", "active"));
+                Assert.True(Until(g, o => g.Send("look " + InGame + "/Panel_Invincible").Contains("active: False"), "frames 3", 100));
+                Assert.Equal(0f, Color(g, InGame)[3]);
+                Hunt(g, d => Fighters.Contains(d.Species), o => F(HostSession.Value(o, "hp")) < hp, 400);
+                Assert.True(F(g.State("hp")) < hp, "bites hurt again");
+            }
+        }
+
+        // When a pack's leader (member 0) falls first, the next member leads: the pack still ends, with its bonus, and a new one comes.
+        [Fact]
+        public void APackWhoseLeaderFallsFirstStillEndsWithItsExtinctionBonus()
+        {
+            using (var g = Play())
+            {
+                bool extinct = false;
+                Hunt(g, d => d.Species == "PARASAUROLOPHUS", o =>
+                    extinct = g.Send("show " + InGame + "/Eff_Extinction").Contains("Txt_Bonus: "),
+                    pick: live => live.FirstOrDefault(d => d.Name.EndsWith("_0") && d.Dist < 150) ?? live[0]);
+                Assert.True(extinct);
+                Assert.Matches(@"Txt_Bonus: [1-9]\d+", g.Send("show " + InGame + "/Eff_Extinction"));
+            }
+        }
+
+        // A quest's coin reward comes once (with the game's coins), and the quest index and progress carry to the next game.
+        [Fact]
+        public void QuestRewardCoinsCountOnceAndTheQuestCarriesOver()
+        {
+            BabySave save = babySave.Value;
+            Assert.Equal(save.Gold.Replace(",", ""), save.Coin);
+            Assert.True(long.Parse(save.Coin) > 10000);
+            using (var g = Play(1, CopyOfBabySave()))
+            {
+                string q = g.Send("show " + Quest);
+                Assert.Contains("Txt_Quest: 狩猎 3 鱼龙 .", q);
+                Assert.Contains("Num_Quest: (0/3)", q);
+            }
+        }
+
+        // Outside play the stick, the skills and the items do nothing, and the start button works only from the lobby.
+        [Fact]
+        public void StickSkillsAndStartDoNothingOutsideTheirState()
+        {
+            using (var g = new HostSession())
+            {
+                g.ToLobby();
+                g.Send("stick 0 60", "seconds 1", "release", "call Player PlayerManager.Button_Cry", "call Player PlayerManager.Button_Shock", "seconds 1");
+                Assert.Equal("(64.0, 0.0, 64.0)", g.State("position"));
+                Assert.Equal("False", Look(g, "Player/Model/Effect16_Explosion", "active"));
+                Assert.Equal("False", Look(g, "Player/Model/Effect14", "active"));
+                g.Send("call UI Canvas/Page_Start StartManager.Button_Start");
+                Assert.True(Until(g, o => Is(o, "state", "PLAY")));
+                g.Send("call UI Canvas/Page_Start StartManager.Button_Start");
+                Assert.Equal("PLAY", g.State("state"));
+                Assert.Equal("False", Look(g, "UI Canvas/Page_Start", "active"));
             }
         }
     }
