@@ -538,6 +538,7 @@ namespace Game.Tests
                 g.Send("call UI Canvas/Pop_Options UIOptions.Open_Popup", "seconds 5", "key Cancel", "seconds 1");
                 Hunt(g, d => Fighters.Contains(d.Species), o => false, 40);
                 Assert.Equal(hp, F(g.State("hp")));
+                Assert.True(long.Parse(g.State("kills")) > 0, "an invincible bite kills");
                 Assert.Equal("True", Look(g, InGame + "/Panel_Invincible", "active"));
                 Assert.True(Until(g, o => g.Send("look " + InGame + "/Panel_Invincible").Contains("active: False"), "frames 3", 100));
                 Assert.Equal(0f, Color(g, InGame)[3]);
