@@ -22,12 +22,11 @@ static class Program
             {
                 case "--data": EngineHost.DataPath = next; i++; break;
                 case "--seed": EngineHost.SetSeed(int.Parse(next)); i++; break;
-                case "--step": EngineHost.FrameTime = float.Parse(next); i++; break;
                 case "--offline": EngineHost.InternetReachability = NetworkReachability.NotReachable; break;
                 case "--lang":
                     EngineHost.SystemLanguage = (SystemLanguage)Enum.Parse(typeof(SystemLanguage), next, true); i++; break;
                 default:
-                    Console.Error.WriteLine("usage: host [--data DIR] [--seed N] [--lang english|chinese|korean] [--offline] [--step SECONDS]");
+                    Console.Error.WriteLine("usage: host [--data DIR] [--seed N] [--lang english|chinese|korean] [--offline]");
                     return 2;
             }
         }

@@ -19,10 +19,11 @@ namespace UnityEngine
         internal double m_Due;
         internal Coroutine m_WaitFor;
         internal bool m_Done;
+        internal int m_Frame;
     }
 
     // The first step runs inside StartCoroutine; later steps in the Update phase. A WaitForSeconds waits game time,
-    // a yielded Coroutine waits for its end, anything else waits one frame. Ends when the owner's GameObject is
+    // a yielded Coroutine waits for its end, anything else waits one frame; no step runs twice in a frame. Ends when the owner's GameObject is
     // deactivated or destroyed.
     internal static class UnityCoroutines
     {
@@ -46,6 +47,7 @@ namespace UnityEngine
         {
             try
             {
+                c.m_Frame = Engine.s_FrameCount;
                 if (!c.m_Routine.MoveNext()) { c.m_Done = true; return; }
                 object y = c.m_Routine.Current;
                 c.m_WaitFor = y as Coroutine;
@@ -58,7 +60,7 @@ namespace UnityEngine
         {
             foreach (Coroutine c in s_List.ToArray())
             {
-                if (c.m_Done) continue;
+                if (c.m_Done || c.m_Frame == Engine.s_FrameCount) continue;
                 if (!c.m_Owner || !c.m_Owner.m_GameObject.activeInHierarchy) { c.m_Done = true; continue; }
                 if (c.m_WaitFor != null && !c.m_WaitFor.m_Done) continue;
                 if (c.m_Due <= Engine.s_Time + 1e-5) Step(c);
