@@ -1,20 +1,16 @@
 // Stand-in for Unity's Component, Behaviour, MonoBehaviour, Transform and RectTransform (the transform tree with
 // world/local poses), written for this project; no rendering/audio/physics engine.
-using System;
 using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum Space { World, Self }
-
     public class Component : Object
     {
         internal GameObject m_GameObject;
         public GameObject gameObject => m_GameObject;
         public Transform transform => m_GameObject.transform;
         public override string name { get => m_GameObject.name; set => m_GameObject.name = value; }
-        public string tag { get => m_GameObject.tag; set => m_GameObject.tag = value; }
 
         internal virtual void Attach(GameObject go)
         {
@@ -24,10 +20,7 @@ namespace UnityEngine
         internal virtual void ResetForCopy(GameObject go) { m_Destroyed = false; Attach(go); }
 
         public T GetComponent<T>() => m_GameObject.GetComponent<T>();
-        public Component GetComponent(Type type) => m_GameObject.GetComponent(type);
-        public T[] GetComponents<T>() => m_GameObject.GetComponents<T>();
         public T GetComponentInChildren<T>() => transform.FindInChildren<T>();
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) => transform.CollectInChildren<T>(includeInactive);
         public bool CompareTag(string tag) => m_GameObject.tag == tag;
     }
 
@@ -71,7 +64,6 @@ namespace UnityEngine
         public Vector3 localPosition { get => m_LocalPosition; set => m_LocalPosition = value; }
         public Quaternion localRotation { get => m_LocalRotation; set => m_LocalRotation = value.Normalized(); }
         public Vector3 localScale { get => m_LocalScale; set => m_LocalScale = value; }
-        public Vector3 localEulerAngles { get => m_LocalRotation.eulerAngles; set => m_LocalRotation = Quaternion.Euler(value.x, value.y, value.z); }
         public Vector3 position
         {
             get => m_Parent is null ? m_LocalPosition : m_Parent.TransformPoint(m_LocalPosition);
@@ -83,12 +75,12 @@ namespace UnityEngine
             set => m_LocalRotation = (m_Parent is null ? value : Quaternion.Inverse(m_Parent.rotation) * value).Normalized();
         }
         public Vector3 lossyScale => m_Parent is null ? m_LocalScale : Vector3.Scale(m_Parent.lossyScale, m_LocalScale);
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value.x, value.y, value.z); }
+        public Vector3 eulerAngles => rotation.eulerAngles;
         public Vector3 forward => rotation * Vector3.forward;
         public Vector3 right => rotation * Vector3.right;
         public Vector3 up => rotation * Vector3.up;
 
-        public Transform parent { get => m_Parent; set => SetParent(value); }
+        public Transform parent => m_Parent;
         public Transform root { get { Transform t = this; while (!(t.m_Parent is null)) t = t.m_Parent; return t; } }
         public int childCount => m_Children.Count;
         public Transform GetChild(int index) => m_Children[index];
@@ -140,24 +132,12 @@ namespace UnityEngine
             q = Quaternion.Inverse(m_LocalRotation) * q;
             return new Vector3(Div(q.x, m_LocalScale.x), Div(q.y, m_LocalScale.y), Div(q.z, m_LocalScale.z));
         }
-        public Vector3 TransformDirection(Vector3 d) => rotation * d;
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
 
-        public void Translate(Vector3 translation) => Translate(translation, Space.Self);
-        public void Translate(Vector3 translation, Space relativeTo) => position += relativeTo == Space.Self ? rotation * translation : translation;
-        public void Rotate(Vector3 eulers) => Rotate(eulers.x, eulers.y, eulers.z);
-        public void Rotate(float xAngle, float yAngle, float zAngle) => localRotation = m_LocalRotation * Quaternion.Euler(xAngle, yAngle, zAngle);
         public void RotateAround(Vector3 point, Vector3 axis, float angle)
         {
             Quaternion q = Quaternion.AngleAxis(angle, axis);
             position = point + q * (position - point);
             rotation = q * rotation;
-        }
-        public void LookAt(Transform target) => LookAt(target.position);
-        public void LookAt(Vector3 worldPosition)
-        {
-            Vector3 d = worldPosition - position;
-            if (d.sqrMagnitude > 1e-12f) rotation = Quaternion.LookRotation(d);
         }
 
         internal T FindInChildren<T>()

@@ -2,7 +2,6 @@
 // Texture, AudioClip, Sprite, Font, Animator (parameters and host-attached animation events), AudioSource,
 // Rigidbody, Collider/SphereCollider, Collision (sphere-contact messages) and Terrain, written for this project;
 // no rendering/audio/physics engine.
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -30,7 +29,6 @@ namespace UnityEngine
         public void SetFloat(string name, float value) => m_Values[name] = value;
         public void SetColor(string name, Color value) => m_Values[name] = value;
         public void SetTextureScale(string name, Vector2 value) => m_Values[name + "_ST"] = value;
-        public object GetValue(string name) => m_Values.TryGetValue(name, out object v) ? v : null;
     }
 
     public class Camera : Behaviour
@@ -68,7 +66,6 @@ namespace UnityEngine
                 if (!m_Instanced) { m_Instanced = true; for (int i = 0; i < m_Materials.Length; i++) if (m_Materials[i]) m_Materials[i] = new Material(m_Materials[i]); }
                 return (Material[])m_Materials.Clone();
             }
-            set { m_Materials = (Material[])value.Clone(); m_Instanced = false; }
         }
         public Material material
         {
@@ -86,18 +83,17 @@ namespace UnityEngine
         public bool loop { get; set; }
         public float volume { get => m_Volume; set => m_Volume = Mathf.Clamp01(value); }
         public bool isPlaying { get; private set; }
-        public AudioClip lastOneShot { get; private set; }
         public void Play() => isPlaying = clip;
         public void Stop() => isPlaying = false;
-        public void PlayOneShot(AudioClip clip) => lastOneShot = clip;
+        internal AudioClip m_OneShot;
+        public void PlayOneShot(AudioClip clip) => m_OneShot = clip;  // no sound plays: the clip is recorded
     }
 
     // Parameters by hash; the host attaches events that stand in for the animation clips' events.
     public class Animator : Behaviour
     {
-        sealed class AnimEvent { public int hash, value; public bool isInt; public float delay; public string method; }
+        sealed class AnimEvent { public int hash; public float delay; public string method; }
         sealed class Pending { public Animator anim; public AnimEvent ev; public double at; }
-        static readonly Dictionary<int, string> s_Names = new();
         static readonly List<Pending> s_Pending = new();
         Dictionary<int, bool> m_Bools = new();
         Dictionary<int, int> m_Ints = new();
@@ -107,7 +103,6 @@ namespace UnityEngine
         {
             uint h = 2166136261;
             foreach (char ch in name) { h ^= ch; h *= 16777619; }
-            s_Names[(int)h] = name;
             return (int)h;
         }
         public void SetBool(int id, bool value)
@@ -117,22 +112,13 @@ namespace UnityEngine
             if (old != value) Changed(id);
         }
         public bool GetBool(int id) => m_Bools.TryGetValue(id, out bool v) && v;
-        public bool GetBool(string name) => GetBool(StringToHash(name));
-        public void SetInteger(int id, int value)
-        {
-            int old = GetInteger(id);
-            m_Ints[id] = value;
-            if (old != value) Changed(id);
-        }
+        public void SetInteger(int id, int value) => m_Ints[id] = value;
         public int GetInteger(int id) => m_Ints.TryGetValue(id, out int v) ? v : 0;
-        public int GetInteger(string name) => GetInteger(StringToHash(name));
 
         public void AddEvent(string parameter, float delay, string method) =>
             m_Events.Add(new AnimEvent { hash = StringToHash(parameter), delay = delay, method = method });
-        public void AddEvent(string parameter, int value, float delay, string method) =>
-            m_Events.Add(new AnimEvent { hash = StringToHash(parameter), value = value, isInt = true, delay = delay, method = method });
 
-        bool Holds(AnimEvent e) => e.isInt ? GetInteger(e.hash) == e.value : GetBool(e.hash);
+        bool Holds(AnimEvent e) => GetBool(e.hash);
         void Changed(int id)
         {
             s_Pending.RemoveAll(p => p.anim == (object)this && p.ev.hash == id && !Holds(p.ev));
@@ -164,17 +150,14 @@ namespace UnityEngine
     public class Collider : Component
     {
         public bool isTrigger { get; set; }
-        public bool enabled { get; set; } = true;
         internal override void Attach(GameObject go) { base.Attach(go); Physics.s_Colliders.Add(this); }
     }
     public class SphereCollider : Collider { public float radius { get; set; } = 0.5f; }
 
     public class Collision
     {
-        internal Collision(GameObject other, Collider collider) { gameObject = other; this.collider = collider; }
+        internal Collision(GameObject other) { gameObject = other; }
         public GameObject gameObject { get; }
-        public Collider collider { get; }
-        public Transform transform => gameObject.transform;
     }
 
     // Sphere contacts between colliders on different roots, sent once per FixedUpdate phase.
@@ -199,7 +182,7 @@ namespace UnityEngine
             var live = new List<(Collider c, Rigidbody rb, Vector3 p, float r, Transform root)>();
             foreach (Collider c in s_Colliders)
             {
-                if (!c.enabled || !(c is SphereCollider sc) || !c.m_GameObject.activeInHierarchy) continue;
+                if (!(c is SphereCollider sc) || !c.m_GameObject.activeInHierarchy) continue;
                 Rigidbody rb = BodyOf(c);
                 if (!(rb is null) && !rb.detectCollisions) continue;
                 Vector3 s = c.transform.lossyScale;
@@ -234,8 +217,8 @@ namespace UnityEngine
             }
             else
             {
-                To(oa, "OnCollision" + phase, new Collision(ob, b));
-                To(ob, "OnCollision" + phase, new Collision(oa, a));
+                To(oa, "OnCollision" + phase, new Collision(ob));
+                To(ob, "OnCollision" + phase, new Collision(oa));
             }
         }
         static void To(GameObject go, string message, object arg)
@@ -259,6 +242,7 @@ namespace UnityEngine
                 return r.ToArray();
             }
         }
-        public float SampleHeight(Vector3 worldPosition) => EngineHost.TerrainHeight;
+        // The host's terrains are flat at height 0.
+        public float SampleHeight(Vector3 worldPosition) => 0f;
     }
 }

@@ -25,15 +25,12 @@ namespace UnityEngine
             set { s_DataPath = value; Directory.CreateDirectory(value); }
         }
         public static void SetSeed(int seed) => Random.s_Rng = new System.Random(seed);
-        public static float FrameTime { get; set; } = 1f / 30f;
-        public static int ScreenWidth { get; set; } = 1920;
-        public static int ScreenHeight { get; set; } = 1080;
+        public static float FrameTime { get; } = 1f / 30f;
+        public static int ScreenWidth { get; } = 1920;
+        public static int ScreenHeight { get; } = 1080;
         public static SystemLanguage SystemLanguage { get; set; } = SystemLanguage.English;
         public static NetworkReachability InternetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
-        public static float TerrainHeight { get; set; }
         public static bool QuitRequested => Engine.s_Quit;
-        public static int FrameCount => Engine.s_FrameCount;
-        public static float Time => (float)Engine.s_Time;
 
         public static void RegisterScene(string name, Action build) => Engine.s_Scenes[name] = build;
         public static void RegisterResource(string path, Object obj) => Resources.s_Registry[path] = obj;
@@ -74,7 +71,6 @@ namespace UnityEngine
             else { Input.s_Held.Remove(name); Input.s_NextUp.Add(name); }
         }
         public static void SetMousePosition(Vector3 p) => Input.s_NextMouse = p;
-        public static void SetTouches(params Touch[] touches) => Input.s_NextTouches = touches ?? new Touch[0];
         public static void SetPointerOverUI(bool over) => s_PointerOverUI = over;
 
         public static void SendPointerDown(GameObject go, Vector2 screenPos) => Pointer<IPointerDownHandler>(go, screenPos, (h, e) => h.OnPointerDown(e));
@@ -82,7 +78,7 @@ namespace UnityEngine
         public static void SendPointerUp(GameObject go, Vector2 screenPos) => Pointer<IPointerUpHandler>(go, screenPos, (h, e) => h.OnPointerUp(e));
         static void Pointer<T>(GameObject go, Vector2 pos, Action<T, PointerEventData> call)
         {
-            var e = new PointerEventData(EventSystem.current) { position = pos };
+            var e = new PointerEventData { position = pos };
             foreach (T h in go.GetComponents<T>())
                 try { call(h, e); } catch (Exception ex) { Debug.LogException(ex); }
         }

@@ -13,7 +13,6 @@ namespace UnityEngine
         public Transform transform { get; }
         public GameObject gameObject => this;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, null) { }
         public GameObject(string name, params Type[] components)
         {
@@ -72,18 +71,12 @@ namespace UnityEngine
             foreach (Component c in m_Components) if (c is T t) return t;
             return default;
         }
-        public Component GetComponent(Type type)
-        {
-            foreach (Component c in m_Components) if (type.IsInstanceOfType(c)) return c;
-            return null;
-        }
         public T[] GetComponents<T>()
         {
             var r = new List<T>();
             foreach (Component c in m_Components) if (c is T t) r.Add(t);
             return r.ToArray();
         }
-        public T GetComponentInChildren<T>() => transform.FindInChildren<T>();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => transform.CollectInChildren<T>(includeInactive);
         public bool CompareTag(string tag) => this.tag == tag;
 
@@ -92,12 +85,6 @@ namespace UnityEngine
         {
             Transform t = Engine.FindPath(name, false);
             return t is null ? null : t.m_GameObject;
-        }
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            var r = new List<GameObject>();
-            foreach (Transform t in Engine.AllSceneTransforms(false)) if (t.m_GameObject.tag == tag) r.Add(t.m_GameObject);
-            return r.ToArray();
         }
     }
 }

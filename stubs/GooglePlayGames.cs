@@ -1,6 +1,7 @@
 // Stand-in for the Google Play Games plug-in (GooglePlayGames.PlayGamesPlatform and
-// GooglePlayGames.BasicApi.PlayGamesClientConfiguration): keeps settings, shows recorded scores and progress on the
-// console. Written for this project; no rendering/audio/physics engine and no network.
+// GooglePlayGames.BasicApi.PlayGamesClientConfiguration): takes the configuration without keeping it (nothing reads
+// it), shows recorded scores and progress on the console. Written for this project; no rendering/audio/physics
+// engine and no network.
 using System;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
@@ -10,16 +11,13 @@ namespace GooglePlayGames.BasicApi
 {
     public struct PlayGamesClientConfiguration
     {
-        public bool EnableSavedGames, RequestEmail, RequestServerAuthCode, ForceRefresh, RequestIdToken;
-
         public class Builder
         {
-            PlayGamesClientConfiguration m_Config;
-            public Builder EnableSavedGames() { m_Config.EnableSavedGames = true; return this; }
-            public Builder RequestEmail() { m_Config.RequestEmail = true; return this; }
-            public Builder RequestServerAuthCode(bool forceRefresh) { m_Config.RequestServerAuthCode = true; m_Config.ForceRefresh = forceRefresh; return this; }
-            public Builder RequestIdToken() { m_Config.RequestIdToken = true; return this; }
-            public PlayGamesClientConfiguration Build() => m_Config;
+            public Builder EnableSavedGames() => this;
+            public Builder RequestEmail() => this;
+            public Builder RequestServerAuthCode(bool forceRefresh) => this;
+            public Builder RequestIdToken() => this;
+            public PlayGamesClientConfiguration Build() => default;
         }
     }
 }
@@ -28,10 +26,9 @@ namespace GooglePlayGames
 {
     public class PlayGamesPlatform : ISocialPlatform
     {
-        public static PlayGamesClientConfiguration Configuration { get; private set; }
         public static bool DebugLogEnabled { get; set; }
         public static PlayGamesPlatform Instance { get; } = new PlayGamesPlatform();
-        public static void InitializeInstance(PlayGamesClientConfiguration configuration) => Configuration = configuration;
+        public static void InitializeInstance(PlayGamesClientConfiguration configuration) { }
         public static PlayGamesPlatform Activate() { Social.Active = Instance; return Instance; }
 
         public ILocalUser localUser => Social.s_User;

@@ -8,14 +8,13 @@ using System.Text.Json;
 
 namespace UnityEngine
 {
-    public enum SystemLanguage { English, Chinese, Korean, ChineseSimplified, ChineseTraditional, Japanese, Unknown }
+    public enum SystemLanguage { English, Chinese, Korean }
     public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchPhase { Began, Moved }
 
     public static class Time
     {
         public static float deltaTime => Engine.s_DeltaTime;
-        public static float time => (float)Engine.s_Time;
     }
 
     public static class Application
@@ -84,7 +83,6 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public Touch(TouchPhase phase, Vector2 position) { this.phase = phase; this.position = position; }
         public TouchPhase phase { get; }
         public Vector2 position { get; }
     }
@@ -93,14 +91,13 @@ namespace UnityEngine
     {
         internal static readonly HashSet<string> s_Held = new(), s_Down = new(), s_Up = new(), s_NextDown = new(), s_NextUp = new();
         internal static Vector3 s_Mouse, s_NextMouse;
-        internal static Touch[] s_Touches = new Touch[0], s_NextTouches = new Touch[0];
+        internal static Touch[] s_Touches = new Touch[0];
 
         internal static void BeginFrame()
         {
             s_Down.Clear(); s_Down.UnionWith(s_NextDown); s_NextDown.Clear();
             s_Up.Clear(); s_Up.UnionWith(s_NextUp); s_NextUp.Clear();
             s_Mouse = s_NextMouse;
-            s_Touches = s_NextTouches;
         }
         public static bool GetButton(string buttonName) => s_Held.Contains(buttonName);
         public static bool GetButtonDown(string buttonName) => s_Down.Contains(buttonName);
@@ -112,7 +109,6 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static int width => EngineHost.ScreenWidth;
         public static int height => EngineHost.ScreenHeight;
     }
 

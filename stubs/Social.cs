@@ -1,5 +1,5 @@
 // Stand-in for Unity's Social API (UnityEngine.Social, UnityEngine.SocialPlatforms): sign-in succeeds unless the
-// internet is NotReachable; scores and progress are recorded for the host. Written for this project; no
+// internet is NotReachable; scores and progress are recorded for the Play Games UI. Written for this project; no
 // rendering/audio/physics engine and no network.
 using System;
 using System.Collections.Generic;
@@ -10,7 +10,6 @@ namespace UnityEngine.SocialPlatforms
     public interface ILocalUser
     {
         void Authenticate(Action<bool> callback);
-        bool authenticated { get; }
     }
     public interface ISocialPlatform
     {
@@ -26,7 +25,6 @@ namespace UnityEngine
     {
         sealed class User : ILocalUser
         {
-            public bool authenticated => SignedIn;
             public void Authenticate(Action<bool> callback)
             {
                 SignedIn = Application.internetReachability != NetworkReachability.NotReachable;
