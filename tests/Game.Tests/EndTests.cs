@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
+using static Game.Tests.HostSession;
 
 namespace Game.Tests
 {
@@ -18,9 +18,9 @@ namespace Game.Tests
         [Fact]
         public void ContinueWithJewelsCostsOneTwoThreeJewelsAndTheFourthDeathEndsTheGame()
         {
-            using (var game = new HostSession(SaveWithUpdateNotice()))
+            using (var game = new HostSession(OlderVersion()))
             {
-                Start(game);
+                game.ToPlay();
                 Assert.Equal(100, game.Number("jewel"));
                 long jewels = 100;
                 for (int n = 0; n < 3; n++)
@@ -34,13 +34,13 @@ namespace Game.Tests
 
                     string paid = game.Send(Continue + "Game_Continue true", "state", "show UI Canvas/Pop_CountWait");
                     jewels -= n + 1;
-                    Assert.Equal("COUNTWAIT", HostSession.Value(paid, "state"));
-                    Assert.Equal(jewels.ToString(), HostSession.Value(paid, "jewel"));
-                    Assert.Equal("200", HostSession.Value(paid, "hp"));
+                    Assert.Equal("COUNTWAIT", Value(paid, "state"));
+                    Assert.Equal(jewels.ToString(), Value(paid, "jewel"));
+                    Assert.Equal("200", Value(paid, "hp"));
                     Assert.DoesNotContain("(inactive)", paid);
 
                     string resumed = game.Send("seconds 4", "state", "show UI Canvas/Pop_CountWait");
-                    Assert.Equal("PLAY", HostSession.Value(resumed, "state"));
+                    Assert.Equal("PLAY", Value(resumed, "state"));
                     Assert.Contains("Pop_CountWait: (inactive)", resumed);
                 }
                 Assert.Equal("GAMEOVER", Play(game, false));
@@ -54,7 +54,7 @@ namespace Game.Tests
         {
             using (var game = new HostSession())
             {
-                Start(game);
+                game.ToPlay();
                 string[] asked = { "Ad: interstitial requested", "Ad: rewarded video requested" };
                 for (int n = 0; n < 2; n++)
                 {
@@ -64,13 +64,13 @@ namespace Game.Tests
                     string failed = game.Send(Continue + "Failed_WatchingAd", "state", "show UI Canvas/Pop_FailedAd");
                     Assert.Contains(asked[n], failed);
                     Assert.DoesNotContain(asked[1 - n], failed);
-                    Assert.Equal("FAILEDAD", HostSession.Value(failed, "popup"));
+                    Assert.Equal("FAILEDAD", Value(failed, "popup"));
                     Assert.Contains("Txt_Failed: 加载广告失败", failed);
-                    Assert.Equal("NONE", HostSession.Value(game.Send("call UI Canvas/Pop_FailedAd ClosePopup.Pop_Disappear", "seconds 1", "state"), "popup"));
+                    Assert.Equal("NONE", Value(game.Send("call UI Canvas/Pop_FailedAd ClosePopup.Pop_Disappear", "seconds 1", "state"), "popup"));
 
                     string watched = game.Send(Continue + "Watching_Ad", "state", "seconds 4", "state");
                     Assert.Equal(new[] { "COUNTWAIT", "PLAY" }, States(watched));
-                    Assert.Equal("0", HostSession.Value(watched, "jewel"));
+                    Assert.Equal("0", Value(watched, "jewel"));
                 }
                 Assert.Equal("CONTINUE", Play(game, false));
                 Assert.Contains("Txt_Ask: 继续? (2/3)", game.Send("show " + Ask));
@@ -86,13 +86,13 @@ namespace Game.Tests
         {
             using (var game = new HostSession())
             {
-                Start(game);
+                game.ToPlay();
                 string over = game.Send("seconds 2", "call UI Manager UIManager.Quit_Game", "state", "show UI Canvas/Panel_GameOver", "seconds 4.5", "state");
                 Assert.Equal(new[] { "GAMEOVER", "GAMEOVER" }, States(over));
                 Assert.DoesNotContain("(inactive)", over);
                 Assert.DoesNotContain("quit", over);
                 string result = game.Send("seconds 1", "state", "show UI Canvas/Panel_GameOver", "show UI Canvas/Page_Result");
-                Assert.Equal("RESULT", HostSession.Value(result, "state"));
+                Assert.Equal("RESULT", Value(result, "state"));
                 Assert.Contains("Panel_GameOver: (inactive)", result);
                 Assert.Contains("Page_Result/Panel_Result/Panel_Kill/Num_Kill: 0", result);
             }
@@ -105,12 +105,12 @@ namespace Game.Tests
         {
             using (var game = new HostSession())
             {
-                Start(game);
+                game.ToPlay();
                 Assert.Equal("CONTINUE", Play(game, false));
                 string over = game.Send(command, "state", "seconds 1", "show " + Ask);
-                Assert.Equal("GAMEOVER", HostSession.Value(over, "state"));
+                Assert.Equal("GAMEOVER", Value(over, "state"));
                 Assert.Contains(Ask + ": (inactive)", over);
-                Assert.Equal("RESULT", HostSession.Value(game.Send("key Submit", "state"), "state"));
+                Assert.Equal("RESULT", Value(game.Send("key Submit", "state"), "state"));
             }
         }
 
@@ -119,25 +119,25 @@ namespace Game.Tests
         {
             using (var game = new HostSession())
             {
-                Start(game);
+                game.ToPlay();
                 Assert.Equal("CONTINUE", Play(game, true));
                 string over = game.Send(Continue + "Game_Stop", "state");
-                long kills = Num(over, "kills"), score = Num(over, "score"), coins = Num(over, "coin");
-                double time = double.Parse(HostSession.Value(over, "playtime"), CultureInfo.InvariantCulture);
+                double kills = Num(over, "kills"), score = Num(over, "score"), coins = Num(over, "coin");
+                double time = double.Parse(Value(over, "playtime"), CultureInfo.InvariantCulture);
                 Assert.True(kills > 0 && coins > 0);
 
                 string result = game.Send("key Submit", "state", "show UI Canvas/Page_Result");
-                Assert.Equal("RESULT", HostSession.Value(result, "state"));
-                long total = Num(result, "score");
+                Assert.Equal("RESULT", Value(result, "state"));
+                double total = Num(result, "score");
                 Assert.InRange(total - score, (long)(time * 10) - 1, (long)(time * 10) + 1);
                 Assert.Equal(kills, Num(result, "Num_Kill"));
                 Match shown = Regex.Match(result, "Num_Time: (\\d\\d)' (\\d\\d)\"");
                 Assert.InRange(int.Parse(shown.Groups[1].Value) * 60 + int.Parse(shown.Groups[2].Value), time - 1, time);
                 Assert.Equal(total, Num(result, "Panel_Score/Num_Score"));
                 Assert.Equal(coins, Num(result, "Panel_Gold/Num_Gold"));
-                long exp = Num(result, "Panel_Result/Panel_Exp/Num_Exp");
+                double exp = Num(result, "Panel_Result/Panel_Exp/Num_Exp");
                 Assert.True(exp > 0);
-                Assert.Equal("RESULT", HostSession.Value(game.Send(Result + "Button_Next", "state"), "state"));   // still counting
+                Assert.Equal("RESULT", Value(game.Send(Result + "Button_Next", "state"), "state"));   // still counting
 
                 string counted = game.Send("seconds 4", "state", "show UI Canvas/Page_Result");
                 Assert.Equal(exp, Num(counted, "experience"));
@@ -157,7 +157,7 @@ namespace Game.Tests
                 for (int g = 0; g < 8 && (result == null || Num(result, "level") == 1); g++)
                 {
                     before = game.Number("experience");
-                    Start(game);
+                    game.ToPlay();
                     Play(game, true);
                     game.Send(Continue + "Game_Stop");
                     result = game.Send("key Submit", "show UI Canvas/Page_Result", "seconds 4", "state", "show UI Canvas/Page_Result", "show UI Canvas/Pop_LevelUp");
@@ -165,16 +165,16 @@ namespace Game.Tests
                 }
                 Assert.Equal(2, Num(result, "level"));
                 Assert.Equal(before + Num(result, "Panel_Result/Panel_Exp/Num_Exp") - 1000, Num(result, "experience"));
-                Assert.Equal("LEVELUP", HostSession.Value(result, "popup"));
+                Assert.Equal("LEVELUP", Value(result, "popup"));
                 Assert.Contains("Pop_LevelUp/Panel_Title/Txt_Title: 等级 2", result);
                 Assert.Contains("Num_Level: 2", result);
                 Assert.Contains("Num_Exp: " + Num(result, "experience") + "/2000", result);
                 foreach (string v in new[] { "Num_Health: 210.0", "Num_Damage: 21.0", "Num_Speed: 20.1" }) Assert.Contains(v, result);
 
-                Assert.Equal("RESULT", HostSession.Value(game.Send(Result + "Button_Next", "seconds 1", "state"), "state"));   // the popup is open
+                Assert.Equal("RESULT", Value(game.Send(Result + "Button_Next", "seconds 1", "state"), "state"));   // the popup is open
                 game.Send("call UI Canvas/Pop_LevelUp ClosePopup.Pop_Disappear", "seconds 1", Result + "Button_Next", "seconds 1");
                 Assert.Contains("Panel_Dino/Num_Health: 210.00", game.Send("show UI Canvas/Page_Start"));
-                Start(game);
+                game.ToPlay();
                 Assert.Equal(210, game.Number("hp"));
             }
         }
@@ -189,7 +189,7 @@ namespace Game.Tests
                 game.Send("call GameManager GPG.GPGSignIn", "seconds 1");
 
                 // one kill, then quit: the high score is reported; one kill is below the first kill achievement
-                Start(game);
+                game.ToPlay();
                 Play(game, true, s => Num(s, "kills") > 0);
                 string first = EndAndSubmit(game, "call UI Manager UIManager.Quit_Game");
                 Assert.Equal(1, Num(first, "kills"));
@@ -199,7 +199,7 @@ namespace Game.Tests
                 CloseAchievements(game, first);
 
                 // a lower score is not reported
-                Start(game);
+                game.ToPlay();
                 string low = EndAndSubmit(game, "call UI Manager UIManager.Quit_Game");
                 Assert.True(Num(low, "score") < Num(first, "score"));
                 Assert.DoesNotContain("Social:", low);
@@ -212,7 +212,7 @@ namespace Game.Tests
                 if (Num(third, "score") > Num(first, "score")) Assert.Contains("Social: score " + Num(third, "score") + " reported", third);
                 Assert.Contains(0, got);
                 Assert.Contains(5, got);
-                Assert.Equal("ACHIEVEMENT", HostSession.Value(third, "popup"));
+                Assert.Equal("ACHIEVEMENT", Value(third, "popup"));
                 CloseAchievements(game, third);
             }
             using (var again = new HostSession(data))
@@ -236,10 +236,10 @@ namespace Game.Tests
                 long exp = 0;
                 foreach (int seconds in new[] { 40, 20 })
                 {
-                    Start(game);
+                    game.ToPlay();
                     string played = game.Send("seconds " + seconds, "state");
-                    Assert.Equal("PLAY", HostSession.Value(played, "state"));
-                    double time = double.Parse(HostSession.Value(played, "playtime"), CultureInfo.InvariantCulture);
+                    Assert.Equal("PLAY", Value(played, "state"));
+                    double time = double.Parse(Value(played, "playtime"), CultureInfo.InvariantCulture);
                     CloseAchievements(game, EndAndSubmit(game, "call UI Manager UIManager.Quit_Game"));
                     long now = long.Parse(game.State("babies").Split('/')[1]);
                     Assert.InRange(now - exp, time - 2, time + 2);
@@ -257,7 +257,7 @@ namespace Game.Tests
                 string[] ends = { Continue + "Game_Stop", "call UI Manager UIManager.Quit_Game", Continue + "Game_Stop", Continue + "Game_Stop", Continue + "Game_Stop" };
                 for (int g = 0; g < ends.Length; g++)
                 {
-                    Start(game);
+                    game.ToPlay();
                     if (ends[g].Contains("Game_Stop")) Assert.Equal("CONTINUE", Play(game, false));
                     string result = EndAndSubmit(game, ends[g]);
                     Assert.Equal(g == 4 ? 1 : 0, Regex.Matches(result, "Ad: interstitial shown").Count);
@@ -270,21 +270,21 @@ namespace Game.Tests
         public void NextGoesBackToTheLobbyReadyForAnotherGameWithThisGamesCoinsSaved()
         {
             string data = HostSession.NewDataPath();
-            long coins;
+            double coins;
             using (var game = new HostSession(data))
             {
-                Start(game);
+                game.ToPlay();
                 Play(game, true);
                 string result = EndAndSubmit(game, Continue + "Game_Stop");
                 coins = Num(result, "coin");
                 Assert.True(coins > 0);
 
                 string lobby = game.Send(Result + "Button_Next", "seconds 1", "state", "show UI Canvas/Page_Result", "show UI Canvas/Page_Start");
-                Assert.Equal("READY", HostSession.Value(lobby, "state"));
-                Assert.Equal(new[] { "200", "0", "0.0" }, new[] { "hp", "kills", "playtime" }.Select(k => HostSession.Value(lobby, k)));
+                Assert.Equal("READY", Value(lobby, "state"));
+                Assert.Equal(new[] { "200", "0", "0.0" }, new[] { "hp", "kills", "playtime" }.Select(k => Value(lobby, k)));
                 Assert.Contains("Page_Result: (inactive)", lobby);
                 Assert.Contains("Panel_Currency/Txt_Coin: " + coins.ToString("#,#,#", CultureInfo.InvariantCulture), lobby);
-                Start(game);
+                game.ToPlay();
                 Assert.Equal("PLAY", game.State("state"));
             }
             using (var again = new HostSession(data))
@@ -296,25 +296,6 @@ namespace Game.Tests
 
         // ---- helpers
 
-        // A save whose PlayerPrefs "VersionString" is older: the next run's update notice gives 100 jewels.
-        static string SaveWithUpdateNotice()
-        {
-            string data = HostSession.NewDataPath();
-            using (var first = new HostSession(data)) first.ToLobby();
-            string prefs = Path.Combine(data, "playerprefs.json");
-            File.WriteAllText(prefs, Regex.Replace(File.ReadAllText(prefs), "\"VersionString\":\"[^\"]*\"", "\"VersionString\":\"0.0.9\""));
-            return data;
-        }
-
-        // From the lobby (closing the update notice) into play.
-        static void Start(HostSession game)
-        {
-            game.ToLobby();
-            if (game.State("popup") == "EVENT") game.Send("call GameManager GameManager.Close_PopEvent");
-            game.Send("call UI Canvas/Page_Start StartManager.Button_Start", "seconds 4");
-            Assert.Equal("PLAY", game.State("state"));
-        }
-
         // Plays as a player would, walking to the nearest dinosaur (the stick points relative to the camera) and
         // fighting it (with the shock skill), until the play ends or stop holds; returns the state then.
         static string Play(HostSession game, bool shock, Func<string, bool> stop = null)
@@ -322,15 +303,13 @@ namespace Game.Tests
             for (int i = 0; i < 600; i++)
             {
                 string s = game.Send("state", "dinos");
-                if (HostSession.Value(s, "state") != "PLAY" || (stop != null && stop(s))) return HostSession.Value(s, "state");
-                Match p = Regex.Match(s, @"^position: \(([-\d.]+), [-\d.]+, ([-\d.]+)\)", RegexOptions.Multiline);
+                if (Value(s, "state") != "PLAY" || (stop != null && stop(s))) return Value(s, "state");
                 Match d = Regex.Match(s, @"^\S+ at \(([-\d.]+), [-\d.]+, ([-\d.]+)\) dist ([\d.]+)", RegexOptions.Multiline);
                 var cmds = new List<string>();
-                float dist = d.Success ? F(d, 3) : 0f;
+                float dist = d.Success ? F(d.Groups[3].Value) : 0f;
                 if (dist > 6f)
                 {
-                    double a = (Math.Atan2(F(d, 1) - F(p, 1), F(d, 2) - F(p, 2)) * 180.0 / Math.PI - 360.0 + F(Regex.Match(s, @"camera: ([-\d.]+)"), 1)) * Math.PI / 180.0;
-                    cmds.Add(string.Format(CultureInfo.InvariantCulture, "stick {0:0} {1:0}", 60 * Math.Sin(a), 60 * Math.Cos(a)));
+                    game.Steer(s, F(d.Groups[1].Value), F(d.Groups[2].Value));
                     cmds.Add(string.Format(CultureInfo.InvariantCulture, "seconds {0:0.00}", Math.Clamp((dist - 4f) / 20f, 0.1f, 1f)));
                     cmds.Add("release");
                 }
@@ -344,8 +323,8 @@ namespace Game.Tests
         // A game of more than a minute (continued by ads when the player dies), ended by quitting: the result page.
         static string PlayAMinute(HostSession game)
         {
-            Start(game);
-            while (Play(game, true, s => double.Parse(HostSession.Value(s, "playtime"), CultureInfo.InvariantCulture) > 61) != "PLAY")
+            game.ToPlay();
+            while (Play(game, true, s => double.Parse(Value(s, "playtime"), CultureInfo.InvariantCulture) > 61) != "PLAY")
                 game.Send(Continue + "Watching_Ad", "seconds 4");
             return EndAndSubmit(game, "call UI Manager UIManager.Quit_Game");
         }
@@ -354,7 +333,7 @@ namespace Game.Tests
         static string EndAndSubmit(HostSession game, string command)
         {
             string output = game.Send(command, "key Submit", "seconds 4", "state", "show UI Canvas/Page_Result");
-            Assert.Equal("RESULT", HostSession.Value(output, "state"));
+            Assert.Equal("RESULT", Value(output, "state"));
             return output;
         }
 
@@ -362,7 +341,7 @@ namespace Game.Tests
         static void CloseAchievements(HostSession game, string result)
         {
             int[] ids = Reported(result);
-            long coins = Num(result, "coin"), jewels = Num(result, "jewel");
+            double coins = Num(result, "coin"), jewels = Num(result, "jewel");
             for (int n = 0; n < ids.Length; n++)
             {
                 int id = ids[n];
@@ -370,13 +349,13 @@ namespace Game.Tests
                 if (n > 0 && jewel) jewels += Amounts[id];
                 else if (n > 0) coins += Amounts[id];
                 string pop = game.Send("show UI Canvas/Pop_Achievement", Result + "Button_Next", "state");
-                Assert.Equal(new[] { "RESULT", "ACHIEVEMENT" }, new[] { HostSession.Value(pop, "state"), HostSession.Value(pop, "popup") });
+                Assert.Equal(new[] { "RESULT", "ACHIEVEMENT" }, new[] { Value(pop, "state"), Value(pop, "popup") });
                 Assert.Contains("Txt_Amount: " + Amounts[id].ToString("#,#,#", CultureInfo.InvariantCulture), pop);
                 Assert.Equal(new[] { coins, jewels }, new[] { Num(pop, "coin"), Num(pop, "jewel") });
                 game.Send(Result + "Close_PopAchievement", "seconds 1");
             }
             Assert.Equal("NONE", game.State("popup"));
-            Assert.Equal("READY", HostSession.Value(game.Send(Result + "Button_Next", "seconds 1", "state"), "state"));
+            Assert.Equal("READY", Value(game.Send(Result + "Button_Next", "seconds 1", "state"), "state"));
         }
 
         static readonly long[] Amounts = { 1, 10, 100, 1000, 10000, 10000, 20000, 30000, 50000, 100000, 5, 10, 20, 50, 100 };
@@ -385,7 +364,7 @@ namespace Game.Tests
         static int[] Achieved(string state)
         {
             long[][] limits = { new long[] { 1, 10, 100, 1000, 10000 }, new long[] { 1, 5, 10, 30, 60 }, new long[] { 5, 10, 20, 50, 100 } };
-            double[] values = { Num(state, "kills"), double.Parse(HostSession.Value(state, "playtime"), CultureInfo.InvariantCulture) / 60.0, Num(state, "level") };
+            double[] values = { Num(state, "kills"), double.Parse(Value(state, "playtime"), CultureInfo.InvariantCulture) / 60.0, Num(state, "level") };
             return Enumerable.Range(0, 5).SelectMany(i => Enumerable.Range(0, 3).Where(k => values[k] > limits[k][i]).Select(k => i + 5 * k)).ToArray();
         }
 
@@ -400,14 +379,5 @@ namespace Game.Tests
             return Regex.Matches(output, @"^state: (\w+)", RegexOptions.Multiline).Select(m => m.Groups[1].Value).ToArray();
         }
 
-        // A number from the output: a `key: value` line, or the text of a UI path ending in key ("1,234" reads 1234).
-        static long Num(string output, string key)
-        {
-            Match m = Regex.Match(output, "(^|/)" + Regex.Escape(key) + @": ([-\d,.]+)", RegexOptions.Multiline);
-            Assert.True(m.Success, "no " + key + " in:\n" + output);
-            return (long)Math.Round(double.Parse(m.Groups[2].Value.Replace(",", ""), CultureInfo.InvariantCulture));
-        }
-
-        static float F(Match m, int group) { return float.Parse(m.Groups[group].Value, CultureInfo.InvariantCulture); }
     }
 }

@@ -1,9 +1,8 @@
 using System;
-using System.Globalization;
 using System.IO;
 using System.Runtime.Serialization.Formatters.Binary;
-using System.Text.Json.Nodes;
 using Xunit;
+using static Game.Tests.HostSession;
 
 namespace Game.Tests
 {
@@ -13,36 +12,16 @@ namespace Game.Tests
     {
         const string Options = "UI Canvas/Pop_Options", BuyCoin = "UI Canvas/Pop_BuyCoin", Items = "UI Canvas/Page_Start/Panel_Items";
         const string OpenOptions = "call " + Options + " UIOptions.Open_Popup", CloseOptions = "call " + Options + " ClosePopup.Pop_Disappear";
-        const string StartGame = "call UI Canvas/Page_Start StartManager.Button_Start", QuitGame = "call UI Manager UIManager.Quit_Game";
+        const string QuitGame = "call UI Manager UIManager.Quit_Game";
         const string Leaderboard = "call GameManager GPG.ShowScoreLeaderboard", Achievements = "call GameManager GPG.ShowAchievments";
-
-        // A data folder from a first run whose PlayerPrefs "VersionString" is then made older, as after an update.
-        static string OlderVersion()
-        {
-            string data = HostSession.NewDataPath();
-            using (var first = new HostSession(data)) first.ToLobby();
-            SetVersion(data, "0.0.9");
-            return data;
-        }
-
-        // Writes the version string into the data folder's PlayerPrefs; returns the one it held.
-        static string SetVersion(string data, string version)
-        {
-            string file = Path.Combine(data, "playerprefs.json");
-            JsonNode prefs = JsonNode.Parse(File.ReadAllText(file));
-            string old = (string)prefs["Strings"]["VersionString"];
-            prefs["Strings"]["VersionString"] = version;
-            File.WriteAllText(file, prefs.ToJsonString());
-            return old;
-        }
 
         // Plays the data folder's next run to the lobby; its state and the update notice as shown.
         static string Notice(HostSession game, string popup, string jewels)
         {
             game.ToLobby();
             string output = game.Send("state", "show UI Canvas/Pop_Event");
-            Assert.Equal(popup, HostSession.Value(output, "popup"));
-            Assert.Equal(jewels, HostSession.Value(output, "jewel"));
+            Assert.Equal(popup, Value(output, "popup"));
+            Assert.Equal(jewels, Value(output, "jewel"));
             return output;
         }
 
@@ -59,18 +38,6 @@ namespace Game.Tests
         {
             return game.Send("call UI Manager UIManager.Open_PopBuyCoin", "call " + BuyCoin + " UIBuyCoin.Open_BuyConfirm " + index,
                 "call " + BuyCoin + " UIBuyCoin.Confirm_BuyCoin", "seconds 1", "state");
-        }
-
-        static double Num(string output, string key)
-        {
-            return double.Parse(HostSession.Value(output, key), CultureInfo.InvariantCulture);
-        }
-
-        static double Distance(string a, string b)
-        {
-            Func<string, double[]> p = s => Array.ConvertAll(s.Trim('(', ')').Split(", "), x => double.Parse(x, CultureInfo.InvariantCulture));
-            double[] u = p(a), v = p(b);
-            return Math.Sqrt((u[0] - v[0]) * (u[0] - v[0]) + (u[2] - v[2]) * (u[2] - v[2]));
         }
 
         // ---- 1. first run and update notice
@@ -132,18 +99,18 @@ namespace Game.Tests
                     "call " + Options + " UIOptions.Button_FollowCam 1", "call " + Options + " UIOptions.Button_Quality 1",
                     "call " + Options + " UIOptions.Button_Language 1", CloseOptions, "seconds 1");
                 string bought = BuyCoins(game, 0);
-                Assert.Equal("1000", HostSession.Value(bought, "coin"));
+                Assert.Equal("1000", Value(bought, "coin"));
             }
             using (var game = new HostSession(data))
             {
                 game.ToLobby();
                 string state = game.Send("seconds 3", "state");
-                Assert.Equal("NONE", HostSession.Value(state, "popup"));
-                Assert.Equal("1000", HostSession.Value(state, "coin"));
-                Assert.Equal("99", HostSession.Value(state, "jewel"));
-                Assert.Equal("off", HostSession.Value(state, "music"));
-                Assert.Equal("1", HostSession.Value(state, "turn speed"));
-                Assert.Equal("3", HostSession.Value(state, "quality"));
+                Assert.Equal("NONE", Value(state, "popup"));
+                Assert.Equal("1000", Value(state, "coin"));
+                Assert.Equal("99", Value(state, "jewel"));
+                Assert.Equal("off", Value(state, "music"));
+                Assert.Equal("1", Value(state, "turn speed"));
+                Assert.Equal("3", Value(state, "quality"));
                 Assert.InRange(Num(state, "camera distance"), 20, 25);
                 string lobby = game.Send("show UI Canvas/Page_Start");
                 Assert.Contains("Txt_Level: 레벨:", lobby);
@@ -167,10 +134,10 @@ namespace Game.Tests
                 string output = game.Send("seconds 8", "state");
                 Assert.Contains("SerializationException: Unexpected type in save file: Game.Tests.LobbyTests+GameData", output);
                 // GameManager.Awake stops there (the engine logs it and goes on): the game stays on the loading screen
-                Assert.Equal("OPENING", HostSession.Value(output, "state"));
-                Assert.Equal("1", HostSession.Value(output, "level"));
-                Assert.Equal("0", HostSession.Value(output, "coin"));
-                Assert.Equal("0", HostSession.Value(output, "jewel"));
+                Assert.Equal("OPENING", Value(output, "state"));
+                Assert.Equal("1", Value(output, "level"));
+                Assert.Equal("0", Value(output, "coin"));
+                Assert.Equal("0", Value(output, "jewel"));
                 Assert.Contains("(inactive)", game.Send("show UI Canvas/Page_Start"));
             }
             Assert.Equal(bytes, File.ReadAllBytes(save));
@@ -185,19 +152,19 @@ namespace Game.Tests
             {
                 game.ToLobby();
                 string state = game.Send(OpenOptions, "state");
-                Assert.Equal("OPTIONS", HostSession.Value(state, "popup"));
+                Assert.Equal("OPTIONS", Value(state, "popup"));
                 Assert.Contains("Txt_Title: 选项", game.Send("show " + Options));
 
                 // off while the lobby's tune is still fading in: it stays off
-                Assert.Equal("off", HostSession.Value(game.Send("call " + Options + " UIOptions.Button_Music 0", "state"), "music"));
-                Assert.Equal("off", HostSession.Value(game.Send("seconds 3", "state"), "music"));
+                Assert.Equal("off", Value(game.Send("call " + Options + " UIOptions.Button_Music 0", "state"), "music"));
+                Assert.Equal("off", Value(game.Send("seconds 3", "state"), "music"));
                 state = game.Send("call " + Options + " UIOptions.Button_Music 1", "state");
-                Assert.Equal("BGM_DRUM", HostSession.Value(state, "music"));
+                Assert.Equal("BGM_DRUM", Value(state, "music"));
                 Assert.InRange(Num(state, "camera distance"), 13, 17);
                 Assert.InRange(Num(game.Send("call " + Options + " UIOptions.Button_Camera 2", "seconds 3", "state"), "camera distance"), 28, 32);
-                Assert.Equal("1", HostSession.Value(game.Send("call " + Options + " UIOptions.Button_FollowCam 1", "state"), "turn speed"));
-                Assert.Equal("2", HostSession.Value(game.Send("call " + Options + " UIOptions.Button_FollowCam 0", "state"), "turn speed"));
-                Assert.Equal("2", HostSession.Value(game.Send("call " + Options + " UIOptions.Button_Quality 0", "state"), "quality"));
+                Assert.Equal("1", Value(game.Send("call " + Options + " UIOptions.Button_FollowCam 1", "state"), "turn speed"));
+                Assert.Equal("2", Value(game.Send("call " + Options + " UIOptions.Button_FollowCam 0", "state"), "turn speed"));
+                Assert.Equal("2", Value(game.Send("call " + Options + " UIOptions.Button_Quality 0", "state"), "quality"));
 
                 game.Send("call " + Options + " UIOptions.Button_Language 1");
                 Assert.Contains("Txt_Title: 설정", game.Send("show " + Options));
@@ -206,7 +173,7 @@ namespace Game.Tests
                 Assert.Contains("Txt_BuyBaby: 새끼 공룡", lobby);
 
                 state = game.Send(CloseOptions, "seconds 1", "state");
-                Assert.Equal("NONE", HostSession.Value(state, "popup"));
+                Assert.Equal("NONE", Value(state, "popup"));
                 Assert.Contains("(inactive)", game.Send("show " + Options));
             }
         }
@@ -217,13 +184,11 @@ namespace Game.Tests
         {
             using (var game = new HostSession())
             {
-                game.ToLobby();
-                game.Send(StartGame, "seconds 4");
-                Assert.Equal("PLAY", game.State("state"));
+                game.ToPlay();
                 Assert.Contains("Txt_Quest: 狩猎", game.Send("show UI Canvas/Page_InGame/Panel_Quest"));
 
                 string paused = game.Send(OpenOptions, "state");
-                Assert.Equal(HostSession.Value(paused, "playtime"), HostSession.Value(game.Send("seconds 2", "state"), "playtime"));
+                Assert.Equal(Value(paused, "playtime"), Value(game.Send("seconds 2", "state"), "playtime"));
                 string quest = game.Send("call " + Options + " UIOptions.Button_Language 1", "show UI Canvas/Page_InGame/Panel_Quest");
                 Assert.Contains("Txt_Quest: 마이아사우라 10마리를 사냥하세요.", quest);
                 Assert.Contains("Txt_Title: 목표", quest);
@@ -231,7 +196,7 @@ namespace Game.Tests
                 // quitting during play ends the game instead of the program
                 string over = game.Send(CloseOptions, "seconds 1", QuitGame, "seconds 7", "state");
                 Assert.DoesNotContain("quit", over);
-                Assert.Equal("RESULT", HostSession.Value(over, "state"));
+                Assert.Equal("RESULT", Value(over, "state"));
                 Assert.Contains("Txt_Title: 생존 기록", game.Send("show UI Canvas/Page_Result/Panel_Title"));
                 game.Send(OpenOptions, "call " + Options + " UIOptions.Button_Language 0");
                 Assert.Contains("Txt_Title: 您的生存记录", game.Send("show UI Canvas/Page_Result/Panel_Title"));
@@ -249,13 +214,13 @@ namespace Game.Tests
                 byte[] before = File.ReadAllBytes(save);
                 string confirm = game.Send("call UI Manager UIManager.Open_PopBuyCoin", "call " + BuyCoin + " UIBuyCoin.Open_BuyConfirm 3",
                     "show " + BuyCoin, "state");
-                Assert.Equal("BUYCOIN", HostSession.Value(confirm, "popup"));
+                Assert.Equal("BUYCOIN", Value(confirm, "popup"));
                 Assert.Contains("Btn_Buy_3/Txt_Amount: x60,000", confirm);
                 Assert.Contains("50钻石购买60,000金币", confirm);
 
                 string bought = game.Send("call " + BuyCoin + " UIBuyCoin.Confirm_BuyCoin", "seconds 1", "state", "show UI Canvas/Page_Start/Panel_Currency");
-                Assert.Equal("60000", HostSession.Value(bought, "coin"));
-                Assert.Equal("50", HostSession.Value(bought, "jewel"));
+                Assert.Equal("60000", Value(bought, "coin"));
+                Assert.Equal("50", Value(bought, "jewel"));
                 Assert.Contains("Txt_Coin: 60,000", bought);
                 Assert.Contains("Txt_Jewel: 50", bought);
                 Assert.NotEqual(before, File.ReadAllBytes(save));
@@ -264,9 +229,9 @@ namespace Game.Tests
                 string poor = game.Send("call " + BuyCoin + " UIBuyCoin.Open_BuyConfirm 4", "show " + BuyCoin + "/Pop_BuyCoinConfirm");
                 Assert.Contains("没有足够的宝石", poor);
                 poor = game.Send("call " + BuyCoin + " UIBuyCoin.Confirm_BuyCoin", "seconds 1", "state", "show " + BuyCoin);
-                Assert.Equal("BUYJEWEL", HostSession.Value(poor, "popup"));
-                Assert.Equal("60000", HostSession.Value(poor, "coin"));
-                Assert.Equal("50", HostSession.Value(poor, "jewel"));
+                Assert.Equal("BUYJEWEL", Value(poor, "popup"));
+                Assert.Equal("60000", Value(poor, "coin"));
+                Assert.Equal("50", Value(poor, "jewel"));
                 Assert.Contains("(inactive)", poor);
             }
         }
@@ -283,21 +248,22 @@ namespace Game.Tests
                 Assert.Equal("490", game.State("shop"));
 
                 string open = game.Send("call " + Items + " UIItemShopCtrl.Pop_ItemShop", "seconds 1", "state", "show UI Canvas/Page_Start/Panel_Tips");
-                Assert.Equal("0", HostSession.Value(open, "shop"));
+                Assert.Equal("0", Value(open, "shop"));
                 Assert.Contains("(inactive)", open);
 
                 string bought = game.Send("call " + Items + " UIItemManager.Button_BuyBaby", "seconds 1", "state", "show " + Items);
-                Assert.Equal("120000", HostSession.Value(bought, "coin"));
-                Assert.NotNull(HostSession.Value(bought, "Baby_Tyranno_0"));
+                Assert.Equal("120000", Value(bought, "coin"));
+                Assert.NotNull(Value(bought, "Baby_Tyranno_0"));
                 Assert.Contains("Txt_Price: x20,000", bought);
-                Assert.Equal("490", HostSession.Value(game.Send("call " + Items + " UIItemShopCtrl.Pop_ItemShop", "seconds 1", "state"), "shop"));
+                Assert.Equal("490", Value(game.Send("call " + Items + " UIItemShopCtrl.Pop_ItemShop", "seconds 1", "state"), "shop"));
 
-                game.Send(StartGame, "seconds 4", "stick 0 60", "seconds 4", "release", "seconds 2");
+                game.ToPlay();
+                game.Send("stick 0 60", "seconds 4", "release", "seconds 2");
                 string play = game.Send("state");
-                Assert.Equal("PLAY", HostSession.Value(play, "state"));
-                string player = HostSession.Value(play, "position"), baby = HostSession.Value(play, "Baby_Tyranno_0");
-                Assert.True(Distance(player, "(64.0, 0.0, 64.0)") > 30, player);
-                Assert.True(Distance(player, baby) < 12, player + " / " + baby);
+                Assert.Equal("PLAY", Value(play, "state"));
+                string player = Value(play, "position"), baby = Value(play, "Baby_Tyranno_0");
+                Assert.True(Dist(V(player), V("(64.0, 0.0, 64.0)")) > 30, player);
+                Assert.True(Dist(V(player), V(baby)) < 12, player + " / " + baby);
             }
         }
 
@@ -308,19 +274,19 @@ namespace Game.Tests
             using (var game = RichLobby())
             {
                 string poor = game.Send("call " + Items + " UIItemManager.Button_BuyBaby", "seconds 1", "state");
-                Assert.Equal("BUYCOIN", HostSession.Value(poor, "popup"));
-                Assert.Null(HostSession.Value(poor, "Baby_Tyranno_0"));
+                Assert.Equal("BUYCOIN", Value(poor, "popup"));
+                Assert.Null(Value(poor, "Baby_Tyranno_0"));
                 Assert.DoesNotContain("inactive", game.Send("show " + BuyCoin));
 
                 BuyCoins(game, 4);
-                Assert.Equal("130000", HostSession.Value(game.Send("call " + Items + " UIItemManager.Button_BuyBaby", "state"), "coin"));
+                Assert.Equal("130000", Value(game.Send("call " + Items + " UIItemManager.Button_BuyBaby", "state"), "coin"));
                 game.Send("call " + BuyCoin + " UIBuyCoin.Close_Popup", "seconds 1");
                 for (int i = 0; i < 4; i++) game.Send("call " + Items + " UIItemManager.Button_BuyBaby");
                 string four = game.Send("call " + Items + " UIItemManager.Button_BuyBaby", "seconds 1", "state", "show " + Items);
-                Assert.Equal("30000", HostSession.Value(four, "coin"));
-                Assert.NotNull(HostSession.Value(four, "Baby_Tyranno_3"));
+                Assert.Equal("30000", Value(four, "coin"));
+                Assert.NotNull(Value(four, "Baby_Tyranno_3"));
                 Assert.Contains("Txt_Price: 最大", four);
-                Assert.Equal("NONE", HostSession.Value(four, "popup"));
+                Assert.Equal("NONE", Value(four, "popup"));
             }
         }
 
@@ -333,21 +299,21 @@ namespace Game.Tests
             {
                 game.ToLobby();
                 string ask = game.Send("key Cancel", "state", "show UI Canvas/Pop_AskQuit");
-                Assert.Equal("ASKQUIT", HostSession.Value(ask, "popup"));
+                Assert.Equal("ASKQUIT", Value(ask, "popup"));
                 Assert.Contains("Txt_AskQuit: 你想退出吗?", ask);
                 // no other popup over it
                 Assert.Contains("(inactive)", game.Send(OpenOptions, "show " + Options));
 
-                Assert.Equal("NONE", HostSession.Value(game.Send("key Cancel", "seconds 1", "state"), "popup"));
+                Assert.Equal("NONE", Value(game.Send("key Cancel", "seconds 1", "state"), "popup"));
                 Assert.Contains("(inactive)", game.Send("show UI Canvas/Pop_AskQuit"));
                 game.Send("key Cancel");
-                Assert.Equal("NONE", HostSession.Value(game.Send("call UI Canvas/Pop_AskQuit ClosePopup.Pop_Disappear", "seconds 1", "state"), "popup"));
+                Assert.Equal("NONE", Value(game.Send("call UI Canvas/Pop_AskQuit ClosePopup.Pop_Disappear", "seconds 1", "state"), "popup"));
 
                 string options = game.Send(OpenOptions, "seconds 1", "key Cancel", "seconds 1", "state", "show " + Options);
-                Assert.Equal("NONE", HostSession.Value(options, "popup"));
+                Assert.Equal("NONE", Value(options, "popup"));
                 Assert.Contains("(inactive)", options);
 
-                Assert.Equal("ASKQUIT", HostSession.Value(game.Send("key Cancel", "state"), "popup"));
+                Assert.Equal("ASKQUIT", Value(game.Send("key Cancel", "state"), "popup"));
                 Assert.Contains("quit", game.Send(QuitGame));
             }
         }
@@ -361,18 +327,19 @@ namespace Game.Tests
             {
                 game.ToLobby();
                 string ask = game.Send(Leaderboard, "state", "show UI Canvas/Pop_AskSignIn");
-                Assert.Equal("ASKSIGNINGPG", HostSession.Value(ask, "popup"));
+                Assert.Equal("ASKSIGNINGPG", Value(ask, "popup"));
                 Assert.Contains("Txt_Ask: 登录后", ask);
 
                 string signed = game.Send("call GameManager GPG.GPGSignIn", "seconds 1", "state", "show UI Canvas/Pop_AskSignIn");
                 Assert.Contains("Successfully logged in.", signed);
-                Assert.Equal("NONE", HostSession.Value(signed, "popup"));
+                Assert.Equal("NONE", Value(signed, "popup"));
                 Assert.Contains("(inactive)", signed);
                 Assert.Contains("Achievements:", game.Send(Achievements));
 
-                string result = game.Send(StartGame, "seconds 4", QuitGame, "seconds 7", "state");
-                Assert.Equal("RESULT", HostSession.Value(result, "state"));
-                string score = HostSession.Value(result, "score");
+                game.ToPlay();
+                string result = game.Send("seconds 1", QuitGame, "seconds 7", "state");
+                Assert.Equal("RESULT", Value(result, "state"));
+                string score = Value(result, "score");
                 Assert.NotEqual("0", score);
                 Assert.Matches(@"Leaderboard YOUR_LEADERBOARD_ID:\s+" + score + @"\s", game.Send(Leaderboard));
                 Assert.Contains("Social: signed out", game.Send("call GameManager GPG.GPGSignOut"));
@@ -388,7 +355,7 @@ namespace Game.Tests
             {
                 data = game.DataPath;
                 game.ToLobby();
-                Assert.Equal("ASKSIGNINGPG", HostSession.Value(game.Send(Achievements, "state"), "popup"));
+                Assert.Equal("ASKSIGNINGPG", Value(game.Send(Achievements, "state"), "popup"));
                 game.Send("call GameManager GPG.GPGSignIn", "seconds 1");
             }
             using (var game = new HostSession(data))
@@ -396,7 +363,7 @@ namespace Game.Tests
                 game.ToLobby();
                 string again = game.Send(Leaderboard, "seconds 1", "state");
                 Assert.Contains("Successfully logged in.", again);
-                Assert.Equal("NONE", HostSession.Value(again, "popup"));
+                Assert.Equal("NONE", Value(again, "popup"));
                 game.Send("call GameManager GameManager.Button_DontWantToSignIn");
             }
             using (var game = new HostSession(data))
@@ -404,7 +371,7 @@ namespace Game.Tests
                 game.ToLobby();
                 string asked = game.Send(Leaderboard, "state");
                 Assert.DoesNotContain("logged in", asked);
-                Assert.Equal("ASKSIGNINGPG", HostSession.Value(asked, "popup"));
+                Assert.Equal("ASKSIGNINGPG", Value(asked, "popup"));
             }
         }
 
@@ -415,10 +382,10 @@ namespace Game.Tests
             {
                 game.ToLobby();
                 string failed = game.Send(Leaderboard, "state", "show UI Canvas/Pop_FailedConnect");
-                Assert.Equal("FAILEDCONNECT", HostSession.Value(failed, "popup"));
+                Assert.Equal("FAILEDCONNECT", Value(failed, "popup"));
                 Assert.Contains("Txt_Failed: 无法连接到", failed);
-                Assert.Equal("NONE", HostSession.Value(game.Send("key Cancel", "seconds 1", "state"), "popup"));
-                Assert.Equal("FAILEDCONNECT", HostSession.Value(game.Send(Achievements, "state"), "popup"));
+                Assert.Equal("NONE", Value(game.Send("key Cancel", "seconds 1", "state"), "popup"));
+                Assert.Equal("FAILEDCONNECT", Value(game.Send(Achievements, "state"), "popup"));
                 Assert.Contains("Log in failed...", game.Send("call GameManager GPG.GPGSignIn"));
             }
         }

@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
+using static Game.Tests.HostSession;
 
 namespace Game.Tests
 {
@@ -16,17 +17,6 @@ namespace Game.Tests
         const string Baby0Bar = InGame + "/Panel_Health/Panel_Baby_0/Img_Health";
 
         sealed class Dino { public string Name, Marks; public float X, Z, Dist, Hp; public string Species => Name.Split('_')[0]; }
-        sealed class Vec { public float X, Y, Z; }
-
-        static float F(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
-
-        static Vec V(string s)
-        {
-            string[] p = s.Trim('(', ')').Split(", ");
-            return new Vec { X = F(p[0]), Y = F(p[1]), Z = p.Length > 2 ? F(p[2]) : 0f };
-        }
-
-        static float Dist(Vec a, Vec b) { return (float)Math.Sqrt((a.X - b.X) * (a.X - b.X) + (a.Z - b.Z) * (a.Z - b.Z)); }
 
         static List<Dino> Dinos(string output)
         {
@@ -35,7 +25,7 @@ namespace Game.Tests
                 .ToList();
         }
 
-        static string Look(HostSession g, string path, string key) { return HostSession.Value(g.Send("look " + path), key); }
+        static string Look(HostSession g, string path, string key) { return Value(g.Send("look " + path), key); }
 
         static float Fill(HostSession g, string path) { return F(Look(g, path, "fill")); }
 
@@ -55,24 +45,13 @@ namespace Game.Tests
             return false;
         }
 
-        static bool Is(string output, string key, string value) { return HostSession.Value(output, key) == value; }
+        static bool Is(string output, string key, string value) { return Value(output, key) == value; }
 
         static HostSession Play(int seed = 1, string data = null)
         {
             var g = new HostSession(data, seed);
-            g.ToLobby();
-            g.Send("call UI Canvas/Page_Start StartManager.Button_Start");
-            Assert.True(Until(g, s => Is(s, "state", "PLAY")));
+            g.ToPlay();
             return g;
-        }
-
-        // The stick is relative to the camera: up is where the camera looks (yaw 360 - camera angle).
-        static void Steer(HostSession g, string state, float x, float z)
-        {
-            Vec p = V(HostSession.Value(state, "position"));
-            double yaw = Math.Atan2(x - p.X, z - p.Z) * 180 / Math.PI;
-            double a = (yaw + F(HostSession.Value(state, "camera")) - 360) * Math.PI / 180;
-            g.Send(string.Format(CultureInfo.InvariantCulture, "stick {0:0.0} {1:0.0}", 60 * Math.Sin(a), 60 * Math.Cos(a)));
         }
 
         // Chases the nearest wanted live dinosaur and stands to bite it; stops when done says so or the game leaves play.
@@ -88,7 +67,7 @@ namespace Game.Tests
                 Dino d = pick != null && live.Count > 0 ? pick(live) : live.FirstOrDefault();
                 if (d == null) g.Send("release", "seconds 1");
                 else if (d.Dist < near) g.Send("release", "frames " + frames);
-                else { Steer(g, o, d.X, d.Z); g.Send("frames " + frames); }
+                else { g.Steer(o, d.X, d.Z); g.Send("frames " + frames); }
             }
             g.Send("release");
             return state;
@@ -100,7 +79,7 @@ namespace Game.Tests
             {
                 string o = g.Send("state");
                 if (done(o)) break;
-                Steer(g, o, x, z);
+                g.Steer(o, x, z);
                 g.Send("frames 2");
             }
             g.Send("release");
@@ -130,7 +109,7 @@ namespace Game.Tests
                 g.Send("key Cancel", "call UI Manager UIManager.Quit_Game", "call UI Canvas/Pop_AskQuit ClosePopup.Pop_Disappear", "seconds 1", "key Submit");
                 Assert.True(Until(g, s => Is(s, "state", "RESULT"), "seconds 1", 10));
                 g.Send("seconds 3");
-                r.Gold = HostSession.Value(g.Send("show UI Canvas/Page_Result/Panel_Result/Panel_Gold"), "UI Canvas/Page_Result/Panel_Result/Panel_Gold/Num_Gold");
+                r.Gold = Value(g.Send("show UI Canvas/Page_Result/Panel_Result/Panel_Gold"), "UI Canvas/Page_Result/Panel_Result/Panel_Gold/Num_Gold");
                 r.Coin = g.State("coin");
                 g.Send("call UI Canvas/Page_Result ResultManager.Button_Next");
                 Assert.True(Until(g, s => Is(s, "state", "READY"), "seconds 1", 10));
@@ -185,8 +164,8 @@ namespace Game.Tests
             using (var g = Play())
             {
                 string s0 = g.Send("state");
-                Vec p0 = V(HostSession.Value(s0, "position")), c0 = V(Look(g, "Main Camera", "position"));
-                Assert.Equal("135.0", HostSession.Value(s0, "camera"));
+                Vec p0 = V(Value(s0, "position")), c0 = V(Look(g, "Main Camera", "position"));
+                Assert.Equal("135.0", Value(s0, "camera"));
                 g.Send("stick 0 60", "seconds 1");
                 Vec p1 = V(g.State("position")), c1 = V(Look(g, "Main Camera", "position"));
                 // up = the camera's facing, yaw 225: towards -x, -z
@@ -204,7 +183,7 @@ namespace Game.Tests
 
                 // West past the tile's edge (x < -8): the grid moves along, the far row wraps to the west.
                 Assert.Equal("True", Look(g, "Terrains/Terrain_71", "active"));
-                GoTo(g, -300f, p2.Z, s => V(HostSession.Value(s, "position")).X < -150);
+                GoTo(g, -300f, p2.Z, s => V(Value(s, "position")).X < -150);
                 g.Send("seconds 1");
                 Assert.Equal("False", Look(g, "Terrains/Terrain_71", "active"));
                 Assert.Equal("True", Look(g, "Terrains/Terrain_38", "active"));
@@ -235,7 +214,7 @@ namespace Game.Tests
                 string end = Hunt(g, d => d.Species == "TYRANNOSAURUS", o =>
                 {
                     digits |= Regex.IsMatch(g.Send("show TYRANNOSAURUS"), @"DamageDigits: -\d+");
-                    float hp = F(HostSession.Value(o, "hp"));
+                    float hp = F(Value(o, "hp"));
                     if (hp < 200 && !hurt)
                     {
                         hurt = true;
@@ -246,7 +225,7 @@ namespace Game.Tests
                 Assert.True(digits, "damage digits over the bitten dinosaur");
                 Assert.True(hurt, "it fought back");
                 Assert.Equal("True", Look(g, "Eff_BloodSplash/Blood_Splash02_0", "active"));
-                Assert.Equal("2", HostSession.Value(end, "kills"));
+                Assert.Equal("2", Value(end, "kills"));
                 g.Send("seconds 3");
                 Assert.True(int.Parse(g.State("score")) > 0);
                 Assert.Matches(@"Txt_CoinCurrent: [1-9]", g.Send("show " + InGame + "/Panel_GameInfo"));
@@ -273,19 +252,19 @@ namespace Game.Tests
                 Assert.Contains("EDMONTONIA", seen);
                 Assert.Contains("MAIASAURA", seen);
                 string s = g.Send("state");
-                Assert.Equal("QUESTCOMPLETE", HostSession.Value(s, "popup"));
+                Assert.Equal("QUESTCOMPLETE", Value(s, "popup"));
                 Assert.Contains("Num_Quest: (10/10)", g.Send("show " + Quest));
                 string pop = g.Send("show UI Canvas/Pop_QuestComplete");
                 Assert.Contains("Txt_Title: 任务完成 !!", pop);
                 Assert.Contains("Txt_Quantity: 1", pop);
                 g.Send("seconds 2");
-                Assert.Equal(HostSession.Value(s, "playtime"), g.State("playtime"));
+                Assert.Equal(Value(s, "playtime"), g.State("playtime"));
 
-                long jewels = long.Parse(HostSession.Value(s, "jewel"));
+                long jewels = long.Parse(Value(s, "jewel"));
                 TakeQuestReward(g);
                 s = g.Send("state");
-                Assert.Equal("NONE", HostSession.Value(s, "popup"));
-                Assert.Equal(jewels + 1, long.Parse(HostSession.Value(s, "jewel")));
+                Assert.Equal("NONE", Value(s, "popup"));
+                Assert.Equal(jewels + 1, long.Parse(Value(s, "jewel")));
                 string q = g.Send("show " + Quest);
                 Assert.Contains("Txt_Quest: 狩猎 10 副栉龙.", q);
                 Assert.Contains("Num_Quest: (0/10)", q);
@@ -299,7 +278,7 @@ namespace Game.Tests
             return V(m.Groups[1].Value);
         }
 
-        static bool Near(string state, Vec p, float d) { return Dist(V(HostSession.Value(state, "position")), p) < d; }
+        static bool Near(string state, Vec p, float d) { return Dist(V(Value(state, "position")), p) < d; }
 
         // Job 4
         [Fact]
@@ -308,7 +287,7 @@ namespace Game.Tests
             using (var g = Play())
             {
                 Vec jewel = Nearest(g, "Jewel");
-                GoTo(g, jewel.X, jewel.Z, o => HostSession.Value(o, "jewel") == "1");
+                GoTo(g, jewel.X, jewel.Z, o => Value(o, "jewel") == "1");
                 Assert.Equal("1", g.State("jewel"));
                 Assert.Contains("Txt_JewelCurrent: 1", g.Send("show " + InGame + "/Panel_GameInfo"));
                 Assert.Equal(-10f, Nearest(g, "Jewel").Y);
@@ -325,10 +304,10 @@ namespace Game.Tests
                 Assert.Equal(0f, Color(g, InGame)[3]);
 
                 // Bitten by a fighter, then an egg.
-                Hunt(g, d => Fighters.Contains(d.Species), o => F(HostSession.Value(o, "hp")) < 170);
+                Hunt(g, d => Fighters.Contains(d.Species), o => F(Value(o, "hp")) < 170);
                 float hp = F(g.State("hp"));
                 Vec egg = Nearest(g, "Item_Eggs");
-                GoTo(g, egg.X, egg.Z, o => F(HostSession.Value(o, "hp")) != hp);
+                GoTo(g, egg.X, egg.Z, o => F(Value(o, "hp")) != hp);
                 Assert.Equal(Math.Min(200f, hp + 40f), F(g.State("hp")), 1);
                 Assert.Contains("Txt_Effect: 好吃  !!!", g.Send("show " + InGame + "/Eff_TextEffect"));
                 g.Send("frames 45");
@@ -367,7 +346,7 @@ namespace Game.Tests
                 long kills = 0;
                 string end = Hunt(g, d => Fighters.Contains(d.Species), o => o.Contains(" caught"));
                 Assert.Contains(" caught", end);
-                kills = long.Parse(HostSession.Value(end, "kills"));
+                kills = long.Parse(Value(end, "kills"));
                 g.Send("seconds 2.2");
                 Assert.Equal(kills + 1, long.Parse(g.State("kills")));
                 Assert.Equal("0 shown of 0", Look(g, "Player/Model/Jaw", "children"));
@@ -395,7 +374,7 @@ namespace Game.Tests
                 {
                     Hunt(g, d => d.Species == "VELOCIRAPTOR" || d.Species == "OVIRAPTOR" || d.Species == "COMPSOGNATHUS", o =>
                     {
-                        Vec at = V(HostSession.Value(o, "position"));
+                        Vec at = V(Value(o, "position"));
                         followed |= Dist(at, p) > 20 && Dist(V(Look(g, "Baby_Tyranno_0", "position")), at) < 10;
                         low = Math.Min(low, Fill(g, Baby0Bar));
                         return low == 0f;
@@ -451,9 +430,9 @@ namespace Game.Tests
             {
                 g.Send("seconds 20");
                 string s = g.Send("call UI Canvas/Pop_Options UIOptions.Open_Popup", "state", "dinos");
-                Assert.Equal("OPTIONS", HostSession.Value(s, "popup"));
+                Assert.Equal("OPTIONS", Value(s, "popup"));
                 string d = g.Send("seconds 3", "dinos");
-                Assert.Equal(HostSession.Value(s, "playtime"), g.State("playtime"));
+                Assert.Equal(Value(s, "playtime"), g.State("playtime"));
                 Assert.Equal(Dinos(s).Select(x => x.X + x.Z), Dinos(d).Select(x => x.X + x.Z));
                 g.Send("key Cancel", "seconds 1");
                 Assert.Equal("NONE", g.State("popup"));
@@ -462,9 +441,9 @@ namespace Game.Tests
                 Assert.True(F(g.State("playtime")) > t + 0.9f);
 
                 s = g.Send("key Cancel", "state");
-                Assert.Equal("ASKQUIT", HostSession.Value(s, "popup"));
+                Assert.Equal("ASKQUIT", Value(s, "popup"));
                 g.Send("seconds 2");
-                Assert.Equal(HostSession.Value(s, "playtime"), g.State("playtime"));
+                Assert.Equal(Value(s, "playtime"), g.State("playtime"));
                 g.Send("call UI Canvas/Pop_AskQuit ClosePopup.Pop_Disappear", "seconds 1");
                 t = F(g.State("playtime"));
                 g.Send("seconds 1");
@@ -501,7 +480,7 @@ namespace Game.Tests
                         if (dinoHp.TryGetValue(key, out float was) && d.Hp < was && d.Hp > 0 && !d.Marks.Contains("caught")) ours.Add(was - d.Hp);
                         dinoHp[key] = d.Hp;
                     }
-                    float now = F(HostSession.Value(o, "hp"));
+                    float now = F(Value(o, "hp"));
                     if (now < hp && now > 0) theirs.Add(hp - now);
                     hp = now;
                     if (now < 25 && now > 0)
@@ -542,7 +521,7 @@ namespace Game.Tests
                 Assert.Equal("True", Look(g, InGame + "/Panel_Invincible", "active"));
                 Assert.True(Until(g, o => g.Send("look " + InGame + "/Panel_Invincible").Contains("active: False"), "frames 3", 100));
                 Assert.Equal(0f, Color(g, InGame)[3]);
-                Hunt(g, d => Fighters.Contains(d.Species), o => F(HostSession.Value(o, "hp")) < hp, 400);
+                Hunt(g, d => Fighters.Contains(d.Species), o => F(Value(o, "hp")) < hp, 400);
                 Assert.True(F(g.State("hp")) < hp, "bites hurt again");
             }
         }
