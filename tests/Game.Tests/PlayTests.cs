@@ -87,6 +87,34 @@ namespace Game.Tests
 
         static readonly string[] QuestGroup = { "MAIASAURA", "PARASAUROLOPHUS", "EDMONTONIA" };
         static readonly string[] Fighters = { "TYRANNOSAURUS", "ANKYLOSAURUS", "VELOCIRAPTOR", "EDMONTONIA", "OVIRAPTOR", "CARNOTAURUS" };
+        static readonly string[] Lone = { "TYRANNOSAURUS", "ANKYLOSAURUS", "EDMONTONIA", "CARNOTAURUS" };
+
+        // The same dinosaur in a later `dinos` output: the one of its name nearest to where it was.
+        static Dino Same(string output, Dino d)
+        {
+            return Dinos(output).Where(x => x.Name == d.Name).OrderBy(x => (x.X - d.X) * (x.X - d.X) + (x.Z - d.Z) * (x.Z - d.Z)).First();
+        }
+
+        // With the baby at hand, roars at the nearest lone fighter (it stands in panic) and leaps over it: the player lands
+        // about 15 beyond, the fighter touched in the air (the baby's target now, not bitten) and hit by the landing's shockwave.
+        static Dino LeapOverALoneFighter(HostSession g)
+        {
+            Func<string, Dino> foe = o => Dinos(o).FirstOrDefault(d => d.Hp > 0 && Lone.Contains(d.Name));
+            string s = Hunt(g, d => Lone.Contains(d.Name), o => (foe(o)?.Dist ?? 999f) < 20f && Dist(V(Value(o, "position")), V(Value(o, "Baby_Tyranno_0"))) < 8f, 600, 20f, null, 3);
+            Dino target = foe(s);
+            g.Send("call Player PlayerManager.Button_Cry", "frames 10");
+            s = Hunt(g, d => d.Name == target.Name, o => Same(o, target).Dist < 6f, 300, 0f, null, 1);
+            g.Steer(s, target.X, target.Z);
+            g.Send("call Player PlayerManager.Button_Shock", "frames 30", "release");
+            return target;
+        }
+
+        static Vec EatMushroom(HostSession g)
+        {
+            Vec mushroom = Nearest(g, "Item_Mushroom");
+            GoTo(g, mushroom.X, mushroom.Z, o => g.Send("look " + InGame + "/Panel_Invincible").Contains("active: True"));
+            return mushroom;
+        }
 
         static void TakeQuestReward(HostSession g)
         {
@@ -292,8 +320,7 @@ namespace Game.Tests
                 Assert.Contains("Txt_JewelCurrent: 1", g.Send("show " + InGame + "/Panel_GameInfo"));
                 Assert.Equal(-10f, Nearest(g, "Jewel").Y);
 
-                Vec mushroom = Nearest(g, "Item_Mushroom");
-                GoTo(g, mushroom.X, mushroom.Z, o => g.Send("look " + InGame + "/Panel_Invincible").Contains("active: True"));
+                Vec mushroom = EatMushroom(g);
                 Assert.Contains("Txt_Effect: 无敌了 !!!", g.Send("show " + InGame + "/Eff_TextEffect"));
                 g.Send("seconds 1");
                 float[] purple = Color(g, InGame);
@@ -367,6 +394,24 @@ namespace Game.Tests
                 Assert.Equal("False", Look(g, InGame + "/Panel_Health/Panel_Baby_1", "active"));
                 Assert.Equal(1f, Fill(g, Baby0Bar));
 
+                // The baby bites down the fighter the player leapt over, while the player keeps more than 10 away (its own
+                // bite reaches 9.3 from its body, and only after touching).
+                Dino foe = LeapOverALoneFighter(g);
+                string seen = g.Send("seconds 0.5", "state", "dinos");
+                long kills = long.Parse(Value(seen, "kills"));
+                float hp = (foe = Same(seen, foe)).Hp;
+                for (int i = 0; i < 100 && foe.Hp > 0; i++)
+                {
+                    Vec me = V(Value(seen, "position"));
+                    if (foe.Dist < 12f) g.Steer(seen, 2 * me.X - foe.X, 2 * me.Z - foe.Z);
+                    else g.Send("release");
+                    seen = g.Send("frames 3", "state", "dinos");
+                    foe = Same(seen, foe);
+                    Assert.True(foe.Dist > 10f, "the player keeps away");
+                }
+                Assert.True(hp > 45f && foe.Hp <= 0f, "the baby's bites took " + hp);
+                Assert.Equal(kills + 1, long.Parse(Value(seen, "kills")));
+
                 // Stand beside a raptor pack; the player may die meanwhile and continue (the ad's two free continues).
                 float low = 1f;
                 bool followed = false;
@@ -383,7 +428,6 @@ namespace Game.Tests
                 }
                 Assert.True(followed, "the baby followed the player");
                 Assert.Equal(0f, low);
-                Assert.True(long.Parse(g.State("kills")) > 0);
                 Vec dead = V(Look(g, "Baby_Tyranno_0", "position"));
                 g.Send("stick 0 60", "seconds 2", "release");
                 Assert.Equal(dead.X, V(Look(g, "Baby_Tyranno_0", "position")).X);
@@ -505,24 +549,50 @@ namespace Game.Tests
             }
         }
 
-        // The mushroom's 10 seconds run in play time only; meanwhile no bite hurts.
+        // The mushroom's 10 seconds run in play time only; meanwhile no bite hurts, a fighter that comes near runs away
+        // and the player's bite kills.
         [Fact]
         public void InvincibilityLastsTenSecondsOfPlayAndBlocksBites()
         {
             using (var g = Play())
             {
-                Vec mushroom = Nearest(g, "Item_Mushroom");
-                GoTo(g, mushroom.X, mushroom.Z, o => g.Send("look " + InGame + "/Panel_Invincible").Contains("active: True"));
+                EatMushroom(g);
                 float hp = F(g.State("hp"));
                 g.Send("call UI Canvas/Pop_Options UIOptions.Open_Popup", "seconds 5", "key Cancel", "seconds 1");
-                Hunt(g, d => Fighters.Contains(d.Species), o => false, 40);
+                string s = Hunt(g, d => Fighters.Contains(d.Species), o => Dinos(o).Any(d => d.Hp > 0 && d.Dist < 7.5f && Fighters.Contains(d.Species)), 300, 0f, null, 2);
+                Dino fighter = Dinos(s).First(d => d.Hp > 0 && d.Dist < 7.5f && Fighters.Contains(d.Species));
+                Assert.True(Same(g.Send("seconds 1", "dinos"), fighter).Dist > 15f, fighter.Name + " ran away");
+                Hunt(g, d => Fighters.Contains(d.Species), o => Value(o, "kills") != "0", 200);
                 Assert.Equal(hp, F(g.State("hp")));
                 Assert.True(long.Parse(g.State("kills")) > 0, "an invincible bite kills");
                 Assert.Equal("True", Look(g, InGame + "/Panel_Invincible", "active"));
                 Assert.True(Until(g, o => g.Send("look " + InGame + "/Panel_Invincible").Contains("active: False"), "frames 3", 100));
+                g.Send("frames 4");
                 Assert.Equal(0f, Color(g, InGame)[3]);
                 Hunt(g, d => Fighters.Contains(d.Species), o => F(Value(o, "hp")) < hp, 400);
                 Assert.True(F(g.State("hp")) < hp, "bites hurt again");
+            }
+        }
+
+        // While the player is invincible the baby's bite kills too: one bite takes all a dinosaur has left (hp + 1),
+        // far more than a baby's best bite (23.1), while the player stands 15 away.
+        [Fact]
+        public void WhileThePlayerIsInvincibleOneBiteOfTheBabyKills()
+        {
+            using (var g = Play(1, CopyOfBabySave()))
+            {
+                EatMushroom(g);
+                Dino foe = LeapOverALoneFighter(g);
+                float hp = 0f;
+                for (int i = 0; i < 30 && foe.Hp > 0f; i++)
+                {
+                    hp = foe.Hp;
+                    foe = Same(g.Send("frames 3", "dinos"), foe);
+                }
+                Assert.True(hp > 24f, "hp " + hp);
+                Assert.Equal(-1f, foe.Hp);
+                Assert.True(foe.Dist > 10f, "the player stood away");
+                Assert.Equal("True", Look(g, InGame + "/Panel_Invincible", "active"));
             }
         }
 
