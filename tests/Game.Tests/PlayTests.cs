@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
+using static Game.Tests.HostSession;
 
 namespace Game.Tests
 {
@@ -16,17 +17,6 @@ namespace Game.Tests
         const string Baby0Bar = InGame + "/Panel_Health/Panel_Baby_0/Img_Health";
 
         sealed class Dino { public string Name, Marks; public float X, Z, Dist, Hp; public string Species => Name.Split('_')[0]; }
-        sealed class Vec { public float X, Y, Z; }
-
-        static float F(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
-
-        static Vec V(string s)
-        {
-            string[] p = s.Trim('(', ')').Split(", ");
-            return new Vec { X = F(p[0]), Y = F(p[1]), Z = p.Length > 2 ? F(p[2]) : 0f };
-        }
-
-        static float Dist(Vec a, Vec b) { return (float)Math.Sqrt((a.X - b.X) * (a.X - b.X) + (a.Z - b.Z) * (a.Z - b.Z)); }
 
         static List<Dino> Dinos(string output)
         {
@@ -35,7 +25,7 @@ namespace Game.Tests
                 .ToList();
         }
 
-        static string Look(HostSession g, string path, string key) { return HostSession.Value(g.Send("look " + path), key); }
+        static string Look(HostSession g, string path, string key) { return Value(g.Send("look " + path), key); }
 
         static float Fill(HostSession g, string path) { return F(Look(g, path, "fill")); }
 
@@ -55,24 +45,13 @@ namespace Game.Tests
             return false;
         }
 
-        static bool Is(string output, string key, string value) { return HostSession.Value(output, key) == value; }
+        static bool Is(string output, string key, string value) { return Value(output, key) == value; }
 
         static HostSession Play(int seed = 1, string data = null)
         {
             var g = new HostSession(data, seed);
-            g.ToLobby();
-            g.Send("call UI Canvas/Page_Start StartManager.Button_Start");
-            Assert.True(Until(g, s => Is(s, "state", "PLAY")));
+            g.ToPlay();
             return g;
-        }
-
-        // The stick is relative to the camera: up is where the camera looks (yaw 360 - camera angle).
-        static void Steer(HostSession g, string state, float x, float z)
-        {
-            Vec p = V(HostSession.Value(state, "position"));
-            double yaw = Math.Atan2(x - p.X, z - p.Z) * 180 / Math.PI;
-            double a = (yaw + F(HostSession.Value(state, "camera")) - 360) * Math.PI / 180;
-            g.Send(string.Format(CultureInfo.InvariantCulture, "stick {0:0.0} {1:0.0}", 60 * Math.Sin(a), 60 * Math.Cos(a)));
         }
 
         // Chases the nearest wanted live dinosaur and stands to bite it; stops when done says so or the game leaves play.
@@ -88,7 +67,7 @@ namespace Game.Tests
                 Dino d = pick != null && live.Count > 0 ? pick(live) : live.FirstOrDefault();
                 if (d == null) g.Send("release", "seconds 1");
                 else if (d.Dist < near) g.Send("release", "frames " + frames);
-                else { Steer(g, o, d.X, d.Z); g.Send("frames " + frames); }
+                else { g.Steer(o, d.X, d.Z); g.Send("frames " + frames); }
             }
             g.Send("release");
             return state;
@@ -100,7 +79,7 @@ namespace Game.Tests
             {
                 string o = g.Send("state");
                 if (done(o)) break;
-                Steer(g, o, x, z);
+                g.Steer(o, x, z);
                 g.Send("frames 2");
             }
             g.Send("release");
@@ -108,6 +87,34 @@ namespace Game.Tests
 
         static readonly string[] QuestGroup = { "MAIASAURA", "PARASAUROLOPHUS", "EDMONTONIA" };
         static readonly string[] Fighters = { "TYRANNOSAURUS", "ANKYLOSAURUS", "VELOCIRAPTOR", "EDMONTONIA", "OVIRAPTOR", "CARNOTAURUS" };
+        static readonly string[] Lone = { "TYRANNOSAURUS", "ANKYLOSAURUS", "EDMONTONIA", "CARNOTAURUS" };
+
+        // The same dinosaur in a later `dinos` output: the one of its name nearest to where it was.
+        static Dino Same(string output, Dino d)
+        {
+            return Dinos(output).Where(x => x.Name == d.Name).OrderBy(x => (x.X - d.X) * (x.X - d.X) + (x.Z - d.Z) * (x.Z - d.Z)).First();
+        }
+
+        // With the baby at hand, roars at the nearest lone fighter (it stands in panic) and leaps over it: the player lands
+        // about 15 beyond, the fighter touched in the air (the baby's target now, not bitten) and hit by the landing's shockwave.
+        static Dino LeapOverALoneFighter(HostSession g)
+        {
+            Func<string, Dino> foe = o => Dinos(o).FirstOrDefault(d => d.Hp > 0 && Lone.Contains(d.Name));
+            string s = Hunt(g, d => Lone.Contains(d.Name), o => (foe(o)?.Dist ?? 999f) < 20f && Dist(V(Value(o, "position")), V(Value(o, "Baby_Tyranno_0"))) < 8f, 600, 20f, null, 3);
+            Dino target = foe(s);
+            g.Send("call Player PlayerManager.Button_Cry", "frames 10");
+            s = Hunt(g, d => d.Name == target.Name, o => Same(o, target).Dist < 6f, 300, 0f, null, 1);
+            g.Steer(s, target.X, target.Z);
+            g.Send("call Player PlayerManager.Button_Shock", "frames 30", "release");
+            return target;
+        }
+
+        static Vec EatMushroom(HostSession g)
+        {
+            Vec mushroom = Nearest(g, "Item_Mushroom");
+            GoTo(g, mushroom.X, mushroom.Z, o => g.Send("look " + InGame + "/Panel_Invincible").Contains("active: True"));
+            return mushroom;
+        }
 
         static void TakeQuestReward(HostSession g)
         {
@@ -130,7 +137,7 @@ namespace Game.Tests
                 g.Send("key Cancel", "call UI Manager UIManager.Quit_Game", "call UI Canvas/Pop_AskQuit ClosePopup.Pop_Disappear", "seconds 1", "key Submit");
                 Assert.True(Until(g, s => Is(s, "state", "RESULT"), "seconds 1", 10));
                 g.Send("seconds 3");
-                r.Gold = HostSession.Value(g.Send("show UI Canvas/Page_Result/Panel_Result/Panel_Gold"), "UI Canvas/Page_Result/Panel_Result/Panel_Gold/Num_Gold");
+                r.Gold = Value(g.Send("show UI Canvas/Page_Result/Panel_Result/Panel_Gold"), "UI Canvas/Page_Result/Panel_Result/Panel_Gold/Num_Gold");
                 r.Coin = g.State("coin");
                 g.Send("call UI Canvas/Page_Result ResultManager.Button_Next");
                 Assert.True(Until(g, s => Is(s, "state", "READY"), "seconds 1", 10));
@@ -185,8 +192,8 @@ namespace Game.Tests
             using (var g = Play())
             {
                 string s0 = g.Send("state");
-                Vec p0 = V(HostSession.Value(s0, "position")), c0 = V(Look(g, "Main Camera", "position"));
-                Assert.Equal("135.0", HostSession.Value(s0, "camera"));
+                Vec p0 = V(Value(s0, "position")), c0 = V(Look(g, "Main Camera", "position"));
+                Assert.Equal("135.0", Value(s0, "camera"));
                 g.Send("stick 0 60", "seconds 1");
                 Vec p1 = V(g.State("position")), c1 = V(Look(g, "Main Camera", "position"));
                 // up = the camera's facing, yaw 225: towards -x, -z
@@ -204,7 +211,7 @@ namespace Game.Tests
 
                 // West past the tile's edge (x < -8): the grid moves along, the far row wraps to the west.
                 Assert.Equal("True", Look(g, "Terrains/Terrain_71", "active"));
-                GoTo(g, -300f, p2.Z, s => V(HostSession.Value(s, "position")).X < -150);
+                GoTo(g, -300f, p2.Z, s => V(Value(s, "position")).X < -150);
                 g.Send("seconds 1");
                 Assert.Equal("False", Look(g, "Terrains/Terrain_71", "active"));
                 Assert.Equal("True", Look(g, "Terrains/Terrain_38", "active"));
@@ -235,7 +242,7 @@ namespace Game.Tests
                 string end = Hunt(g, d => d.Species == "TYRANNOSAURUS", o =>
                 {
                     digits |= Regex.IsMatch(g.Send("show TYRANNOSAURUS"), @"DamageDigits: -\d+");
-                    float hp = F(HostSession.Value(o, "hp"));
+                    float hp = F(Value(o, "hp"));
                     if (hp < 200 && !hurt)
                     {
                         hurt = true;
@@ -246,7 +253,7 @@ namespace Game.Tests
                 Assert.True(digits, "damage digits over the bitten dinosaur");
                 Assert.True(hurt, "it fought back");
                 Assert.Equal("True", Look(g, "Eff_BloodSplash/Blood_Splash02_0", "active"));
-                Assert.Equal("2", HostSession.Value(end, "kills"));
+                Assert.Equal("2", Value(end, "kills"));
                 g.Send("seconds 3");
                 Assert.True(int.Parse(g.State("score")) > 0);
                 Assert.Matches(@"Txt_CoinCurrent: [1-9]", g.Send("show " + InGame + "/Panel_GameInfo"));
@@ -273,19 +280,19 @@ namespace Game.Tests
                 Assert.Contains("EDMONTONIA", seen);
                 Assert.Contains("MAIASAURA", seen);
                 string s = g.Send("state");
-                Assert.Equal("QUESTCOMPLETE", HostSession.Value(s, "popup"));
+                Assert.Equal("QUESTCOMPLETE", Value(s, "popup"));
                 Assert.Contains("Num_Quest: (10/10)", g.Send("show " + Quest));
                 string pop = g.Send("show UI Canvas/Pop_QuestComplete");
                 Assert.Contains("Txt_Title: 任务完成 !!", pop);
                 Assert.Contains("Txt_Quantity: 1", pop);
                 g.Send("seconds 2");
-                Assert.Equal(HostSession.Value(s, "playtime"), g.State("playtime"));
+                Assert.Equal(Value(s, "playtime"), g.State("playtime"));
 
-                long jewels = long.Parse(HostSession.Value(s, "jewel"));
+                long jewels = long.Parse(Value(s, "jewel"));
                 TakeQuestReward(g);
                 s = g.Send("state");
-                Assert.Equal("NONE", HostSession.Value(s, "popup"));
-                Assert.Equal(jewels + 1, long.Parse(HostSession.Value(s, "jewel")));
+                Assert.Equal("NONE", Value(s, "popup"));
+                Assert.Equal(jewels + 1, long.Parse(Value(s, "jewel")));
                 string q = g.Send("show " + Quest);
                 Assert.Contains("Txt_Quest: 狩猎 10 副栉龙.", q);
                 Assert.Contains("Num_Quest: (0/10)", q);
@@ -299,7 +306,7 @@ namespace Game.Tests
             return V(m.Groups[1].Value);
         }
 
-        static bool Near(string state, Vec p, float d) { return Dist(V(HostSession.Value(state, "position")), p) < d; }
+        static bool Near(string state, Vec p, float d) { return Dist(V(Value(state, "position")), p) < d; }
 
         // Job 4
         [Fact]
@@ -308,13 +315,12 @@ namespace Game.Tests
             using (var g = Play())
             {
                 Vec jewel = Nearest(g, "Jewel");
-                GoTo(g, jewel.X, jewel.Z, o => HostSession.Value(o, "jewel") == "1");
+                GoTo(g, jewel.X, jewel.Z, o => Value(o, "jewel") == "1");
                 Assert.Equal("1", g.State("jewel"));
                 Assert.Contains("Txt_JewelCurrent: 1", g.Send("show " + InGame + "/Panel_GameInfo"));
                 Assert.Equal(-10f, Nearest(g, "Jewel").Y);
 
-                Vec mushroom = Nearest(g, "Item_Mushroom");
-                GoTo(g, mushroom.X, mushroom.Z, o => g.Send("look " + InGame + "/Panel_Invincible").Contains("active: True"));
+                Vec mushroom = EatMushroom(g);
                 Assert.Contains("Txt_Effect: 无敌了 !!!", g.Send("show " + InGame + "/Eff_TextEffect"));
                 g.Send("seconds 1");
                 float[] purple = Color(g, InGame);
@@ -325,10 +331,10 @@ namespace Game.Tests
                 Assert.Equal(0f, Color(g, InGame)[3]);
 
                 // Bitten by a fighter, then an egg.
-                Hunt(g, d => Fighters.Contains(d.Species), o => F(HostSession.Value(o, "hp")) < 170);
+                Hunt(g, d => Fighters.Contains(d.Species), o => F(Value(o, "hp")) < 170);
                 float hp = F(g.State("hp"));
                 Vec egg = Nearest(g, "Item_Eggs");
-                GoTo(g, egg.X, egg.Z, o => F(HostSession.Value(o, "hp")) != hp);
+                GoTo(g, egg.X, egg.Z, o => F(Value(o, "hp")) != hp);
                 Assert.Equal(Math.Min(200f, hp + 40f), F(g.State("hp")), 1);
                 Assert.Contains("Txt_Effect: 好吃  !!!", g.Send("show " + InGame + "/Eff_TextEffect"));
                 g.Send("frames 45");
@@ -367,7 +373,7 @@ namespace Game.Tests
                 long kills = 0;
                 string end = Hunt(g, d => Fighters.Contains(d.Species), o => o.Contains(" caught"));
                 Assert.Contains(" caught", end);
-                kills = long.Parse(HostSession.Value(end, "kills"));
+                kills = long.Parse(Value(end, "kills"));
                 g.Send("seconds 2.2");
                 Assert.Equal(kills + 1, long.Parse(g.State("kills")));
                 Assert.Equal("0 shown of 0", Look(g, "Player/Model/Jaw", "children"));
@@ -388,6 +394,24 @@ namespace Game.Tests
                 Assert.Equal("False", Look(g, InGame + "/Panel_Health/Panel_Baby_1", "active"));
                 Assert.Equal(1f, Fill(g, Baby0Bar));
 
+                // The baby bites down the fighter the player leapt over, while the player keeps more than 10 away (its own
+                // bite reaches 9.3 from its body, and only after touching).
+                Dino foe = LeapOverALoneFighter(g);
+                string seen = g.Send("seconds 0.5", "state", "dinos");
+                long kills = long.Parse(Value(seen, "kills"));
+                float hp = (foe = Same(seen, foe)).Hp;
+                for (int i = 0; i < 100 && foe.Hp > 0; i++)
+                {
+                    Vec me = V(Value(seen, "position"));
+                    if (foe.Dist < 12f) g.Steer(seen, 2 * me.X - foe.X, 2 * me.Z - foe.Z);
+                    else g.Send("release");
+                    seen = g.Send("frames 3", "state", "dinos");
+                    foe = Same(seen, foe);
+                    Assert.True(foe.Dist > 10f, "the player keeps away");
+                }
+                Assert.True(hp > 45f && foe.Hp <= 0f, "the baby's bites took " + hp);
+                Assert.Equal(kills + 1, long.Parse(Value(seen, "kills")));
+
                 // Stand beside a raptor pack; the player may die meanwhile and continue (the ad's two free continues).
                 float low = 1f;
                 bool followed = false;
@@ -395,7 +419,7 @@ namespace Game.Tests
                 {
                     Hunt(g, d => d.Species == "VELOCIRAPTOR" || d.Species == "OVIRAPTOR" || d.Species == "COMPSOGNATHUS", o =>
                     {
-                        Vec at = V(HostSession.Value(o, "position"));
+                        Vec at = V(Value(o, "position"));
                         followed |= Dist(at, p) > 20 && Dist(V(Look(g, "Baby_Tyranno_0", "position")), at) < 10;
                         low = Math.Min(low, Fill(g, Baby0Bar));
                         return low == 0f;
@@ -404,7 +428,6 @@ namespace Game.Tests
                 }
                 Assert.True(followed, "the baby followed the player");
                 Assert.Equal(0f, low);
-                Assert.True(long.Parse(g.State("kills")) > 0);
                 Vec dead = V(Look(g, "Baby_Tyranno_0", "position"));
                 g.Send("stick 0 60", "seconds 2", "release");
                 Assert.Equal(dead.X, V(Look(g, "Baby_Tyranno_0", "position")).X);
@@ -451,9 +474,9 @@ namespace Game.Tests
             {
                 g.Send("seconds 20");
                 string s = g.Send("call UI Canvas/Pop_Options UIOptions.Open_Popup", "state", "dinos");
-                Assert.Equal("OPTIONS", HostSession.Value(s, "popup"));
+                Assert.Equal("OPTIONS", Value(s, "popup"));
                 string d = g.Send("seconds 3", "dinos");
-                Assert.Equal(HostSession.Value(s, "playtime"), g.State("playtime"));
+                Assert.Equal(Value(s, "playtime"), g.State("playtime"));
                 Assert.Equal(Dinos(s).Select(x => x.X + x.Z), Dinos(d).Select(x => x.X + x.Z));
                 g.Send("key Cancel", "seconds 1");
                 Assert.Equal("NONE", g.State("popup"));
@@ -462,9 +485,9 @@ namespace Game.Tests
                 Assert.True(F(g.State("playtime")) > t + 0.9f);
 
                 s = g.Send("key Cancel", "state");
-                Assert.Equal("ASKQUIT", HostSession.Value(s, "popup"));
+                Assert.Equal("ASKQUIT", Value(s, "popup"));
                 g.Send("seconds 2");
-                Assert.Equal(HostSession.Value(s, "playtime"), g.State("playtime"));
+                Assert.Equal(Value(s, "playtime"), g.State("playtime"));
                 g.Send("call UI Canvas/Pop_AskQuit ClosePopup.Pop_Disappear", "seconds 1");
                 t = F(g.State("playtime"));
                 g.Send("seconds 1");
@@ -501,7 +524,7 @@ namespace Game.Tests
                         if (dinoHp.TryGetValue(key, out float was) && d.Hp < was && d.Hp > 0 && !d.Marks.Contains("caught")) ours.Add(was - d.Hp);
                         dinoHp[key] = d.Hp;
                     }
-                    float now = F(HostSession.Value(o, "hp"));
+                    float now = F(Value(o, "hp"));
                     if (now < hp && now > 0) theirs.Add(hp - now);
                     hp = now;
                     if (now < 25 && now > 0)
@@ -526,24 +549,50 @@ namespace Game.Tests
             }
         }
 
-        // The mushroom's 10 seconds run in play time only; meanwhile no bite hurts.
+        // The mushroom's 10 seconds run in play time only; meanwhile no bite hurts, a fighter that comes near runs away
+        // and the player's bite kills.
         [Fact]
         public void InvincibilityLastsTenSecondsOfPlayAndBlocksBites()
         {
             using (var g = Play())
             {
-                Vec mushroom = Nearest(g, "Item_Mushroom");
-                GoTo(g, mushroom.X, mushroom.Z, o => g.Send("look " + InGame + "/Panel_Invincible").Contains("active: True"));
+                EatMushroom(g);
                 float hp = F(g.State("hp"));
                 g.Send("call UI Canvas/Pop_Options UIOptions.Open_Popup", "seconds 5", "key Cancel", "seconds 1");
-                Hunt(g, d => Fighters.Contains(d.Species), o => false, 40);
+                string s = Hunt(g, d => Fighters.Contains(d.Species), o => Dinos(o).Any(d => d.Hp > 0 && d.Dist < 7.5f && Fighters.Contains(d.Species)), 300, 0f, null, 2);
+                Dino fighter = Dinos(s).First(d => d.Hp > 0 && d.Dist < 7.5f && Fighters.Contains(d.Species));
+                Assert.True(Same(g.Send("seconds 1", "dinos"), fighter).Dist > 15f, fighter.Name + " ran away");
+                Hunt(g, d => Fighters.Contains(d.Species), o => Value(o, "kills") != "0", 200);
                 Assert.Equal(hp, F(g.State("hp")));
                 Assert.True(long.Parse(g.State("kills")) > 0, "an invincible bite kills");
                 Assert.Equal("True", Look(g, InGame + "/Panel_Invincible", "active"));
                 Assert.True(Until(g, o => g.Send("look " + InGame + "/Panel_Invincible").Contains("active: False"), "frames 3", 100));
+                g.Send("frames 4");
                 Assert.Equal(0f, Color(g, InGame)[3]);
-                Hunt(g, d => Fighters.Contains(d.Species), o => F(HostSession.Value(o, "hp")) < hp, 400);
+                Hunt(g, d => Fighters.Contains(d.Species), o => F(Value(o, "hp")) < hp, 400);
                 Assert.True(F(g.State("hp")) < hp, "bites hurt again");
+            }
+        }
+
+        // While the player is invincible the baby's bite kills too: one bite takes all a dinosaur has left (hp + 1),
+        // far more than a baby's best bite (23.1), while the player stands 15 away.
+        [Fact]
+        public void WhileThePlayerIsInvincibleOneBiteOfTheBabyKills()
+        {
+            using (var g = Play(1, CopyOfBabySave()))
+            {
+                EatMushroom(g);
+                Dino foe = LeapOverALoneFighter(g);
+                float hp = 0f;
+                for (int i = 0; i < 30 && foe.Hp > 0f; i++)
+                {
+                    hp = foe.Hp;
+                    foe = Same(g.Send("frames 3", "dinos"), foe);
+                }
+                Assert.True(hp > 24f, "hp " + hp);
+                Assert.Equal(-1f, foe.Hp);
+                Assert.True(foe.Dist > 10f, "the player stood away");
+                Assert.Equal("True", Look(g, InGame + "/Panel_Invincible", "active"));
             }
         }
 
