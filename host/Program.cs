@@ -259,7 +259,7 @@ static class Program
         Console.WriteLine("items: " + items.Count);
     }
 
-    // What the player sees of one object: shown or not, where, and its image's fill and colour.
+    // What the player sees of one object: shown or not, where, its image's fill and colour, its light and sky.
     static void Look(string path)
     {
         GameObject go = EngineHost.FindAny(path);
@@ -275,5 +275,9 @@ static class Program
         SpriteRenderer sr = go.GetComponent<SpriteRenderer>();
         if (sr != null) Console.WriteLine("sprite: " + (sr.sprite == null ? "none" : sr.sprite.name) + (sr.enabled ? "" : " (hidden)"));
         if (img != null) Console.WriteLine(string.Format("fill: {0:0.00}\ncolor: ({1:0.00}, {2:0.00}, {3:0.00}, {4:0.00})", img.fillAmount, img.color.r, img.color.g, img.color.b, img.color.a));
+        Light light = go.GetComponent<Light>();
+        Skybox sky = go.GetComponent<Skybox>();
+        if (light != null) Console.WriteLine(string.Format("light: ({0:0.00}, {1:0.00}, {2:0.00}) intensity {3:0.00}", light.color.r, light.color.g, light.color.b, light.intensity));
+        if (sky != null) Console.WriteLine("sky: " + (sky.material == null ? "none" : sky.material.name));
     }
 }

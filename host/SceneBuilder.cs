@@ -110,7 +110,7 @@ static partial class SceneBuilder
         Prefabs p = BuildPrefabs();
 
         // 1. camera, light, event system
-        GameObject cam = Obj("Main Camera", null, new Vector3(81.5f, 60f, 81.5f), typeof(Camera));
+        GameObject cam = Obj("Main Camera", null, new Vector3(81.5f, 60f, 81.5f), typeof(Camera), typeof(Skybox));
         cam.tag = "MainCamera";
         FollowTarget follow = cam.AddComponent<FollowTarget>();
         follow.audioClips = Clips("BGM", Names<FollowTarget.BGM_IDX>());

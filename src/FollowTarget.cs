@@ -152,6 +152,8 @@ public class FollowTarget : MonoBehaviour
         myTouchCount = 0;
 
         myLight = GameObject.Find("Directional Light").GetComponent<Light>();
+        mySkybox = GetComponent<Skybox>();
+        Timing.RunCoroutine(Check_24Hours());
 
         Timing.RunCoroutine(Do_Opening());
     }

@@ -60,6 +60,7 @@ public class ItemCtrl : MonoBehaviour
                     4f,
                     Random.Range(TerrainManager.curPosition.y - 640f, TerrainManager.curPosition.y + 768f));
 
+                transform.position = pos;
                 pos.y = TerrainManager.get_MyHeightForOnce(transform, true);
                 if (m_iItemIndex.Equals(GameManager.ITEM_IDX.EGGS)) pos.y += 1.0f;
                 transform.position = pos;

@@ -32,6 +32,7 @@ public class JewelSpinner : MonoBehaviour
         isHit = false;
         isJewelTime = false;
         Timing.RunCoroutine(Do_Spin(), Segment.RealtimeUpdate);
+        Timing.RunCoroutine(Check_Boundary(), Segment.RealtimeUpdate);
     }
     void OnTriggerEnter(Collider other)
     {
@@ -94,6 +95,7 @@ public class JewelSpinner : MonoBehaviour
             0f,
             UnityEngine.Random.Range(TerrainManager.curPosition.y - 640f, TerrainManager.curPosition.y + 768f)
         );
+        transform.position = tempVec;
         tempVec.y = TerrainManager.get_MyHeightForOnce(transform, true) + 3f;
         transform.position = tempVec;
     }

@@ -98,6 +98,7 @@ public class PteroActions : MonoBehaviour {
 
         //체크 시 공격
         Timing.RunCoroutine(Check_Enemy());
+        Timing.RunCoroutine(Check_Behavior());
     }
 
     //액션 지속 전체 체크

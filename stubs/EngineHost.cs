@@ -167,16 +167,12 @@ namespace UnityEngine
             s_Time += s_DeltaTime;
             Input.BeginFrame();
 
+            StartPending();
             Physics.Step();
             SendAll("FixedUpdate");
             Timing.RunSegment(Segment.FixedUpdate, s_DeltaTime);
 
-            foreach (MonoBehaviour mb in s_Behaviours.ToArray())
-                if (mb.m_Awake && !mb.m_Started && !mb.m_Destroyed && mb.m_Enabled && mb.m_GameObject.activeInHierarchy)
-                {
-                    mb.m_Started = true;
-                    Send(mb, "Start");
-                }
+            StartPending();
             SendAll("Update");
             Timing.RunSegment(Segment.Update, s_DeltaTime);
             UnityCoroutines.Run();
@@ -190,6 +186,17 @@ namespace UnityEngine
             FlushDestroys();
             if (s_PendingScene != null) { string n = s_PendingScene; s_PendingScene = null; LoadNow(n); }
             s_FrameCount++;
+        }
+
+        // a script's Start comes before its first physics message, FixedUpdate and Update
+        static void StartPending()
+        {
+            foreach (MonoBehaviour mb in s_Behaviours.ToArray())
+                if (mb.m_Awake && !mb.m_Started && !mb.m_Destroyed && mb.m_Enabled && mb.m_GameObject.activeInHierarchy)
+                {
+                    mb.m_Started = true;
+                    Send(mb, "Start");
+                }
         }
 
         static void SendAll(string name)

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Runtime.Serialization.Formatters.Binary;
 using Xunit;
 using static Game.Tests.HostSession;
@@ -395,6 +396,7 @@ namespace Game.Tests
         [Fact]
         public void TheFrameCounterTheSpinningDinosaurAndTheOpeningEffect()
         {
+            DateTime started = DateTime.Now;
             using (var game = new HostSession())
             {
                 string early = game.Send("frames 15", "state", "show Eff_Opening");
@@ -404,6 +406,12 @@ namespace Game.Tests
                 Assert.Equal((angle + 30) % 360, Num(later, "lobby dino"), 1);
                 Assert.Contains("Txt_FrameCount: 30", later);
                 Assert.Contains("error: no object", game.Send("seconds 3", "show Eff_Opening"));
+                // the sky and the light blend in 10 s to the slot of the clock (minute % 24): 5 dawn, 6-10 morning, 11-20 day, 21 evening, else night
+                string sky = game.Send("seconds 8", "look Main Camera", "look Directional Light");
+                int slot = int.Parse(Value(sky, "sky").Replace("mat_Skybox_", ""));
+                Assert.Contains(slot, new[] { started, DateTime.Now }.Select(t => t.Minute % 24).Select(m => m == 5 ? 0 : m >= 6 && m <= 10 ? 1 : m >= 11 && m <= 20 ? 2 : m == 21 ? 3 : 4));
+                Assert.Equal(new[] { "(0.98, 0.92, 0.64) intensity 1.00", "(0.79, 0.78, 0.65) intensity 1.30", "(0.80, 0.78, 0.76) intensity 1.65",
+                    "(0.73, 0.45, 0.24) intensity 2.00", "(0.67, 0.73, 0.73) intensity 1.30" }[slot], Value(sky, "light"));
             }
         }
     }

@@ -16,12 +16,12 @@ namespace Game.Tests
         const string Quest = InGame + "/Panel_Quest";
         const string Baby0Bar = InGame + "/Panel_Health/Panel_Baby_0/Img_Health";
 
-        sealed class Dino { public string Name, Marks; public float X, Z, Dist, Hp; public string Species => Name.Split('_')[0]; }
+        sealed class Dino { public string Name, Marks; public float X, Y, Z, Dist, Hp; public string Species => Name.Split('_')[0]; }
 
         static List<Dino> Dinos(string output)
         {
-            return Regex.Matches(output, @"^(\S+) at \(([-\d.]+), [-\d.]+, ([-\d.]+)\) dist ([\d.]+) hp ([-\d.]+)(.*)$", RegexOptions.Multiline)
-                .Select(m => new Dino { Name = m.Groups[1].Value, X = F(m.Groups[2].Value), Z = F(m.Groups[3].Value), Dist = F(m.Groups[4].Value), Hp = F(m.Groups[5].Value), Marks = m.Groups[6].Value.Trim() })
+            return Regex.Matches(output, @"^(\S+) at \(([-\d.]+), ([-\d.]+), ([-\d.]+)\) dist ([\d.]+) hp ([-\d.]+)(.*)$", RegexOptions.Multiline)
+                .Select(m => new Dino { Name = m.Groups[1].Value, X = F(m.Groups[2].Value), Y = F(m.Groups[3].Value), Z = F(m.Groups[4].Value), Dist = F(m.Groups[5].Value), Hp = F(m.Groups[6].Value), Marks = m.Groups[7].Value.Trim() })
                 .ToList();
         }
 
@@ -47,7 +47,7 @@ namespace Game.Tests
 
         static bool Is(string output, string key, string value) { return Value(output, key) == value; }
 
-        static HostSession Play(int seed = 1, string data = null)
+        static HostSession Play(int seed = 3, string data = null)
         {
             var g = new HostSession(data, seed);
             g.ToPlay();
@@ -73,9 +73,9 @@ namespace Game.Tests
             return state;
         }
 
-        static void GoTo(HostSession g, float x, float z, Func<string, bool> done)
+        static void GoTo(HostSession g, float x, float z, Func<string, bool> done, int steps = 400)
         {
-            for (int i = 0; i < 400; i++)
+            for (int i = 0; i < steps; i++)
             {
                 string o = g.Send("state");
                 if (done(o)) break;
@@ -341,6 +341,13 @@ namespace Game.Tests
                 Assert.Matches(@"alpha 0\.[0-9]", g.Send("items"));
                 g.Send("seconds 3");
                 Assert.True(Dist(Nearest(g, "Item_Eggs"), egg) > 1f, "the egg came back elsewhere");
+                // an item that came back hangs on the tile under it: those shown lie on the 3 x 3 tiles around the player
+                Assert.All(Regex.Matches(g.Send("items"), @" dist ([\d.]+)").Select(m => F(m.Groups[1].Value)), d => Assert.True(d < 363f, "an item shown at " + d));
+                // the jewel comes back after 300 s (the options popup pauses play meanwhile), to be walked to and taken again
+                g.Send("call UI Canvas/Pop_Options UIOptions.Open_Popup", "seconds 301", "key Cancel", "seconds 1");
+                Vec back = V(Look(g, "Jewel(Clone)", "position"));
+                GoTo(g, back.X, back.Z, o => Value(o, "jewel") == "2", 1000);
+                Assert.Equal("2", g.State("jewel"));
             }
         }
 
@@ -350,6 +357,12 @@ namespace Game.Tests
         {
             using (var g = Play())
             {
+                // pteranodons go about their actions (walk, take off, glide, land) and keep within reach of the ground
+                List<Dino> pteros = Dinos(g.Send("dinos")).Where(d => d.Species == "PTERANODON").ToList();
+                g.Send("seconds 30");
+                string later = g.Send("dinos");
+                Assert.All(pteros, d => { Dino now = Same(later, d); Assert.True(now.X != d.X && now.Y < 100f, "a pteranodon at " + now.X + ", " + now.Y); });
+
                 Hunt(g, d => true, o => Dinos(o)[0].Dist < 15, near: 0f);
                 g.Send("call Player PlayerManager.Button_Cry", "seconds 0.7");
                 Assert.Equal("True", Look(g, "Player/Model/Effect16_Explosion", "active"));
@@ -518,10 +531,13 @@ namespace Game.Tests
                     hp = 200f;
                     Hunt(g, d => d.Species == "TYRANNOSAURUS" || d.Species == "ANKYLOSAURUS" || d.Species == "CARNOTAURUS" || d.Species == "TRICERATOPS", o =>
                 {
+                    // against the last look only: a key from long ago may name another place of the same dinosaur
+                    var last = dinoHp;
+                    dinoHp = new Dictionary<string, float>();
                     foreach (Dino d in Dinos(o).Where(d => d.Dist < 12))
                     {
                         string key = d.Name + (int)d.X;
-                        if (dinoHp.TryGetValue(key, out float was) && d.Hp < was && d.Hp > 0 && !d.Marks.Contains("caught")) ours.Add(was - d.Hp);
+                        if (last.TryGetValue(key, out float was) && d.Hp < was && d.Hp > 0 && !d.Marks.Contains("caught")) ours.Add(was - d.Hp);
                         dinoHp[key] = d.Hp;
                     }
                     float now = F(Value(o, "hp"));
@@ -579,7 +595,7 @@ namespace Game.Tests
         [Fact]
         public void WhileThePlayerIsInvincibleOneBiteOfTheBabyKills()
         {
-            using (var g = Play(1, CopyOfBabySave()))
+            using (var g = Play(3, CopyOfBabySave()))
             {
                 EatMushroom(g);
                 Dino foe = LeapOverALoneFighter(g);
@@ -618,7 +634,7 @@ namespace Game.Tests
             BabySave save = babySave.Value;
             Assert.Equal(save.Gold.Replace(",", ""), save.Coin);
             Assert.True(long.Parse(save.Coin) > 10000);
-            using (var g = Play(1, CopyOfBabySave()))
+            using (var g = Play(3, CopyOfBabySave()))
             {
                 string q = g.Send("show " + Quest);
                 Assert.Contains("Txt_Quest: 狩猎 3 鱼龙 .", q);

@@ -8,7 +8,8 @@ namespace Game.Tests
         [Fact]
         public void StartLoadingGoesThroughTheLoadingScreenToTheLobby()
         {
-            using (var game = new HostSession())
+            // seed 13 places an item touching the player while loading: its trigger must find its Start done
+            using (var game = new HostSession(seed: 13))
             {
                 string loading = game.Send("seconds 1", "show UI Canvas/Panel_Loading");
                 Assert.Matches(@"Txt_Loading: \d+", loading);
@@ -20,6 +21,7 @@ namespace Game.Tests
                 Assert.Contains("Page_Start/Panel_Dino/Num_Level: 1", game.Send("show UI Canvas/Page_Start"));
                 Assert.Contains("error: no object", game.Send("show UI Canvas/Panel_Loading"));
                 Assert.True(File.Exists(Path.Combine(game.DataPath, "savedGame.gd")));
+                Assert.DoesNotContain("Exception", game.Log);
             }
         }
     }
