@@ -599,6 +599,11 @@ public class AmphibianActions : MonoBehaviour
 				break;
 			if (isFight)
 			{
+				if (trans_HoldedOne == null)
+				{
+					obj_HoldedOne = PlayerManager.pData.myTransform.gameObject;
+					trans_HoldedOne = PlayerManager.pData.myTransform;
+				}
 				m_fDistance = new Vector2(trans_HoldedOne.position.x - myJaw.position.x, trans_HoldedOne.position.z - myJaw.position.z).sqrMagnitude;
 				if (GameManager.m_iGameState.Equals(GameManager.GAME_STATE.PLAY))
 				{
@@ -661,6 +666,7 @@ public class AmphibianActions : MonoBehaviour
 					PlayerManager.set_ShockWaveDamage(gameObject);
                     isFight = true;
                     yield return Timing.WaitForSeconds(0.3f);
+                    if (!isAlive) break;
                 }
             }
 			#endregion

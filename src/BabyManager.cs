@@ -331,9 +331,10 @@ public class BabyManager : MonoBehaviour
 	{
 		if (PlayerManager.pData.isInvincible)
 		{
-			if (m_fHP < GameManager.savedGame.Health)
+			if (m_fHP < m_fHealth)
 			{
 				m_fHP += dinoHandler.m_fHealth * 0.5f;
+				if (m_fHP > m_fHealth) m_fHP = m_fHealth;
 
 				set_DamageDigits(myTransform, -1, (int)(-dinoHandler.m_fHealth * 0.5f), 5, m_vAlarmPos, false, 0);
 
@@ -657,7 +658,7 @@ public class BabyManager : MonoBehaviour
 				damage *= 0.75f + randNum * 0.002f;
 			}
 
-			if (randNum * randNum < range + m_fDistance || damage < 1f)
+			if (randNum * randNum < range + distance || damage < 1f)
 			{
 				damage = 0f;
 				txtIdx = 2;

@@ -643,7 +643,7 @@ public class DinoActions : MonoBehaviour
 					trans_HoldedOne = PlayerManager.pData.myTransJaw;
 				}
 
-				m_fDistance = (new Vector2( obj_HoldedOne.transform.position.x - myHead.position.x, trans_HoldedOne.position.z - myHead.position.z)).sqrMagnitude;
+				m_fDistance = (new Vector2( trans_HoldedOne.position.x - myHead.position.x, trans_HoldedOne.position.z - myHead.position.z)).sqrMagnitude;
 
 				if( GameManager.m_iGameState.Equals(GameManager.GAME_STATE.PLAY) ) {
 					if( m_fDistance > 1600.0f && !isPack ) {
@@ -689,8 +689,8 @@ public class DinoActions : MonoBehaviour
 			if( m_fDistance < 900.0f ) {
 				if( !isPanic && PlayerManager.pData.isRoar ) {
 					isFight = false;
-					isPanic = true;
 					Set_Action(GameManager.ACTION_IDX.HIT);
+					isPanic = true;
 					sr_Alarm.enabled = true;
 					sr_Alarm.sprite = spr_Alarm[1];
 				}

@@ -222,9 +222,9 @@ public class DinoHandler : MonoBehaviour {
 
 		if (myClass.Equals(3)) {
 			this.avianActions = GetComponent<AvianActions>();
-			Destroy(this.dinoActions);
-			Destroy(this.pteroActions);
-			Destroy(this.amphibianActions);
+			Destroy(GetComponent<DinoActions>());
+			Destroy(GetComponent<PteroActions>());
+			Destroy(GetComponent<AmphibianActions>());
 			this.m_iDinoType = this.avianActions.m_iDinoType;
 			this.m_iLevel = this.avianActions.m_iLevel;
 			this.m_fHealth = this.avianActions.m_fHealth;
@@ -232,9 +232,9 @@ public class DinoHandler : MonoBehaviour {
 		}
 		else if (myClass.Equals(2)) {
 			this.amphibianActions = GetComponent<AmphibianActions>();
-			Destroy(this.dinoActions);
-			Destroy(this.pteroActions);
-			Destroy(this.avianActions);
+			Destroy(GetComponent<DinoActions>());
+			Destroy(GetComponent<PteroActions>());
+			Destroy(GetComponent<AvianActions>());
 			this.m_iDinoType = this.amphibianActions.m_iDinoType;
 			this.m_iLevel = this.amphibianActions.m_iLevel;
 			this.m_fHealth = this.amphibianActions.m_fHealth;
@@ -242,9 +242,9 @@ public class DinoHandler : MonoBehaviour {
 		}
 		else if (myClass.Equals(1)) {
 			this.pteroActions = GetComponent<PteroActions>();
-			Destroy(this.dinoActions);
-			Destroy(this.amphibianActions);
-			Destroy(this.avianActions);
+			Destroy(GetComponent<DinoActions>());
+			Destroy(GetComponent<AmphibianActions>());
+			Destroy(GetComponent<AvianActions>());
 			this.m_iDinoType = this.pteroActions.m_iDinoType;
 			this.m_iLevel = this.pteroActions.m_iLevel;
 			this.m_fHealth = this.pteroActions.m_fHealth;
@@ -252,9 +252,9 @@ public class DinoHandler : MonoBehaviour {
 		}
 		else {
 			this.dinoActions = GetComponent<DinoActions>();
-			Destroy(this.pteroActions);
-			Destroy(this.amphibianActions);
-			Destroy(this.avianActions);
+			Destroy(GetComponent<PteroActions>());
+			Destroy(GetComponent<AmphibianActions>());
+			Destroy(GetComponent<AvianActions>());
 			this.m_iDinoType = this.dinoActions.m_iDinoType;
 			this.m_iLevel = this.dinoActions.m_iLevel;
 			this.m_fHealth = this.dinoActions.m_fHealth;

@@ -27,7 +27,7 @@ public class DinoSensorCtrl : MonoBehaviour {
 		if (GameManager.m_iGameState.Equals(GameManager.GAME_STATE.OPENING)) {
 			return;
 		}
-		Timing.RunCoroutine(Check_Direction(), Segment.LateUpdate);
+		Timing.RunCoroutine(Check_Direction().CancelWith(gameObject), Segment.LateUpdate);
 	}
 
 	IEnumerator<float> Check_Direction() {

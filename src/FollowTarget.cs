@@ -448,7 +448,7 @@ public class FollowTarget : MonoBehaviour
             GameManager.gData.m_vCameraAngle.y %= 360;
 
             if (GameManager.gData.m_vCameraAngle.y < 0) {
-                GameManager.gData.m_vCameraAngle.y = 360 - GameManager.gData.m_vCameraAngle.y;
+                GameManager.gData.m_vCameraAngle.y = 360 + GameManager.gData.m_vCameraAngle.y;
             }
         }
 

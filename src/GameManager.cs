@@ -411,6 +411,7 @@ public class GameManager : MonoBehaviour
         pop_Event.SetActive(false);
 
 
+        m_AnimHashes.Clear();
         m_AnimHashes.Add(ANIM_IDX.WALK, Animator.StringToHash("isWalk"));
         m_AnimHashes.Add(ANIM_IDX.RUN, Animator.StringToHash("isRun"));
         m_AnimHashes.Add(ANIM_IDX.DIE, Animator.StringToHash("isDie"));
@@ -433,10 +434,12 @@ public class GameManager : MonoBehaviour
         m_AnimHashes.Add(ANIM_IDX.BITEINDEX, Animator.StringToHash("iBiteIndex"));
         m_AnimHashes.Add(ANIM_IDX.MOVEINDEX, Animator.StringToHash("iMoveIndex"));
 
+        m_DinoTypes.Clear();
         for (int i = 0; i < (int)DINO_IDX.PLAYER; i++)
         {
             m_DinoTypes.Add((DINO_IDX)i, i);
         }
+        m_DinoSndIdx.Clear();
         for (int i = 0; i < (int)DinoSnd_Idx.End; i++)
         {
             m_DinoSndIdx.Add((DinoSnd_Idx)i, i);
@@ -729,9 +732,10 @@ public class GameManager : MonoBehaviour
     public static void SaveGame()
     {
         BinaryFormatter Fmr = new BinaryFormatter();
-        FileStream File = System.IO.File.Create(Application.persistentDataPath + "/savedGame.gd");
-        Fmr.Serialize(File, savedGame);
-        File.Close();
+        using (FileStream File = System.IO.File.Create(Application.persistentDataPath + "/savedGame.gd"))
+        {
+            Fmr.Serialize(File, savedGame);
+        }
     }
 
     private void LoadGame()
@@ -741,9 +745,18 @@ public class GameManager : MonoBehaviour
             Debug.Log("application path = " + Application.persistentDataPath);
             BinaryFormatter Fmr = new BinaryFormatter();
             Fmr.Binder = new SaveGameBinder();
-            FileStream File = System.IO.File.Open(Application.persistentDataPath + "/savedGame.gd", FileMode.Open);
-            savedGame = (GameData)Fmr.Deserialize(File);
-            File.Close();
+            using (FileStream File = System.IO.File.Open(Application.persistentDataPath + "/savedGame.gd", FileMode.Open))
+            {
+                try
+                {
+                    savedGame = (GameData)Fmr.Deserialize(File);
+                }
+                catch (SerializationException e)
+                {
+                    // a corrupt or refused save is not loaded: the game goes on with a new one
+                    Debug.LogException(e);
+                }
+            }
         }
         else
         {

@@ -166,9 +166,9 @@ public class InGameManager : MonoBehaviour {
             m_iCoinToAdd += _coin;
             if (!isAddingCoin)
             {
+                isAddingCoin = true;
                 MEC.Timing.RunCoroutine(Add_CoinCurrent());
             }
-            isAddingCoin = true;
         }
     }
 
@@ -230,8 +230,8 @@ public class InGameManager : MonoBehaviour {
             m_iScoreToAdd += score;
             if (!isAddingScore)
             {
-                MEC.Timing.RunCoroutine(Add_Score());
                 isAddingScore = true;
+                MEC.Timing.RunCoroutine(Add_Score());
             }
         }
     }

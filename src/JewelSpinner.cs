@@ -105,6 +105,8 @@ public class JewelSpinner : MonoBehaviour
         while (Application.isPlaying) {
 
             isMove = false;
+            m_fMoveX = transform.position.x;
+            m_fMoveZ = transform.position.z;
             if (transform.position.x - TerrainManager.curPosition.x > 512f * 2.75f) {
                 isMove = true;
                 m_fMoveX = transform.position.x - 512f * 2.75f;
@@ -125,6 +127,7 @@ public class JewelSpinner : MonoBehaviour
             if (isMove)
             {
                 Vector3 tempVec = new Vector3(m_fMoveX, 0f, m_fMoveZ);
+                transform.position = tempVec;
                 tempVec.y = TerrainManager.get_MyHeightForOnce(transform, true) + 3f;
                 transform.position = tempVec;
             }

@@ -230,7 +230,7 @@ public class PackManager : MonoBehaviour
                         if (m_iNum_Members < 1)
                         {
                             isON = false;
-                            StartCoroutine(Remove_Pack(true));
+                            Timing.RunCoroutine(Remove_Pack(true));
                             break;
                         }
                         else

@@ -377,7 +377,7 @@ public class PteroActions : MonoBehaviour {
 
                 m_fTargetAngle = myTransform.eulerAngles.y;
 
-                if(m_fDistance > 16.0f && m_vMoveDirection.y < -5.0f)
+                if(m_fDistance > 16.0f && myJaw.position.y - PlayerManager.pData.myTransJaw.position.y > 5.0f)
                     m_fTargetAngle = Mathf.Atan2(m_vMoveDirection.x , m_vMoveDirection.z) * Mathf.Rad2Deg;
 
                 if(m_fTargetAngle < 0) 
@@ -800,6 +800,7 @@ public class PteroActions : MonoBehaviour {
                     PlayerManager.set_ShockWaveDamage(this.gameObject);
                     isFight = true;
                     yield return Timing.WaitForSeconds(0.3f);
+                    if(!isAlive) break;
                 }
             }
 

@@ -161,6 +161,8 @@ public class QuestManager : MonoBehaviour
 
     public void Close_QuestWindow()
     {
+        isOpened = false;
+        isOpening = false;
         m_RectTransform.anchoredPosition = new Vector2(265.0f, m_RectTransform.anchoredPosition.y);
 
         //Pop이 켜진 상태라면 퀘스트 완료

@@ -98,6 +98,7 @@ public class ResultManager : MonoBehaviour
     private void OnEnable()
     {
         m_RectTransform.localScale = new Vector3(0.1f, 0.1f, 1);
+        if (!m_iLanguage.Equals(PlayerPrefs.GetInt("Language"))) Set_Language();
 
         isOpening = false;
         if (GameManager.m_iGameState.Equals(GameManager.GAME_STATE.OPENING)) { }
@@ -127,18 +128,17 @@ public class ResultManager : MonoBehaviour
                 }
             }
 
+            GameManager.Set_Popup(GameManager.POPUP_IDX.NONE);
             txt_Result[3].text = PlayerManager.pData.m_iExpCurrent > 0 ? PlayerManager.pData.m_iExpCurrent.ToString("#,#,#") : "0";
             if (PlayerManager.pData.m_iExpCurrent > 0)
             {
                 isResultOn = true;
-                StartCoroutine(Get_Experience());
+                Timing.RunCoroutine(Get_Experience());
             }
             else
             {
                 GameManager.SaveGame();
             }
-
-            GameManager.Set_Popup(GameManager.POPUP_IDX.NONE);
 
             txt_DinoInfo[0].text = GameManager.savedGame.Level.ToString();
             txt_DinoInfo[1].text = GameManager.savedGame.Experience.ToString() + "/" + (GameManager.savedGame.Level * 1000).ToString();
@@ -154,7 +154,6 @@ public class ResultManager : MonoBehaviour
             img_ExpBar.fillAmount = (float)GameManager.savedGame.Experience / (float)(GameManager.savedGame.Level * 1000);
             if (!isResultOn) Check_Achievement();
         }
-        if (!m_iLanguage.Equals(PlayerPrefs.GetInt("Language"))) Set_Language();
     }
 
     public void Button_Next()
@@ -177,14 +176,14 @@ public class ResultManager : MonoBehaviour
 
         for (int i = 0; i < 5; ++i)
         {
-            if (!GameManager.savedGame.isAchieved[i] && GameManager.savedGame.Kill > myAchievement[i].Quantity) Get_Achievement(i);
+            if (!GameManager.savedGame.isAchieved[i] && GameManager.savedGame.Kill >= myAchievement[i].Quantity) Get_Achievement(i);
             if (!GameManager.savedGame.isAchieved[i + 5] && GameManager.savedGame.PlayTime / 60f > myAchievement[i + 5].Quantity) Get_Achievement(i + 5);
-            if (!GameManager.savedGame.isAchieved[i + 10] && GameManager.savedGame.Level > myAchievement[i + 10].Quantity) Get_Achievement(i + 10);
+            if (!GameManager.savedGame.isAchieved[i + 10] && GameManager.savedGame.Level >= myAchievement[i + 10].Quantity) Get_Achievement(i + 10);
             if (GameManager.savedGame.Level_Item_Baby > 0)
             {
                 for (int j = 0; j < GameManager.savedGame.Level_Item_Baby; ++j)
                 {
-                    if (!GameManager.savedGame.isAchieved[i + 15] && GameManager.savedGame.babyInfo[j].Level > myAchievement[i + 15].Quantity) Get_Achievement(i + 15);
+                    if (!GameManager.savedGame.isAchieved[i + 15] && GameManager.savedGame.babyInfo[j].Level >= myAchievement[i + 15].Quantity) Get_Achievement(i + 15);
                 }
             }
         }

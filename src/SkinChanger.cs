@@ -79,6 +79,7 @@ public class SkinChanger : MonoBehaviour
         startValue = 0f;
         endValue = 1f;
         isDissolving = true;
+        Timing.RunCoroutine(Do_Dissolve());
     }
 
     public void ReplaceShaders()

@@ -202,7 +202,7 @@ public class TerrainManager : MonoBehaviour
 
 				}
 
-				Activate_Terrains ((int)(m_iCurTerrain + m_iWidth * tempX + tempY + m_iTerrainCount) % m_iTerrainCount);
+				Activate_Terrains ((m_iCurTerrain + m_iWidth * tempX + m_iTerrainCount) % m_iTerrainCount / m_iWidth * m_iWidth + (m_iCurTerrain % m_iWidth + tempY + m_iWidth) % m_iWidth);
 
 			}
 			yield return Timing.WaitForSeconds (.1f);
@@ -261,7 +261,7 @@ public class TerrainManager : MonoBehaviour
 			_zPos -= 128;
 		}
 
-	    int _terrainIndex = (m_iCurTerrain + (int)(_zPos) / 128 + ((int)(_xPos) / 128) * m_iWidth + m_iTerrainCount) % m_iTerrainCount;
+	    int _terrainIndex = (m_iCurTerrain / m_iWidth * m_iWidth + (m_iCurTerrain % m_iWidth + (int)(_zPos) / 128 + m_iWidth) % m_iWidth + ((int)(_xPos) / 128) * m_iWidth + m_iTerrainCount) % m_iTerrainCount;
 
 		if(isParent)
 			_transform.SetParent (m_Terrains [_terrainIndex].transform);

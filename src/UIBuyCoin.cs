@@ -82,6 +82,8 @@ public class UIBuyCoin : MonoBehaviour
         if (_country != 0)
         {
             Debug.Log("====>韩语");
+            if (GameManager.savedGame.Jewel >= m_iPrice[m_iBuyIndex]) txt_BuyConfirm.text = m_iPrice[m_iBuyIndex].ToString("#,#,#") + "개의 보석으로\n" + m_iAmounts[m_iBuyIndex].ToString("#,#,#") + " 골드를 구매할까요?";
+            else txt_BuyConfirm.text = "보석이 부족합니다!\n동영상을 보고 받을 수 있어요!";
             return;
         }
 

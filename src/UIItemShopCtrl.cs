@@ -33,7 +33,7 @@ public class UIItemShopCtrl : MonoBehaviour
         isShopClosing = false;
 
         btn_Arrow.image.sprite = spr_Arrows[0];
-        m_RectTransform.anchoredPosition.Set(540f, 0f);
+        m_RectTransform.anchoredPosition = new Vector2(540f, 0f);
 
         if (!GameManager.m_iGameState.Equals(GameManager.GAME_STATE.OPENING)) Timing.RunCoroutine(Start_ItemShop());
     }

@@ -53,5 +53,11 @@ namespace MEC
                 if (now + Math.Max(1e-5, Math.Abs(now) * 1e-6) >= r.due && !Step(r)) list.Remove(r);
             s_Current = prev;
         }
+
+        // Runs the coroutine while the object is alive and active in the hierarchy; it ends with the first step after that.
+        public static IEnumerator<float> CancelWith(this IEnumerator<float> coroutine, GameObject gameObject)
+        {
+            while (gameObject && gameObject.activeInHierarchy && coroutine.MoveNext()) yield return coroutine.Current;
+        }
     }
 }

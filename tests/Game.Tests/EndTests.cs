@@ -139,7 +139,8 @@ namespace Game.Tests
                 Assert.True(exp > 0);
                 Assert.Equal("RESULT", Value(game.Send(Result + "Button_Next", "state"), "state"));   // still counting
 
-                string counted = game.Send("seconds 4", "state", "show UI Canvas/Page_Result");
+                Assert.True(Num(game.Send("seconds 3", "state"), "experience") < exp, "a step each 0.3 s");
+                string counted = game.Send("seconds 22", "state", "show UI Canvas/Page_Result");
                 Assert.Equal(exp, Num(counted, "experience"));
                 Assert.Contains("Panel_Level/Panel_Exp/Num_Exp: " + exp + "/1000", counted);
                 Assert.DoesNotContain("Social:", game.Log);   // not signed in
@@ -160,7 +161,7 @@ namespace Game.Tests
                     game.ToPlay();
                     Play(game, true);
                     game.Send(Continue + "Game_Stop");
-                    result = game.Send("key Submit", "show UI Canvas/Page_Result", "seconds 4", "state", "show UI Canvas/Page_Result", "show UI Canvas/Pop_LevelUp");
+                    result = game.Send("key Submit", "show UI Canvas/Page_Result", "seconds 25", "state", "show UI Canvas/Page_Result", "show UI Canvas/Pop_LevelUp");
                     if (Num(result, "level") == 1) game.Send(Result + "Button_Next", "seconds 1");
                 }
                 Assert.Equal(2, Num(result, "level"));
@@ -188,12 +189,12 @@ namespace Game.Tests
                 game.ToLobby();
                 game.Send("call GameManager GPG.GPGSignIn", "seconds 1");
 
-                // one kill, then quit: the high score is reported; one kill is below the first kill achievement
+                // one kill, then quit: the high score is reported; one kill reaches the first kill achievement
                 game.ToPlay();
                 Play(game, true, s => Num(s, "kills") > 0);
                 string first = EndAndSubmit(game, "call UI Manager UIManager.Quit_Game");
                 Assert.Equal(1, Num(first, "kills"));
-                Assert.DoesNotContain(0, Reported(first));
+                Assert.Contains(0, Reported(first));
                 Assert.Contains("Social: score " + Num(first, "score") + " reported to YOUR_LEADERBOARD_ID", first);
                 Assert.Equal(Achieved(first), Reported(first));
                 CloseAchievements(game, first);
@@ -210,7 +211,6 @@ namespace Game.Tests
                 int[] got = Reported(third);
                 Assert.Equal(Achieved(third).Except(Achieved(first)), got);
                 if (Num(third, "score") > Num(first, "score")) Assert.Contains("Social: score " + Num(third, "score") + " reported", third);
-                Assert.Contains(0, got);
                 Assert.Contains(5, got);
                 Assert.Equal("ACHIEVEMENT", Value(third, "popup"));
                 CloseAchievements(game, third);
@@ -332,7 +332,7 @@ namespace Game.Tests
         // Ends the game with the command, then Submit on the game-over panel; the result page after the count.
         static string EndAndSubmit(HostSession game, string command)
         {
-            string output = game.Send(command, "key Submit", "seconds 4", "state", "show UI Canvas/Page_Result");
+            string output = game.Send(command, "key Submit", "seconds 25", "state", "show UI Canvas/Page_Result");
             Assert.Equal("RESULT", Value(output, "state"));
             return output;
         }
@@ -360,12 +360,12 @@ namespace Game.Tests
 
         static readonly long[] Amounts = { 1, 10, 100, 1000, 10000, 10000, 20000, 30000, 50000, 100000, 5, 10, 20, 50, 100 };
 
-        // The achievements this game's record reaches: more kills, minutes, levels than 1/10/100..., 1/5/10/30/60, 5/10/20/50/100.
+        // The achievements this game's record reaches: kills and levels of at least 1/10/100... and 5/10/20/50/100, more minutes than 1/5/10/30/60.
         static int[] Achieved(string state)
         {
             long[][] limits = { new long[] { 1, 10, 100, 1000, 10000 }, new long[] { 1, 5, 10, 30, 60 }, new long[] { 5, 10, 20, 50, 100 } };
             double[] values = { Num(state, "kills"), double.Parse(Value(state, "playtime"), CultureInfo.InvariantCulture) / 60.0, Num(state, "level") };
-            return Enumerable.Range(0, 5).SelectMany(i => Enumerable.Range(0, 3).Where(k => values[k] > limits[k][i]).Select(k => i + 5 * k)).ToArray();
+            return Enumerable.Range(0, 5).SelectMany(i => Enumerable.Range(0, 3).Where(k => k == 1 ? values[k] > limits[k][i] : values[k] >= limits[k][i]).Select(k => i + 5 * k)).ToArray();
         }
 
         // The achievements reported to the Social stand-in, in order (YOUR_ACHIEVEMENT_ID_01 is 0).

@@ -127,19 +127,20 @@ namespace Game.Tests
         public void ASaveFileOfAForeignTypeIsRefusedAndNotLoaded()
         {
             string data = HostSession.NewDataPath(), save = Path.Combine(data, "savedGame.gd");
+            using (var first = new HostSession(data)) first.ToLobby();
             using (FileStream file = File.Create(save)) new BinaryFormatter().Serialize(file, new GameData());
             byte[] bytes = File.ReadAllBytes(save);
 
             using (var game = new HostSession(data))
             {
-                string output = game.Send("seconds 8", "state");
+                string output = game.ToLobby() + game.Send("state");
                 Assert.Contains("SerializationException: Unexpected type in save file: Game.Tests.LobbyTests+GameData", output);
-                // GameManager.Awake stops there (the engine logs it and goes on): the game stays on the loading screen
-                Assert.Equal("OPENING", Value(output, "state"));
+                // the game starts anew past the refused file
+                Assert.Equal("READY", Value(output, "state"));
                 Assert.Equal("1", Value(output, "level"));
                 Assert.Equal("0", Value(output, "coin"));
                 Assert.Equal("0", Value(output, "jewel"));
-                Assert.Contains("(inactive)", game.Send("show UI Canvas/Page_Start"));
+                Assert.DoesNotContain("(inactive)", game.Send("show UI Canvas/Page_Start"));
             }
             Assert.Equal(bytes, File.ReadAllBytes(save));
         }
@@ -218,6 +219,10 @@ namespace Game.Tests
                 Assert.Equal("BUYCOIN", Value(confirm, "popup"));
                 Assert.Contains("Btn_Buy_3/Txt_Amount: x60,000", confirm);
                 Assert.Contains("50钻石购买60,000金币", confirm);
+                string korean = game.Send("call " + Options + " UIOptions.Button_Language 1", "call " + BuyCoin + " UIBuyCoin.Open_BuyConfirm 3",
+                    "show " + BuyCoin + "/Pop_BuyCoinConfirm", "call " + Options + " UIOptions.Button_Language 0");
+                Assert.Contains("Txt_Ask: 50개의 보석으로", korean);
+                Assert.Contains("60,000 골드를 구매할까요?", korean);
 
                 string bought = game.Send("call " + BuyCoin + " UIBuyCoin.Confirm_BuyCoin", "seconds 1", "state", "show UI Canvas/Page_Start/Panel_Currency");
                 Assert.Equal("60000", Value(bought, "coin"));

@@ -121,7 +121,8 @@ namespace Game.Tests
             g.Send("call " + Quest + " QuestManager.Proceed_Quest", "call UI Canvas/Pop_QuestComplete ClosePopup.Pop_Disappear", "seconds 1");
         }
 
-        // A save with one baby, bought honestly: two quests (a jewel, then 10,000 coins) in one game, the result page, the lobby's buy button.
+        // A save with one baby, bought honestly: two quests (a jewel, then 10,000 coins) in one game (a death continued by an ad),
+        // the result page, the lobby's buy button.
         sealed class BabySave { public string Path, Gold, Coin; }
         static readonly Lazy<BabySave> babySave = new Lazy<BabySave>(() =>
         {
@@ -130,13 +131,14 @@ namespace Game.Tests
             {
                 for (int q = 0; q < 2; q++)
                 {
-                    Hunt(g, d => QuestGroup.Contains(d.Species), s => false);
+                    while (Is(Hunt(g, d => QuestGroup.Contains(d.Species), s => false), "popup", "ASKCONTINUE"))
+                        g.Send("call UI Canvas/Pop_AskContinue UIAskContinue.Watching_Ad", "seconds 4");
                     Assert.Equal("QUESTCOMPLETE", g.State("popup"));
                     TakeQuestReward(g);
                 }
                 g.Send("key Cancel", "call UI Manager UIManager.Quit_Game", "call UI Canvas/Pop_AskQuit ClosePopup.Pop_Disappear", "seconds 1", "key Submit");
                 Assert.True(Until(g, s => Is(s, "state", "RESULT"), "seconds 1", 10));
-                g.Send("seconds 3");
+                g.Send("seconds 25");
                 r.Gold = Value(g.Send("show UI Canvas/Page_Result/Panel_Result/Panel_Gold"), "UI Canvas/Page_Result/Panel_Result/Panel_Gold/Num_Gold");
                 r.Coin = g.State("coin");
                 g.Send("call UI Canvas/Page_Result ResultManager.Button_Next");
@@ -266,7 +268,7 @@ namespace Game.Tests
         [Fact]
         public void HuntingTheQuestSpeciesCompletesTheQuestWithItsPopupAndReward()
         {
-            using (var g = Play())
+            using (var g = Play(7))
             {
                 bool extinct = false;
                 var seen = new HashSet<string>();
@@ -369,8 +371,13 @@ namespace Game.Tests
                 List<Dino> dinos = Dinos(g.Send("dinos"));
                 Assert.All(dinos.Where(d => d.Dist < 25), d => Assert.Contains("Panic", d.Marks));
                 Assert.All(dinos.Where(d => d.Dist > 35), d => Assert.DoesNotContain("Panic", d.Marks));
+                // a walking dinosaur's panic outlasts the 3 s of its hit action
+                List<Dino> walkers = dinos.Where(d => d.Dist < 25 && !new[] { "PTERANODON", "ICHTHYOSTEGA", "OVIRAPTOR" }.Contains(d.Species)).ToList();
+                Assert.NotEmpty(walkers);
+                string panicking = g.Send("seconds 3.8", "dinos");
+                Assert.All(walkers, d => Assert.Contains("Panic", Same(panicking, d).Marks));
 
-                g.Send("seconds 5");
+                g.Send("seconds 1.2");
                 float hp = Dinos(g.Send("dinos"))[0].Hp;
                 g.Send("call Player PlayerManager.Button_Shock", "frames 10");
                 Assert.True(V(g.State("position")).Y > 1f, "the jump");
@@ -399,7 +406,7 @@ namespace Game.Tests
         [Fact]
         public void OwnedBabyFollowsFightsTakesDamageAndDies()
         {
-            using (var g = Play(4, CopyOfBabySave()))
+            using (var g = Play(7, CopyOfBabySave()))
             {
                 Vec p = V(g.State("position"));
                 Assert.True(Dist(V(Look(g, "Baby_Tyranno_0", "position")), p) < 6, "the baby beside the player");
