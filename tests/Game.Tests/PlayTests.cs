@@ -231,6 +231,18 @@ namespace Game.Tests
                 string before = g.State("camera");
                 g.Send("stick 60 0", "seconds 1", "release");
                 Assert.NotEqual(before, g.State("camera"));
+
+                // South past the column that wraps, a few east of a row's edge (the row stays): the grid stays on the player's row.
+                float edge = (float)Math.Floor(V(g.State("position")).X / 128) * 128;
+                GoTo(g, edge + 64, -100, s => Dist(V(Value(s, "position")), new Vec { X = edge + 64, Z = -100 }) < 2);
+                GoTo(g, edge + 16, -100, s => V(Value(s, "position")).X < edge + 17);
+                GoTo(g, edge + 2, -760, s => V(Value(s, "position")).Z < -660, 1000);
+                g.Send("seconds 1");
+                Vec south = V(g.State("position"));
+                Assert.InRange(south.X, edge - 8, edge + 8);
+                Assert.InRange(south.Z, -776, -660);
+                int row = ((int)(edge / 128) + 5 + 11) % 11;
+                Assert.Equal("True", Look(g, "Terrains/Terrain_" + ((row + 1) % 11 * 11 + 10), "active"));
             }
         }
 
