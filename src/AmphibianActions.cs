@@ -487,8 +487,8 @@ public class AmphibianActions : MonoBehaviour
 			return;
 		obj_Collided = other.gameObject;
 
-		if (obj_Collided.CompareTag(GameManager.tagStrings[0])|| // dinos
-			obj_Collided.CompareTag(GameManager.tagStrings[1]))
+		if (obj_Collided.CompareTag(GameManager.tagStrings[(int)GameManager.TAG.PLAYER])||
+			obj_Collided.CompareTag(GameManager.tagStrings[(int)GameManager.TAG.BABY]))
 		{
 			if (GameManager.m_iGameState.Equals(GameManager.GAME_STATE.PLAY)) // Fight
 			{
@@ -507,8 +507,8 @@ public class AmphibianActions : MonoBehaviour
 				Set_Action(GameManager.ACTION_IDX.RUN);
 			}
 		}
-		else if ((!isFight && obj_Collided.CompareTag(GameManager.tagStrings[2]))|| // player
-			obj_Collided.CompareTag(GameManager.tagStrings[3])) // gun
+		else if ((!isFight && obj_Collided.CompareTag(GameManager.tagStrings[(int)GameManager.TAG.DINO]))||
+			obj_Collided.CompareTag(GameManager.tagStrings[(int)GameManager.TAG.OBSTACLE]))
 		{
 			if (!m_iActionIndex.Equals(GameManager.ACTION_IDX.HIT) &&
 				!m_iActionIndex.Equals(GameManager.ACTION_IDX.ATTACK))
@@ -525,8 +525,8 @@ public class AmphibianActions : MonoBehaviour
 			return;
 
 		obj_Collided = other.gameObject;
-		if (obj_Collided.CompareTag(GameManager.tagStrings[0]) || // dino
-			obj_Collided.CompareTag(GameManager.tagStrings[1]))
+		if (obj_Collided.CompareTag(GameManager.tagStrings[(int)GameManager.TAG.PLAYER]) ||
+			obj_Collided.CompareTag(GameManager.tagStrings[(int)GameManager.TAG.BABY]))
 		{
 			if (GameManager.m_iGameState.Equals(GameManager.GAME_STATE.PLAY))
 			{
@@ -544,8 +544,8 @@ public class AmphibianActions : MonoBehaviour
 			}
 			return;
 		}
-		else if (obj_Collided.CompareTag(GameManager.tagStrings[2]) || // player
-			obj_Collided.CompareTag(GameManager.tagStrings[3]))
+		else if (obj_Collided.CompareTag(GameManager.tagStrings[(int)GameManager.TAG.DINO]) ||
+			obj_Collided.CompareTag(GameManager.tagStrings[(int)GameManager.TAG.OBSTACLE]))
 		{
 			if (!m_iActionIndex.Equals(GameManager.ACTION_IDX.ATTACK))
 			{

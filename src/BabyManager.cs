@@ -498,7 +498,7 @@ public class BabyManager : MonoBehaviour
 		if (!isAlive) return;
 
 		obj_Collided = other.gameObject;
-		if (obj_Collided.CompareTag(GameManager.tagStrings[2]))// Dino
+		if (obj_Collided.CompareTag(GameManager.tagStrings[(int)GameManager.TAG.DINO]))// Dino
 		{
 			if (GameManager.m_iGameState.Equals(GameManager.GAME_STATE.PLAY))
 			{
@@ -519,7 +519,7 @@ public class BabyManager : MonoBehaviour
 				Set_Action(GameManager.ACTION_IDX.MOVE);
 			}
 		}
-		else if (obj_Collided.CompareTag(GameManager.tagStrings[0]) || obj_Collided.CompareTag(GameManager.tagStrings[1]) || obj_Collided.CompareTag(GameManager.tagStrings[3]))
+		else if (obj_Collided.CompareTag(GameManager.tagStrings[(int)GameManager.TAG.PLAYER]) || obj_Collided.CompareTag(GameManager.tagStrings[(int)GameManager.TAG.BABY]) || obj_Collided.CompareTag(GameManager.tagStrings[(int)GameManager.TAG.OBSTACLE]))
 		{
 			Move_Away(3f);
 		}
@@ -530,21 +530,21 @@ public class BabyManager : MonoBehaviour
 		if (!isAlive || m_iActionIndex.Equals(GameManager.ACTION_IDX.BITE)) return;
 
 		obj_Collided = other.gameObject;
-		if (obj_Collided.CompareTag(GameManager.tagStrings[2]))// Dino
+		if (obj_Collided.CompareTag(GameManager.tagStrings[(int)GameManager.TAG.DINO]))// Dino
 		{
 			if (GameManager.m_iGameState.Equals(GameManager.GAME_STATE.PLAY))
 			{
 				Move_Away(3f);
 			}
 		}
-		else if (obj_Collided.CompareTag(GameManager.tagStrings[3]))
+		else if (obj_Collided.CompareTag(GameManager.tagStrings[(int)GameManager.TAG.OBSTACLE]))
 		{
 			if (!m_iActionIndex.Equals(GameManager.ACTION_IDX.BITE))
 			{
 				Move_Away(5f);
 			}
 		}
-		else if (obj_Collided.CompareTag(GameManager.tagStrings[0]) || obj_Collided.CompareTag(GameManager.tagStrings[1]))
+		else if (obj_Collided.CompareTag(GameManager.tagStrings[(int)GameManager.TAG.PLAYER]) || obj_Collided.CompareTag(GameManager.tagStrings[(int)GameManager.TAG.BABY]))
 		{
 			Move_Away(1f);
 		}

@@ -554,8 +554,8 @@ public class DinoActions : MonoBehaviour
 		if( isCaught || isPanic || isEndofActions ) return;
 
 		obj_Collided = other.gameObject;
-		if( obj_Collided.CompareTag (GameManager.tagStrings[0]) 
-			|| obj_Collided.CompareTag (GameManager.tagStrings[1]) ) {
+		if( obj_Collided.CompareTag (GameManager.tagStrings[(int)GameManager.TAG.PLAYER]) 
+			|| obj_Collided.CompareTag (GameManager.tagStrings[(int)GameManager.TAG.BABY]) ) {
 			if( GameManager.m_iGameState.Equals(GameManager.GAME_STATE.PLAY) == false ) {
 				if( !isPack ) {
 					isJumped = false;
@@ -573,7 +573,7 @@ public class DinoActions : MonoBehaviour
 			}
 		} else if( isMovable && !isPack && !isFight ) {
 			// 장애물은 피함
-			if( obj_Collided.CompareTag (GameManager.tagStrings[2]) || obj_Collided.CompareTag (GameManager.tagStrings[3]) ) {
+			if( obj_Collided.CompareTag (GameManager.tagStrings[(int)GameManager.TAG.DINO]) || obj_Collided.CompareTag (GameManager.tagStrings[(int)GameManager.TAG.OBSTACLE]) ) {
 				if( !m_iActionIndex.Equals(GameManager.ACTION_IDX.HIT) && !m_iActionIndex.Equals(GameManager.ACTION_IDX.ATTACK) ) {
 					isMovable = false;
 					isJumped = false;
@@ -589,8 +589,8 @@ public class DinoActions : MonoBehaviour
 		if( isCaught || isPanic || isEndofActions ) return;
 
 		obj_Collided = other.gameObject;
-		if( obj_Collided.CompareTag (GameManager.tagStrings[0]) 
-			|| obj_Collided.CompareTag (GameManager.tagStrings[1]) ) {
+		if( obj_Collided.CompareTag (GameManager.tagStrings[(int)GameManager.TAG.PLAYER]) 
+			|| obj_Collided.CompareTag (GameManager.tagStrings[(int)GameManager.TAG.BABY]) ) {
 			if( GameManager.m_iGameState.Equals(GameManager.GAME_STATE.PLAY) == false ) {
 				if( !isPack ) {
 					isJumped = false;
@@ -611,7 +611,7 @@ public class DinoActions : MonoBehaviour
 					myTransform.position = Vector3.Lerp( myTransform.position, m_vTargetPosition, 2.5f * GameManager.m_fDeltaTime );
 				}
 			}
-		} else if( obj_Collided.CompareTag (GameManager.tagStrings[2]) || obj_Collided.CompareTag (GameManager.tagStrings[3]) ) {
+		} else if( obj_Collided.CompareTag (GameManager.tagStrings[(int)GameManager.TAG.DINO]) || obj_Collided.CompareTag (GameManager.tagStrings[(int)GameManager.TAG.OBSTACLE]) ) {
 			// 장애물도 피함
 			if( !m_iActionIndex.Equals(GameManager.ACTION_IDX.ATTACK) ) {
 				isMovable = false;

@@ -27,7 +27,7 @@ public class ItemCtrl : MonoBehaviour
 
     private void OnTriggerEnter(Collider other)
     {
-        if (!isHit && other.transform.root.CompareTag(GameManager.tagStrings[0]))
+        if (!isHit && other.transform.root.CompareTag(GameManager.tagStrings[(int)GameManager.TAG.PLAYER]))
         {
             if(get_Item(m_iItemIndex, transform.position))
             {

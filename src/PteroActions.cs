@@ -638,7 +638,7 @@ public class PteroActions : MonoBehaviour {
 
         obj_Collided = other.gameObject;
 
-        if (obj_Collided.CompareTag(GameManager.tagStrings[0]) || obj_Collided.CompareTag(GameManager.tagStrings[1])) {
+        if (obj_Collided.CompareTag(GameManager.tagStrings[(int)GameManager.TAG.PLAYER]) || obj_Collided.CompareTag(GameManager.tagStrings[(int)GameManager.TAG.BABY])) {
 
             if (GameManager.m_iGameState.Equals(GameManager.GAME_STATE.PLAY)) {
 
@@ -655,7 +655,7 @@ public class PteroActions : MonoBehaviour {
                     Set_Action(GameManager.ACTION_IDX.FLY, true);
             }
         }
-        else if (!isFight && obj_Collided.CompareTag(GameManager.tagStrings[2]) || obj_Collided.CompareTag(GameManager.tagStrings[3])) {
+        else if (!isFight && obj_Collided.CompareTag(GameManager.tagStrings[(int)GameManager.TAG.DINO]) || obj_Collided.CompareTag(GameManager.tagStrings[(int)GameManager.TAG.OBSTACLE])) {
             
             if (m_iActionIndex.Equals(GameManager.ACTION_IDX.ATTACK) || isFight)
                 return;
@@ -670,7 +670,7 @@ public class PteroActions : MonoBehaviour {
 
         obj_Collided = other.gameObject;
 
-        if (obj_Collided.CompareTag(GameManager.tagStrings[0]) || obj_Collided.CompareTag(GameManager.tagStrings[1])) {
+        if (obj_Collided.CompareTag(GameManager.tagStrings[(int)GameManager.TAG.PLAYER]) || obj_Collided.CompareTag(GameManager.tagStrings[(int)GameManager.TAG.BABY])) {
 
             if(!isFight){
                 isMovable = false;
@@ -685,7 +685,7 @@ public class PteroActions : MonoBehaviour {
             }
         }
 
-        if (obj_Collided.CompareTag(GameManager.tagStrings[2]) || obj_Collided.CompareTag(GameManager.tagStrings[3])) {
+        if (obj_Collided.CompareTag(GameManager.tagStrings[(int)GameManager.TAG.DINO]) || obj_Collided.CompareTag(GameManager.tagStrings[(int)GameManager.TAG.OBSTACLE])) {
 
             //공격 때에는 장애물 부수기
             if(!m_iActionIndex.Equals(GameManager.ACTION_IDX.ATTACK)){
