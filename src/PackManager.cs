@@ -134,13 +134,13 @@ public class PackManager : MonoBehaviour
                             Get_RandomDirection();
                             m_Members[m_iLeaderIndex].dinoHandler.Set_MoveDirection(new Vector2(m_vMoveDirection.x, m_vMoveDirection.z), false);
                         }
-                        else if (!m_Members[m_iLeaderIndex].dinoHandler.m_iActionIdx.Equals(0))
-                            m_Members[m_iLeaderIndex].dinoHandler.Set_ThisAction(0, false);                        
+                        else if (!m_Members[m_iLeaderIndex].dinoHandler.m_iActionIdx.Equals((int)GameManager.ACTION_IDX.IDLE))
+                            m_Members[m_iLeaderIndex].dinoHandler.Set_ThisAction((int)GameManager.ACTION_IDX.IDLE, false);                        
                     }
                     else
                     {
-                        if (!m_Members[m_iLeaderIndex].dinoHandler.m_iActionIdx.Equals(0))
-                            m_Members[m_iLeaderIndex].dinoHandler.Set_ThisAction(0, false);
+                        if (!m_Members[m_iLeaderIndex].dinoHandler.m_iActionIdx.Equals((int)GameManager.ACTION_IDX.IDLE))
+                            m_Members[m_iLeaderIndex].dinoHandler.Set_ThisAction((int)GameManager.ACTION_IDX.IDLE, false);
                     }
                 }
             }
@@ -254,7 +254,7 @@ public class PackManager : MonoBehaviour
                             if (m_Members[i].isAlive)
                             {
                                 m_Members[i].dinoHandler.isFight = false;
-                                m_Members[i].dinoHandler.Set_ThisAction(0, false);
+                                m_Members[i].dinoHandler.Set_ThisAction((int)GameManager.ACTION_IDX.IDLE, false);
                             }
                         }
 
@@ -321,7 +321,7 @@ public class PackManager : MonoBehaviour
                                         if (m_fDistance > m_Members[i].m_iDistLimit) {
 
                                             m_Members[i].dinoHandler.Set_MoveDirection(m_vDistance, true);
-                                            m_Members[i].dinoHandler.Set_ThisAction(2, false);
+                                            m_Members[i].dinoHandler.Set_ThisAction((int)GameManager.ACTION_IDX.RUN, false);
                                         }
                                         else {
 

@@ -66,9 +66,9 @@ public class ResultManager : MonoBehaviour
         txt_Level = pop_LevelUp.transform.Find("Panel_Title/Txt_Title").GetComponent<Text>();
         pop_LevelUp.SetActive(false);
 
-        myAchievement = new Achievement[20];
+        myAchievement = new Achievement[(int)GPG.ACHIEVEMENT.NUMBER];
 
-        for (int i = 0; i < 20; ++i)
+        for (int i = 0; i < (int)GPG.ACHIEVEMENT.NUMBER; ++i)
         {
             myAchievement[i] = new Achievement(i);
             if (i < 5) myAchievement[i].isJewel = true;
