@@ -109,7 +109,7 @@ public class BabyManager : MonoBehaviour
 		GameManager.savedGame.babyInfo[m_iBabyIndex].Attack = m_fDamage;
 		GameManager.savedGame.babyInfo[m_iBabyIndex].Speed = m_fRunSpeed;
 
-		GameObject obj_Mark = myTransform.Find("Mark_Alarm").gameObject as GameObject;
+		GameObject obj_Mark = myTransform.Find("Mark_Alarm").gameObject;
 		m_vAlarmPos = new Vector3(obj_Mark.transform.localPosition.x, obj_Mark.transform.localPosition.y, obj_Mark.transform.localPosition.z);
 		sr_Mark = obj_Mark.GetComponent<SpriteRenderer>();
 		sr_Mark.enabled = false;

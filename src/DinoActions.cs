@@ -51,14 +51,14 @@ public class DinoActions : MonoBehaviour
 
 		myTransform = transform;
 		m_Animator = GetComponentInChildren<Animator>();
-		m_AudioSource = gameObject.AddComponent(typeof(AudioSource)) as AudioSource;
+		m_AudioSource = gameObject.AddComponent<AudioSource>();
 
 		// 개체 랜덤화
 		float 	range = GameManager.savedGame.Level * 0.2f;
 		m_iLevel = Random.Range( GameManager.savedGame.Level - (int)range, GameManager.savedGame.Level + (int)range );
 		if( m_iLevel < 1 ) m_iLevel = 1;
 		if( m_iLevel > 100 ) m_iLevel = 100;
-		float	sizeScale = 1.0f + ( (float)m_iLevel * 0.05f );
+		float	sizeScale = 1.0f + ( m_iLevel * 0.05f );
 		if( sizeScale > 2.0f ) sizeScale = 2.0f;
 
 		myTransform.localScale *= sizeScale;

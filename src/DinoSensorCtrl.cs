@@ -41,7 +41,7 @@ public class DinoSensorCtrl : MonoBehaviour {
 	private RectTransform Create_DinoImage(GameManager.DINO_IDX dinoIndex, float _x, float _y) {
 
 		GameObject _go = Instantiate(prefab_ImgDino);
-		_go.GetComponent<Image>().sprite = spr_Faces[((int)(GameManager.m_DinoTypes[dinoIndex]))];
+		_go.GetComponent<Image>().sprite = spr_Faces[GameManager.m_DinoTypes[dinoIndex]];
 
 		RectTransform _imgDinoRect = _go.GetComponent<RectTransform>();
 		_go.transform.SetParent(this.transform);

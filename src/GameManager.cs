@@ -407,7 +407,7 @@ public class GameManager : MonoBehaviour
         btn_Options = GameObject.Find("Panel_Option");
         btn_Options.SetActive(false);
 
-        pop_Event = GameObject.Find("Pop_Event").gameObject;
+        pop_Event = GameObject.Find("Pop_Event");
         pop_Event.SetActive(false);
 
 
@@ -575,11 +575,11 @@ public class GameManager : MonoBehaviour
         txt_AskQuit.text = m_Str[0, m_Language];
 
 
-        Text txt_Yes = pop_AskQuit.transform.Find("Btn_Yes/Txt_Yes").GetComponent<Text>() as Text;
+        Text txt_Yes = pop_AskQuit.transform.Find("Btn_Yes/Txt_Yes").GetComponent<Text>();
         txt_Yes.font = myFonts[m_Language];
         txt_Yes.text = m_Str[1, m_Language];
 
-        Text txt_No = pop_AskQuit.transform.Find("Btn_No/Txt_No").GetComponent<Text>() as Text;
+        Text txt_No = pop_AskQuit.transform.Find("Btn_No/Txt_No").GetComponent<Text>();
         txt_No.font = myFonts[m_Language];
         txt_No.text = m_Str[2, m_Language];
         Set_Popup(POPUP_IDX.ASKQUIT);

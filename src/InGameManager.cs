@@ -43,7 +43,7 @@ public class InGameManager : MonoBehaviour {
         GameObject infoObj = transform.Find("Panel_GameInfo").gameObject;
         rect_GameInfo = infoObj.GetComponent<RectTransform>();
         rect_CoinCurrent = infoObj.transform.Find("Panel_CoinCurrent/Txt_CoinCurrent").GetComponent<RectTransform>();
-        trans_CoinObject = infoObj.transform.Find("Panel_CoinCurrent/Coin").transform;
+        trans_CoinObject = infoObj.transform.Find("Panel_CoinCurrent/Coin");
         rect_JewelCurrent = infoObj.transform.Find("Panel_JewelCurrent").GetComponent<RectTransform>();
         GameObject scoreObj = infoObj.transform.Find("Panel_Score").gameObject;
         rect_ScoreText = scoreObj.transform.Find("Txt_Score").GetComponent<RectTransform>();

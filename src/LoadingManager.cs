@@ -61,7 +61,7 @@ public class LoadingManager : MonoBehaviour
 
     void LateUpdate()
     {
-        img_LoadingBar.fillAmount = Mathf.Lerp(img_LoadingBar.fillAmount, TerrainManager.m_iTerrainCount / (float)121, 1f);
+        img_LoadingBar.fillAmount = Mathf.Lerp(img_LoadingBar.fillAmount, TerrainManager.m_iTerrainCount / 121f, 1f);
 
         if (TerrainManager.m_iTerrainCount > 5) {
 

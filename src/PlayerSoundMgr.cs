@@ -52,7 +52,7 @@ public class PlayerSoundMgr : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 
-        m_AudioSource = gameObject.AddComponent<AudioSource>() as AudioSource;
+        m_AudioSource = gameObject.AddComponent<AudioSource>();
         m_AudioSource.loop = false;
 
         if(isPlayer == true)
@@ -78,7 +78,7 @@ public class PlayerSoundMgr : MonoBehaviour {
             eff_Splash = new GameObject[7];
             for (int i = 0; i < 7; i++)
             {
-                eff_Splash[i] = Instantiate(prefab_Splash, transform.position, Quaternion.identity) as GameObject;
+                eff_Splash[i] = Instantiate(prefab_Splash, transform.position, Quaternion.identity);
                 eff_Splash[i].SetActive(false);
             }
             m_iSplashIndex = 0;

@@ -50,7 +50,7 @@ public class PteroActions : MonoBehaviour {
             m_iLevel = 100;
 
         //디노 크기 설정
-        float scale = 1.0f + (float)m_iLevel * 0.05f;
+        float scale = 1.0f + m_iLevel * 0.05f;
         if (scale > 2.0f)
             scale = 2.0f;
         myTransform.localScale *= scale;

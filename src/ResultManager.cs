@@ -151,7 +151,7 @@ public class ResultManager : MonoBehaviour
             txt_Result[2].text = GameManager.gData.m_iCurrentScore > 0 ? GameManager.gData.m_iCurrentScore.ToString("#,#,#") : "0";
             txt_Result[4].text = GameManager.gData.m_iCurrentCoin > 0 ? GameManager.gData.m_iCurrentCoin.ToString("#,#,#") : "0";
 
-            img_ExpBar.fillAmount = (float)GameManager.savedGame.Experience / (float)(GameManager.savedGame.Level * 1000);
+            img_ExpBar.fillAmount = (float)GameManager.savedGame.Experience / (GameManager.savedGame.Level * 1000);
             if (!isResultOn) Check_Achievement();
         }
     }
@@ -258,7 +258,7 @@ public class ResultManager : MonoBehaviour
             if ((PlayerManager.pData.m_iExpCurrent % 2).Equals(0)) UISoundManager.play_UISound(UISoundManager.UISOUND_IDX.CLOSE);
 
             txt_DinoInfo[1].text = GameManager.savedGame.Experience.ToString() + "/" + (GameManager.savedGame.Level * 1000).ToString();
-            img_ExpBar.fillAmount = (float)GameManager.savedGame.Experience / (float)(GameManager.savedGame.Level * 1000);
+            img_ExpBar.fillAmount = (float)GameManager.savedGame.Experience / (GameManager.savedGame.Level * 1000);
 
             if (GameManager.savedGame.Experience >= GameManager.savedGame.Level * 1000)
             {
