@@ -225,16 +225,16 @@ public class AmphibianActions : MonoBehaviour
 	void Get_RandomDirection()
 	{
 		m_vMoveDirection = myTransform.forward;
-		int _iDirection = Random.Range(0, 100);
-		if (_iDirection < 25)
+		int rand = Random.Range(0, 100);
+		if (rand < 25)
 		{
 			m_vMoveDirection = myTransform.right;
 		}
-		else if (_iDirection < 50)
+		else if (rand < 50)
 		{
 			m_vMoveDirection = -myTransform.right;
 		}
-		else if (_iDirection < 75)
+		else if (rand < 75)
 		{
 			m_vMoveDirection = -myTransform.forward;
 		}
@@ -733,19 +733,16 @@ public class AmphibianActions : MonoBehaviour
     #region To know where Amphibian is pushed or pushed back
     public void Set_MoveDirection(Vector2 newVector, bool isRun)
     {
-        Vector3 _sum = ((new Vector3(newVector.x, 0, newVector.y) * m_fRunSpeed));
-		_sum.Normalize();
-
         newVector *= 2;
 		m_vMoveDirection = new Vector3(newVector.x, 0, newVector.y);
 		m_fTime_Action = 0;
-		int _search = Random.Range(0, 100);
+		int rand = Random.Range(0, 100);
 		if (isRun)
 		{
 			Set_Action(GameManager.ACTION_IDX.RUN);
 			return;
 		}
-		if (_search > 40)
+		if (rand > 40)
 		{
 			Set_Action(GameManager.ACTION_IDX.RUN);
 		}

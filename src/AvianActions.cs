@@ -669,9 +669,6 @@ public class AvianActions : MonoBehaviour {
 	}
 
     public void Set_MoveDirection (Vector2 newVector, bool isRun) {
-        Vector3 isMove = new Vector3(newVector.x, 0f, newVector.y) * m_fRunSpeed;
-        isMove.Normalize();
-
         m_vMoveDirection = new Vector3(newVector.x, 0f, newVector.y);
 
         int rand = Random.Range(0, 100);

@@ -92,11 +92,11 @@ public class BabyManager : MonoBehaviour
 		m_fRunSpeed = 15f;
 		m_fWalkSpeed = m_fRunSpeed * 0.5f;
 
-		var _lv = 1f + Level * 0.05f;
-		if (_lv > 2f) _lv = 2f;
-		myTransform.localScale = new Vector3(_lv, _lv, _lv);
+		var sizeScale = 1f + Level * 0.05f;
+		if (sizeScale > 2f) sizeScale = 2f;
+		myTransform.localScale = new Vector3(sizeScale, sizeScale, sizeScale);
 
-		m_fAttackRange *= _lv;
+		m_fAttackRange *= sizeScale;
 
 		m_fHP = m_fHP * (1f + 0.05f * GameManager.savedGame.Level);
 		m_fDamage = m_fDamage * (1f + 0.05f * GameManager.savedGame.Level);
@@ -104,7 +104,7 @@ public class BabyManager : MonoBehaviour
 		m_fRunSpeed = m_fRunSpeed * (1f + 0.005f * GameManager.savedGame.Level);
 
 		m_fHealth = m_fHP;
-		m_fAttackRange = 5f * _lv;
+		m_fAttackRange = 5f * sizeScale;
 		m_fAttackRange *= m_fAttackRange;
 		GameManager.savedGame.babyInfo[m_iBabyIndex].Attack = m_fDamage;
 		GameManager.savedGame.babyInfo[m_iBabyIndex].Speed = m_fRunSpeed;
@@ -564,16 +564,16 @@ public class BabyManager : MonoBehaviour
 	{
 		//Random move direction
 		m_vMoveDirection = myTransform.forward;
-		var _randNum = Random.Range(0, 100);
-		if (_randNum < 25)
+		var rand = Random.Range(0, 100);
+		if (rand < 25)
 		{
 			m_vMoveDirection = myTransform.right;
 		}
-		else if (_randNum < 50)
+		else if (rand < 50)
 		{
 			m_vMoveDirection = -myTransform.right;
 		}
-		else if (_randNum < 75)
+		else if (rand < 75)
 		{
 			m_vMoveDirection = -myTransform.forward;
 		}

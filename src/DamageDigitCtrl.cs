@@ -94,7 +94,7 @@ public class DamageDigitCtrl : MonoBehaviour
 		this.damageDigits[_idx].myTransform.localScale = Vector3.Lerp(this.damageDigits[_idx].myTransform.localScale, this.damageDigits[_idx].scaleVector, 1.5f);
 	}
 
-	private void Set_Digits(int _idx, int digit, Color colorIdx)
+	private void Set_Digits(int _idx, int digit, Color color)
     {
 		if (digit.Equals(0))
         {
@@ -111,7 +111,7 @@ public class DamageDigitCtrl : MonoBehaviour
 			this.damageDigits[_idx].DamageText.text = "-" + digit;
 		}
 
-		this.damageDigits[_idx].DamageText.color = colorIdx;
+		this.damageDigits[_idx].DamageText.color = color;
 	}
 
 	private void Set_Texts(int _idx, int textIdx)

@@ -189,10 +189,10 @@ public class DinoActions : MonoBehaviour
 				if( !isPack ) {
 					// 플레이어와 가까운 곳에 있다면
 					if( rect_OnTheSensor.gameObject.activeSelf ) {
-						int idx = Random.Range( 0, 100 );
+						int rand = Random.Range( 0, 100 );
 						Get_RandomDirection();
-						if( idx > 60 ) Set_Action(GameManager.ACTION_IDX.WALK);
-						else if( idx > 40 ) Set_Action(GameManager.ACTION_IDX.RUN);
+						if( rand > 60 ) Set_Action(GameManager.ACTION_IDX.WALK);
+						else if( rand > 40 ) Set_Action(GameManager.ACTION_IDX.RUN);
 						else Set_Action(GameManager.ACTION_IDX.IDLE);
 					} else if( m_fDistance > 14400f ) { // 플레이어와 멀리 떨어졌다면, 플레이어쪽으로 뛰어가기
 						m_vMoveDirection = PlayerManager.pData.myPosition - myTransform.position;
@@ -211,10 +211,10 @@ public class DinoActions : MonoBehaviour
 	void Get_RandomDirection()
 	{
 		m_vMoveDirection = myTransform.forward;
-		int idx = Random.Range( 0, 100 );
-		if( idx < 25 ) m_vMoveDirection = myTransform.right;
-		else if( idx < 50 ) m_vMoveDirection = -myTransform.right;
-		else if( idx < 75 ) m_vMoveDirection = -myTransform.forward;
+		int rand = Random.Range( 0, 100 );
+		if( rand < 25 ) m_vMoveDirection = myTransform.right;
+		else if( rand < 50 ) m_vMoveDirection = -myTransform.right;
+		else if( rand < 75 ) m_vMoveDirection = -myTransform.forward;
 		m_vMoveDirection.Normalize();
 	}
 
@@ -749,22 +749,19 @@ public class DinoActions : MonoBehaviour
 		}
 	}
 
-	public void Set_MoveDirection(Vector2 _pos, bool isRun)
+	public void Set_MoveDirection(Vector2 newVector, bool isRun)
 	{
-		Vector3 _mullPos = new Vector3(_pos.x, 0.0f, _pos.y) * m_fRunSpeed;
-		_mullPos.Normalize();
-
 		m_fTime_Action = 0.0f;
 	    
-	    int _behavior = Random.Range(0, 100);
-	    m_vMoveDirection = new Vector3(_pos.x, 0.0f, _pos.y);
+	    int rand = Random.Range(0, 100);
+	    m_vMoveDirection = new Vector3(newVector.x, 0.0f, newVector.y);
 
 	    if( m_iActionIndex.Equals(GameManager.ACTION_IDX.IDLE) ) {
 	        if( isRun ) {
 	            Set_Action(GameManager.ACTION_IDX.RUN);
 	        } else {
-	            if( _behavior > 60 ) Set_Action(GameManager.ACTION_IDX.WALK);
-	            else if( _behavior > 40 ) Set_Action(GameManager.ACTION_IDX.RUN);
+	            if( rand > 60 ) Set_Action(GameManager.ACTION_IDX.WALK);
+	            else if( rand > 40 ) Set_Action(GameManager.ACTION_IDX.RUN);
 	            else Set_Action(GameManager.ACTION_IDX.IDLE);
 	        }
 	        m_fTime_Action = 0.0f;

@@ -264,7 +264,7 @@ public class DinoHandler : MonoBehaviour {
 		this.m_fAttackRange *= this.m_fAttackRange;
 
 		Transform markTrans = transform.Find("Mark_Alarm");
-		m_vAlarmPos = new Vector3(markTrans.localPosition.x, markTrans.localPosition.y, markTrans.localPosition.z);
+		m_vAlarmPos = markTrans.localPosition;
 	}
 
 	public void Set_MoveDirection(Vector2 newVector, bool isRun) {

@@ -630,7 +630,7 @@ public class GameManager : MonoBehaviour
         if (m_iDinoCounts[idx] < 1)
         {
             m_iDinoCounts[idx] = 0;
-            DINO_IDX temp = this.m_iDinoSet[savedGame.DinoIndexes[idx] % 3, idx];
+            DINO_IDX dinoType = this.m_iDinoSet[savedGame.DinoIndexes[idx] % 3, idx];
             int creatingNumber = 3;
 
             if (savedGame.Level > 10)
@@ -648,23 +648,23 @@ public class GameManager : MonoBehaviour
 
             //ffffffffffffffff  小恐龙组队
 
-            if (temp.Equals(DINO_IDX.MAIASAURA) || temp.Equals(DINO_IDX.VELOCIRAPTOR) || temp.Equals(DINO_IDX.PARASAUROLOPHUS))
+            if (dinoType.Equals(DINO_IDX.MAIASAURA) || dinoType.Equals(DINO_IDX.VELOCIRAPTOR) || dinoType.Equals(DINO_IDX.PARASAUROLOPHUS))
             {
-                Create_Pack(temp, UnityEngine.Random.Range(creatingNumber, creatingNumber + 3));
-                Create_Pack(temp, UnityEngine.Random.Range(creatingNumber, creatingNumber + 3));
+                Create_Pack(dinoType, UnityEngine.Random.Range(creatingNumber, creatingNumber + 3));
+                Create_Pack(dinoType, UnityEngine.Random.Range(creatingNumber, creatingNumber + 3));
                 m_iDinoCounts[idx] += 2;
             }
-            else if (temp.Equals(DINO_IDX.COMPSOGNATHUS) || temp.Equals(DINO_IDX.OVIRAPTOR))
+            else if (dinoType.Equals(DINO_IDX.COMPSOGNATHUS) || dinoType.Equals(DINO_IDX.OVIRAPTOR))
             {
-                Create_Pack(temp, UnityEngine.Random.Range(creatingNumber + 2, creatingNumber + 5));
-                Create_Pack(temp, UnityEngine.Random.Range(creatingNumber + 2, creatingNumber + 5));
+                Create_Pack(dinoType, UnityEngine.Random.Range(creatingNumber + 2, creatingNumber + 5));
+                Create_Pack(dinoType, UnityEngine.Random.Range(creatingNumber + 2, creatingNumber + 5));
                 m_iDinoCounts[idx] += 2;
             }
             else
             {
-                Create_Dino(temp, idx);
+                Create_Dino(dinoType, idx);
 
-                Create_Dino(temp, idx);
+                Create_Dino(dinoType, idx);
             }
 
             savedGame.DinoIndexes[idx] = (savedGame.DinoIndexes[idx] + 1) % 3;

@@ -152,13 +152,13 @@ public class PackManager : MonoBehaviour
     {
         m_vMoveDirection = myTransform.forward;
 
-        int tempInt = UnityEngine.Random.Range(0, 100);
+        int rand = UnityEngine.Random.Range(0, 100);
 
-        if(tempInt < 25)
+        if(rand < 25)
             m_vMoveDirection = myTransform.right;
-        else if(tempInt < 50)
+        else if(rand < 50)
             m_vMoveDirection = -myTransform.right;
-        else if(tempInt < 75)
+        else if(rand < 75)
             m_vMoveDirection = -myTransform.forward;
 
         m_vMoveDirection.Normalize();

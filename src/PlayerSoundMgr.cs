@@ -87,10 +87,10 @@ public class PlayerSoundMgr : MonoBehaviour {
         {
 
             eff_Splash = null;
-            BabyManager player = this.transform.parent.GetComponent<BabyManager>();
+            BabyManager baby = this.transform.parent.GetComponent<BabyManager>();
 
-            end_Bite = new dlg_EndBite(player.End_Bite);
-            check_Bite = new dlg_CheckBite(player.Check_Bite);
+            end_Bite = new dlg_EndBite(baby.End_Bite);
+            check_Bite = new dlg_CheckBite(baby.Check_Bite);
 
             end_Hold = null;
             end_Dodge = null;

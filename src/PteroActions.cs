@@ -210,24 +210,24 @@ public class PteroActions : MonoBehaviour {
 
             if (m_fTime_Action >= 5.0f && !isFight && !isPanic && !isCaught) {
 
-                int a = Random.Range(0, 100);
+                int rand = Random.Range(0, 100);
                 if (m_iActionIndex.Equals(GameManager.ACTION_IDX.IDLE) || m_iActionIndex.Equals(GameManager.ACTION_IDX.WALK)) {
 
-                    if (a > 80)
+                    if (rand > 80)
                         Set_Action(GameManager.ACTION_IDX.WALK, true);
-                    else if (a > 40)
+                    else if (rand > 40)
                         Set_Action(GameManager.ACTION_IDX.TAKEOFF, true);
                     else
                         Set_Action(GameManager.ACTION_IDX.IDLE, false);
                 }
                 else if (m_iActionIndex.Equals(GameManager.ACTION_IDX.FLY) || m_iActionIndex.Equals(GameManager.ACTION_IDX.GLIDE)) {
 
-                    if (a > 70)
+                    if (rand > 70)
                         Set_Action(GameManager.ACTION_IDX.FLY, true);
-                    else if (a > 30) {
+                    else if (rand > 30) {
                         if (myTransform.position.y > TerrainManager.get_MyHeight(myTransform.position) + 10.0f)
                             Set_Action(GameManager.ACTION_IDX.GLIDE, true);
-                        else if(a > 50)
+                        else if(rand > 50)
                             Set_Action(GameManager.ACTION_IDX.FLY, true);
                         else
                             Set_Action(GameManager.ACTION_IDX.FALL, true);
@@ -880,12 +880,12 @@ public class PteroActions : MonoBehaviour {
         //랜덤으로 방향 설정
         m_vMoveDirection = myTransform.forward;
 
-        int dir = Random.Range(0, 100);
-        if (dir < 25)
+        int rand = Random.Range(0, 100);
+        if (rand < 25)
             m_vMoveDirection = myTransform.right;
-        else if (dir < 50)
+        else if (rand < 50)
             m_vMoveDirection = -myTransform.right;
-        else if (dir < 75)
+        else if (rand < 75)
             m_vMoveDirection = -myTransform.forward;
 
         //위로 올라갈 준비
@@ -899,10 +899,10 @@ public class PteroActions : MonoBehaviour {
             }else if(myTransform.position.y > TerrainManager.get_MyHeight(myTransform.position) + 20){
                 m_fMoveUp = -1.0f;
             }else{
-                dir = Random.Range(0, 100);
-                if(dir > 75){
+                rand = Random.Range(0, 100);
+                if(rand > 75){
                     m_fMoveUp = 1.0f;
-                }else if(dir > 50){
+                }else if(rand > 50){
                     m_fMoveUp = -1.0f;
                 }else{
                     m_fMoveUp = 0;
@@ -918,11 +918,9 @@ public class PteroActions : MonoBehaviour {
     
     //아날로그에 따라서 조정
     public void Set_MoveDirection(Vector2 newVector, bool isRun) {
-        Vector3 vector = new Vector3(newVector.x, 0, newVector.y) * m_fRunSpeed;
-        vector.Normalize();
         m_vMoveDirection = new Vector3(newVector.x, 0, newVector.y);
 
-        int dir = Random.Range(0, 100);
+        int rand = Random.Range(0, 100);
 
         switch (m_iActionIndex) {
             case GameManager.ACTION_IDX.IDLE:
@@ -931,9 +929,9 @@ public class PteroActions : MonoBehaviour {
                     Set_Action(GameManager.ACTION_IDX.TAKEOFF, false);
                 else{
 
-                    if (dir > 80)
+                    if (rand > 80)
                         Set_Action(GameManager.ACTION_IDX.WALK, false);
-                    else if (dir > 40)
+                    else if (rand > 40)
                         Set_Action(GameManager.ACTION_IDX.TAKEOFF, false);
                     else
                         Set_Action(GameManager.ACTION_IDX.IDLE, false);
@@ -946,12 +944,12 @@ public class PteroActions : MonoBehaviour {
                     Set_Action(GameManager.ACTION_IDX.FLY, false);
                 }else{
 
-                    if (dir > 70)
+                    if (rand > 70)
                         Set_Action(GameManager.ACTION_IDX.FLY, false);
-                    else if (dir > 30) {
+                    else if (rand > 30) {
                         if (myTransform.position.y > TerrainManager.get_MyHeight(myTransform.position) + 10.0f)
                             Set_Action(GameManager.ACTION_IDX.GLIDE, false);
-                        else if(dir > 50)
+                        else if(rand > 50)
                             Set_Action(GameManager.ACTION_IDX.FLY, false);
                         else
                             Set_Action(GameManager.ACTION_IDX.FALL, false);

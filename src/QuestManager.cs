@@ -206,14 +206,7 @@ public class QuestManager : MonoBehaviour
 
     public bool Check_Quest(GameManager.DINO_IDX dinoIndex)
     {
-        bool isClear = false;
-
         if (dinoIndex.Equals(m_iQuestList[m_iQuestIndex]))
-        {
-            isClear = true;
-        }
-
-        if (isClear)
         {
             m_iQuestProgress++;
             Set_Quest();

@@ -9,8 +9,8 @@ public class ResultManager : MonoBehaviour
 {
     private delegate void dlg_GameNext();
     dlg_GameNext game_Next;
-    private delegate void dlg_SetPlayerLevel();
-    dlg_SetPlayerLevel set_PlayerValues;
+    private delegate void dlg_SetPlayerValues();
+    dlg_SetPlayerValues set_PlayerValues;
     private delegate void dlg_SetBabyResult();
     dlg_SetBabyResult set_BabyResult;
 
@@ -54,7 +54,7 @@ public class ResultManager : MonoBehaviour
     void Awake()
     {
         game_Next = new dlg_GameNext(GameObject.Find("GameManager").GetComponent<GameManager>().Game_Next);
-        set_PlayerValues = new dlg_SetPlayerLevel(GameObject.Find("Player").GetComponent<PlayerManager>().Set_PlayerValues);
+        set_PlayerValues = new dlg_SetPlayerValues(GameObject.Find("Player").GetComponent<PlayerManager>().Set_PlayerValues);
         m_RectTransform = transform.GetComponent<RectTransform>();
 
         set_BabyResult = null;
@@ -197,10 +197,10 @@ public class ResultManager : MonoBehaviour
             m_txt.fontSize = 30 - 6 * languageIdx;
             m_txt.text = szTxt[0, languageIdx];
 
-            Text m_gif = pop_Achievement.transform.Find("Btn_OK/Txt_OK").GetComponent<Text>();
-            m_gif.font = GameManager.myFonts[languageIdx];
-            m_gif.fontSize = 32 - 6 * languageIdx;
-            m_gif.text = szTxt[1, languageIdx];
+            Text m_txtOK = pop_Achievement.transform.Find("Btn_OK/Txt_OK").GetComponent<Text>();
+            m_txtOK.font = GameManager.myFonts[languageIdx];
+            m_txtOK.fontSize = 32 - 6 * languageIdx;
+            m_txtOK.text = szTxt[1, languageIdx];
 
             txt_Achievement.font = GameManager.myFonts[languageIdx];
             txt_Achievement.fontSize = 26 - 6 * languageIdx;
@@ -273,16 +273,16 @@ public class ResultManager : MonoBehaviour
                 UISoundManager.play_UISound(UISoundManager.UISOUND_IDX.LEVELUP);
                 GameManager.Set_Popup(GameManager.POPUP_IDX.LEVELUP);
                 pop_LevelUp.SetActive(true);
-                int m_Result = PlayerPrefs.GetInt("Language");
-                txt_Level.font = GameManager.myFonts[m_Result];
-                txt_Level.fontSize = 45 - 9 * m_Result;
-                if (m_Result.Equals(0)) txt_Level.text = "等级 " + GameManager.savedGame.Level;
+                int languageIdx = PlayerPrefs.GetInt("Language");
+                txt_Level.font = GameManager.myFonts[languageIdx];
+                txt_Level.fontSize = 45 - 9 * languageIdx;
+                if (languageIdx.Equals(0)) txt_Level.text = "等级 " + GameManager.savedGame.Level;
                 else txt_Level.text = "레벨 " + GameManager.savedGame.Level;
-                Text m_gif = pop_LevelUp.transform.Find("Btn_OK/Txt_OK").GetComponent<Text>();
-                m_gif.font = GameManager.myFonts[m_Result];
-                m_gif.fontSize = 32 - 6 * m_Result;
-                if (m_Result.Equals(0)) m_gif.text = "好";
-                else m_gif.text = "확인";
+                Text m_txtOK = pop_LevelUp.transform.Find("Btn_OK/Txt_OK").GetComponent<Text>();
+                m_txtOK.font = GameManager.myFonts[languageIdx];
+                m_txtOK.fontSize = 32 - 6 * languageIdx;
+                if (languageIdx.Equals(0)) m_txtOK.text = "好";
+                else m_txtOK.text = "확인";
                 GameObject.Find("Player").GetComponent<PlayerManager>().Set_PlayerValues();
                 GameManager.Set_Popup(GameManager.POPUP_IDX.LEVELUP);
             }
