@@ -295,7 +295,7 @@ public class DinoActions : MonoBehaviour
 					}
 				} else {
 					if( m_fTime_Action > 0.5f ) {
-						m_vTargetPosition += (myTransform.forward - Vector3.up) * 1.0f;
+						m_vTargetPosition += myTransform.forward - Vector3.up;
 						if( myTransform.position.y < TerrainManager.get_MyHeight(myTransform.position) + m_fOffsetY + 0.5f || m_fTime_Action > m_fAttackTime ) {
 							m_vTargetPosition.y = TerrainManager.get_MyHeight(myTransform.position) + m_fOffsetY;
 							isJumped = false;
@@ -626,10 +626,10 @@ public class DinoActions : MonoBehaviour
 
 	void Check_Boundary()
 	{
-		if( myTransform.position.x > TerrainManager.curPosition.x + 256.0f ) myTransform.position = new Vector3(TerrainManager.curPosition.x - 120f + 0f, myTransform.position.y, myTransform.position.z);
-		if( myTransform.position.x < TerrainManager.curPosition.x - 128.0f ) myTransform.position = new Vector3( TerrainManager.curPosition.x + 250.0f + 0f, myTransform.position.y, myTransform.position.z);
-		if( myTransform.position.z > TerrainManager.curPosition.y + 256.0f ) myTransform.position = new Vector3(myTransform.position.x, myTransform.position.y, TerrainManager.curPosition.y - 120f + 0f);
-		if( myTransform.position.z < TerrainManager.curPosition.y - 128.0f ) myTransform.position = new Vector3( myTransform.position.x, myTransform.position.y, TerrainManager.curPosition.y + 250.0f + 0f);
+		if( myTransform.position.x > TerrainManager.curPosition.x + 256.0f ) myTransform.position = new Vector3(TerrainManager.curPosition.x - 120f, myTransform.position.y, myTransform.position.z);
+		if( myTransform.position.x < TerrainManager.curPosition.x - 128.0f ) myTransform.position = new Vector3( TerrainManager.curPosition.x + 250.0f, myTransform.position.y, myTransform.position.z);
+		if( myTransform.position.z > TerrainManager.curPosition.y + 256.0f ) myTransform.position = new Vector3(myTransform.position.x, myTransform.position.y, TerrainManager.curPosition.y - 120f);
+		if( myTransform.position.z < TerrainManager.curPosition.y - 128.0f ) myTransform.position = new Vector3( myTransform.position.x, myTransform.position.y, TerrainManager.curPosition.y + 250.0f);
 	}
 
 	IEnumerator<float> Check_Enemy()

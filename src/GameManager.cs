@@ -219,12 +219,12 @@ public class GameManager : MonoBehaviour
             this.Attack = 20.0f;
             this.Speed = 20.0f;
             this.Kill = 0;
-            this.PlayTime = 000.0f;
-            this.HighScore = 000;
+            this.PlayTime = 0.0f;
+            this.HighScore = 0;
             this.Rank = 1L;
             this.Total = 0;
-            this.Coin = 000;
-            this.Jewel = 000;
+            this.Coin = 0;
+            this.Jewel = 0;
             this.TextureIndex = 0;
             this.Level_Item_Meat = 0;
             this.Level_Item_Bone = 0;

@@ -28,7 +28,6 @@ public class TextEffectCtrl : MonoBehaviour
 		m_fTime_Effect = 0f;
 		m_fScaleFactor = 1f;
 		myRect.localScale = new Vector3 (1f, 1f, 1f);
-		m_fScaleFactor = 1f;
 		txt_Effect.text = str_Effect [txtIdx];
 		txt_Effect.color = color_Effect [txtIdx];
 
