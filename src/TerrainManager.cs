@@ -202,11 +202,17 @@ public class TerrainManager : MonoBehaviour
 
 				}
 
-				Activate_Terrains ((m_iCurTerrain + m_iWidth * tempX + m_iTerrainCount) % m_iTerrainCount / m_iWidth * m_iWidth + (m_iCurTerrain % m_iWidth + tempY + m_iWidth) % m_iWidth);
+				Activate_Terrains (Get_TerrainIndex (tempX, tempY));
 
 			}
 			yield return Timing.WaitForSeconds (.1f);
 		}
+	}
+
+	// The tile _rows rows and _cols columns away from the current one; each wraps around within the grid.
+	int Get_TerrainIndex (int _rows, int _cols)
+	{
+		return (m_iCurTerrain + m_iWidth * _rows + m_iTerrainCount) % m_iTerrainCount / m_iWidth * m_iWidth + (m_iCurTerrain % m_iWidth + _cols + m_iWidth) % m_iWidth;
 	}
 
 	float Get_MyHeight(Vector3 _pos)
@@ -261,7 +267,7 @@ public class TerrainManager : MonoBehaviour
 			_zPos -= 128;
 		}
 
-	    int _terrainIndex = (m_iCurTerrain / m_iWidth * m_iWidth + (m_iCurTerrain % m_iWidth + (int)(_zPos) / 128 + m_iWidth) % m_iWidth + ((int)(_xPos) / 128) * m_iWidth + m_iTerrainCount) % m_iTerrainCount;
+	    int _terrainIndex = Get_TerrainIndex ((int)(_xPos) / 128, (int)(_zPos) / 128);
 
 		if(isParent)
 			_transform.SetParent (m_Terrains [_terrainIndex].transform);
